@@ -325,7 +325,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
         /// <see cref="HelpDesk.GetWorkOrderPreview"/>
         public override string GetWorkOrderPreview(DBSession dbSession, int workOrderId)
         {
-            using (Administration administration = AdministrationFactory.GetInstance(dbSession.Credentials))
+            using (Administration.Administration administration = AdministrationFactory.GetInstance(dbSession.Credentials))
             {
                 // The preview is rendered by Administration with the work order XSL. The
                 // Administration instance is disposed after the call, even when the call throws.
@@ -337,7 +337,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
         /// <see cref="HelpDesk.GetSolutionPreview"/>
         public override string GetSolutionPreview(DBSession dbSession, int solutionId)
         {
-            using (Administration administration = AdministrationFactory.GetInstance(dbSession.Credentials))
+            using (Administration.Administration administration = AdministrationFactory.GetInstance(dbSession.Credentials))
             {
                 return administration.GetPreviewReport(dbSession, "BrariVan.Application.TechnicianClient.PreviewPane",
                                               "solution", "solutionPreview", "SolutionPreview.xsl", solutionId);

@@ -81,7 +81,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
             try
             {
                 // Built before the policy lookup but used only when the chosen policy is executed.
-                EmailRequestRuleArgs emailRequestRuleArgs = new EmailRequestRuleArgs(session, ExecutionReason.Account, message);
+                EmailRequestRuleArgs emailRequestRuleArgs = new EmailRequestRuleArgs(session, ExecutionReason.PolicyApplication, message);
 
                 using (Rules rules = RulesFactory.GetInstance(session.Credentials))
                 {

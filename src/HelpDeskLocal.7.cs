@@ -19,27 +19,8 @@ using Stopwatch = BrariVan.Utility.Common.Stopwatch;
 
 namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 {
-    /// <summary>
-    /// The debugger steps over these pass-through wrappers, so stepping into a call lands in the
-    /// inner handler or the observer instead of here.
-    /// </summary>
-    [DebuggerNonUserCode]
-    public sealed class HelpDeskLocal : HelpDesk
+    public sealed partial class HelpDeskLocal : HelpDesk
     {
-        /// <summary>
-        /// Every operation forwards to this handler; this class adds no behaviour of its own beyond
-        /// hooks, tracing and exception wrapping.
-        /// </summary>
-        private HelpDeskInterceptor _interceptor;
-
-        /// <summary>
-        /// Optional. When it is null, the Pre and Post hooks are skipped and the call goes straight
-        /// to the inner handler. The property is read separately before and after the call, so
-        /// replacing it while a call is running can pair one observer's Pre hook with another's
-        /// Post hook.
-        /// </summary>
-        public override AbstractHelpDeskObserver Observer { get; set; }
-
         /// <summary>
         /// The steps in this method are shared by all the methods below.
         /// </summary>

@@ -26,35 +26,8 @@ using BrariVan.Utility.Filter;
 
 namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 {
-	/// <summary>
-	/// The debugger treats this class as non-user code, so stepping passes over these wrappers into
-	/// the interceptor and observer.
-	/// </summary>
-	[System.Diagnostics.DebuggerNonUserCode]
-	public sealed class HelpDeskLocal : BrariVan.Business.HelpDesk.HelpDesk
+	public sealed partial class HelpDeskLocal : BrariVan.Business.HelpDesk.HelpDesk
 	{
-        #region Fields
-        /// <summary>
-        /// All real work is forwarded to this object. Nothing in this class assigns it, so it must
-        /// be set before any method is called.
-        /// </summary>
-        private HelpDeskInterceptor _interceptor;
-        #endregion
-
-        #region Properties
-
-        /// <summary>
-        /// Optional hook. Each method reads this property once before the call and once after it.
-        /// If the property is replaced in between, the Pre and Post callbacks of one call go to
-        /// different observers.
-        /// </summary>
-        public override AbstractHelpDeskObserver Observer
-		{
-			get;
-			set;
-		} // Observer
-
-		#endregion
 		#region Methods
 		/// <summary>
 		/// Wrapper pattern used by every method below. TraceIn runs before the Pre callback, so the
