@@ -340,12 +340,14 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
                                     break;
                                 }
 
+                                MessageNoteState noteState = MessageNoteState.Sent;
                                 try
                                 {
                                     helpDesk.SendWorkOrderMessageNoteNotification(dbSession, messageNote);
                                 }
                                 catch (Exception ex)
                                 {
+                                    noteState = MessageNoteState.SendFailure;
                                     String newNote;
                                     LocalizedString errorMessage;
                                     string logMessage;
@@ -386,10 +388,10 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
                                     SystemLogHelper.Create(Context.System, EventType.Error, logMsg, errorMessage);
                                 }
 
-                                // These three assignments run after the try/catch, so every note
-                                // the loop reaches gets this state and date saved, each with its
-                                // own SaveChanges call.
-                                messageNote.MessageNoteState = MessageNoteState.SendFailure;
+                                // These three assignments run after the try/catch: a sent note is
+                                // saved as Sent and a failed one as SendFailure, so neither is
+                                // queued again, each with its own SaveChanges call.
+                                messageNote.MessageNoteState = noteState;
                                 messageNote.MessageSentDate = DateTime.Now;
                                 dbSession.SaveChanges();
                             }

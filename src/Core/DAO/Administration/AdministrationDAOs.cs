@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using BrariVan.Core.BOM;
+using BrariVan.Core.BOM.Administration;
+using BrariVan.Core.DataAccess;
+
+namespace BrariVan.Core.DAO.Administration
+{
+    public class TechnicianDAO : DAOBase<Technician>
+    {
+        private static readonly TechnicianDAO _instance = new TechnicianDAO();
+
+        public static TechnicianDAO Instance()
+        {
+            return _instance;
+        }
+
+        /// <summary>The technicians with those ids; ids without a technician are left out.</summary>
+        public TechnicianCollection Get(DBSession session, IdCollection ids)
+        {
+            if (ids == null || ids.Count == 0)
+            {
+                return new TechnicianCollection();
+            }
+            List<int> idList = ids.Distinct().ToList();
+            string parameters = String.Join(",", idList.Select((id, i) => "@p" + i));
+            return new TechnicianCollection(Query(session, "WS_NUM IN (" + parameters + ") ORDER BY WS_NUM", idList.Cast<object>().ToArray()));
+        }
+
+        /// <summary>The technician with that name (ignoring case); throws ObjectNotFoundException when there is none.</summary>
+        public Technician GetByName(DBSession session, string name)
+        {
+            Technician technician = Query(session, "NAME = @p0 COLLATE NOCASE ORDER BY WS_NUM", name).FirstOrDefault();
+            if (technician == null)
+            {
+                throw AdministrationDAOHelper.NotFound(typeof(Technician), name);
+            }
+            return technician;
+        }
+
+        /// <summary>The technician with that id as a TechnicianInfo; throws ObjectNotFoundException when there is none.</summary>
+        public TechnicianInfo RetrieveInfo(DBSession session, object id)
+        {
+            return Retrieve(session, AdministrationDAOHelper.ToId(typeof(Technician), id)).ToTechnicianInfo();
+        }
+    }
+
+    public class UserDAO : DAOBase<User>
+    {
+        private static readonly UserDAO _instance = new UserDAO();
+
+        public static UserDAO Instance()
+        {
+            return _instance;
+        }
+
+        /// <summary>
+        /// Users whose e-mail address or display name (the full name when no display name is set)
+        /// is the one given, ignoring case; e-mail matches come first.
+        /// </summary>
+        public UserCollection FindByDisplayNameOrEmailAddress(DBSession session, string displayName, string emailAddress)
+        {
+            return new UserCollection(Query(session,
+                "(EMAIL = @p1 COLLATE NOCASE AND @p1 <> '') OR (COALESCE(DISPLAYNAME, FULLNAME) = @p0 COLLATE NOCASE AND @p0 <> '') " +
+                "ORDER BY (EMAIL = @p1 COLLATE NOCASE) DESC, USERID",
+                displayName ?? String.Empty, emailAddress ?? String.Empty));
+        }
+
+        public UserCollection FindByEmailAddress(DBSession session, string emailAddress)
+        {
+            if (String.IsNullOrEmpty(emailAddress))
+            {
+                return new UserCollection();
+            }
+            return new UserCollection(Query(session, "EMAIL = @p0 COLLATE NOCASE ORDER BY USERID", emailAddress));
+        }
+
+        /// <summary>The first user with that full name (ignoring case); throws ObjectNotFoundException when there is none.</summary>
+        public User GetByFullName(DBSession session, string fullName)
+        {
+            User user = Query(session, "FULLNAME = @p0 COLLATE NOCASE ORDER BY USERID", fullName).FirstOrDefault();
+            if (user == null)
+            {
+                throw AdministrationDAOHelper.NotFound(typeof(User), fullName);
+            }
+            return user;
+        }
+    }
+
+    public class DepartmentDAO : DAOBase<Department>
+    {
+        private static readonly DepartmentDAO _instance = new DepartmentDAO();
+
+        public static DepartmentDAO Instance()
+        {
+            return _instance;
+        }
+
+        public DepartmentCollection GetDepartmentsByName(DBSession session, string name)
+        {
+            return new DepartmentCollection(Query(session, "NAME = @p0 COLLATE NOCASE ORDER BY DEPARTMENTID", name));
+        }
+    }
+
+    public class LocationDAO : DAOBase<Location>
+    {
+        private static readonly LocationDAO _instance = new LocationDAO();
+
+        public static LocationDAO Instance()
+        {
+            return _instance;
+        }
+
+        public LocationCollection FindByName(DBSession session, string name)
+        {
+            return new LocationCollection(Query(session, "NAME = @p0 COLLATE NOCASE ORDER BY LOCATIONID", name));
+        }
+    }
+
+    public class PriorityDAO : DAOBase<Priority>
+    {
+        private static readonly PriorityDAO _instance = new PriorityDAO();
+
+        public static PriorityDAO Instance()
+        {
+            return _instance;
+        }
+
+        public PriorityCollection FindByName(DBSession session, string name)
+        {
+            return new PriorityCollection(Query(session, "NAME = @p0 COLLATE NOCASE ORDER BY PRIORITYID", name));
+        }
+    }
+
+    public class OperatingScheduleDAO : DAOBase<OperatingSchedule>
+    {
+        private static readonly OperatingScheduleDAO _instance = new OperatingScheduleDAO();
+
+        public static OperatingScheduleDAO Instance()
+        {
+            return _instance;
+        }
+
+        /// <summary>
+        /// The master schedule with its holidays; throws ObjectNotFoundException when no schedule
+        /// is marked as master.
+        /// </summary>
+        public OperatingSchedule GetMasterSchedule(DBSession session)
+        {
+            OperatingSchedule schedule = Query(session, "ISMASTER = 1 ORDER BY OperatingScheduleId").FirstOrDefault();
+            if (schedule == null)
+            {
+                throw AdministrationDAOHelper.NotFound(typeof(OperatingSchedule), "master");
+            }
+            schedule.Holidays.Clear();
+            schedule.Holidays.AddRange(session.Query<Holiday>("OperatingScheduleId = @p0 ORDER BY HOLIDAYDATE", schedule.Id));
+            return schedule;
+        }
+    }
+
+    /// <summary>
+    /// The values of the eight user-defined pick lists share table USERLOOKUP; each DAO reads the
+    /// rows of its own list number.
+    /// </summary>
+    public abstract class UserLookupDAOBase : DAOBase<UserLookup>
+    {
+        private readonly int _lookupNumber;
+
+        protected UserLookupDAOBase(int lookupNumber)
+        {
+            _lookupNumber = lookupNumber;
+        }
+
+        protected List<UserLookup> FindValues(DBSession session, string name)
+        {
+            return Query(session, "LOOKUPNUMBER = @p0 AND VALUE = @p1 COLLATE NOCASE ORDER BY USERLOOKUPID", _lookupNumber, name);
+        }
+    }
+
+    public class UserLookup1DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup1DAO _instance = new UserLookup1DAO();
+        private UserLookup1DAO() : base(1) { }
+        public static UserLookup1DAO Instance() { return _instance; }
+        public UserLookup1Collection FindByName(DBSession session, string name) { return new UserLookup1Collection(FindValues(session, name)); }
+    }
+
+    public class UserLookup2DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup2DAO _instance = new UserLookup2DAO();
+        private UserLookup2DAO() : base(2) { }
+        public static UserLookup2DAO Instance() { return _instance; }
+        public UserLookup2Collection FindByName(DBSession session, string name) { return new UserLookup2Collection(FindValues(session, name)); }
+    }
+
+    public class UserLookup3DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup3DAO _instance = new UserLookup3DAO();
+        private UserLookup3DAO() : base(3) { }
+        public static UserLookup3DAO Instance() { return _instance; }
+        public UserLookup3Collection FindByName(DBSession session, string name) { return new UserLookup3Collection(FindValues(session, name)); }
+    }
+
+    public class UserLookup4DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup4DAO _instance = new UserLookup4DAO();
+        private UserLookup4DAO() : base(4) { }
+        public static UserLookup4DAO Instance() { return _instance; }
+        public UserLookup4Collection FindByName(DBSession session, string name) { return new UserLookup4Collection(FindValues(session, name)); }
+    }
+
+    public class UserLookup5DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup5DAO _instance = new UserLookup5DAO();
+        private UserLookup5DAO() : base(5) { }
+        public static UserLookup5DAO Instance() { return _instance; }
+        public UserLookup5Collection FindByName(DBSession session, string name) { return new UserLookup5Collection(FindValues(session, name)); }
+    }
+
+    public class UserLookup6DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup6DAO _instance = new UserLookup6DAO();
+        private UserLookup6DAO() : base(6) { }
+        public static UserLookup6DAO Instance() { return _instance; }
+        public UserLookup6Collection FindByName(DBSession session, string name) { return new UserLookup6Collection(FindValues(session, name)); }
+    }
+
+    public class UserLookup7DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup7DAO _instance = new UserLookup7DAO();
+        private UserLookup7DAO() : base(7) { }
+        public static UserLookup7DAO Instance() { return _instance; }
+        public UserLookup7Collection FindByName(DBSession session, string name) { return new UserLookup7Collection(FindValues(session, name)); }
+    }
+
+    public class UserLookup8DAO : UserLookupDAOBase
+    {
+        private static readonly UserLookup8DAO _instance = new UserLookup8DAO();
+        private UserLookup8DAO() : base(8) { }
+        public static UserLookup8DAO Instance() { return _instance; }
+        public UserLookup8Collection FindByName(DBSession session, string name) { return new UserLookup8Collection(FindValues(session, name)); }
+    }
+
+    internal static class AdministrationDAOHelper
+    {
+        internal static ObjectNotFoundException NotFound(Type type, object key)
+        {
+            return new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "No {0} '{1}' was found.", type.Name, key));
+        }
+
+        /// <summary>An id given as int, int?, long or numeric text, as an int; null is not found.</summary>
+        internal static int ToId(Type type, object id)
+        {
+            if (id == null)
+            {
+                throw NotFound(type, null);
+            }
+            if (id is int)
+            {
+                return (int)id;
+            }
+            int value;
+            if (!Int32.TryParse(Convert.ToString(id, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+            {
+                throw NotFound(type, id);
+            }
+            return value;
+        }
+    }
+}
