@@ -258,7 +258,9 @@ namespace BrariVan.Core.ServiceManagement
             _isRequestedMonitorCycle = isRequested;
             try
             {
+                Log.Info("{0}: monitor cycle started.", ServiceName);
                 ExecuteMonitorCycleCore();
+                Log.Info("{0}: monitor cycle finished.", ServiceName);
             }
             catch (Exception e)
             {
