@@ -34,8 +34,6 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 throw new HelpDeskException(DataAccessErrorCode.EntityLockError, "Incident", incident.Id, incident.LockedBy);
             }
 
-            // The overload below also unlocks the incident on success, so the unlock that follows
-            // runs on an already unlocked record and can fail.
             this.ReopenIncident(session, incident, status, note, reopenAssignments);
 
             if (!BrariVan.Core.DAO.HelpDesk.IncidentDAO.Instance().Unlock(session, incident))
@@ -86,8 +84,6 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                         }
                     }
                 }
-
-                IncidentDAO.Instance().Unlock(session, lockedIncident);
             }
             catch (Exception e)
             {

@@ -54,11 +54,23 @@ namespace BrariVan.Core.Configuration
             }
         }
 
+        /// <summary>
+        /// Overrides a setting in this process; a key "Section/Parameter" overrides that parameter's value of a section.
+        /// </summary>
         public static void Set(string key, string value)
         {
             lock (SyncRoot)
             {
                 Overrides[key] = value;
+            }
+        }
+
+        internal static string GetOverride(string key)
+        {
+            lock (SyncRoot)
+            {
+                string value;
+                return Overrides.TryGetValue(key, out value) ? value : null;
             }
         }
 
@@ -163,6 +175,11 @@ namespace BrariVan.Core.Configuration
         /// </summary>
         public string GetStringParameterValue(string name)
         {
+            string overridden = SystemSettings.GetOverride(Name + "/" + name);
+            if (overridden != null)
+            {
+                return overridden;
+            }
             ConfigurationParameter parameter = GetParameter(name);
             return parameter == null ? null : parameter.Value;
         }

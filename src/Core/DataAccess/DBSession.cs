@@ -36,6 +36,10 @@ namespace BrariVan.Core.DataAccess
         private int _transactionDepth;
         private int _totalConnects;
 
+        // Transactions open on this thread, and what waits for the last of them to end.
+        [ThreadStatic] private static int _threadTransactions;
+        [ThreadStatic] private static List<Action> _afterThreadTransactions;
+
         private sealed class Entry
         {
             public object Entity;
@@ -147,6 +151,20 @@ namespace BrariVan.Core.DataAccess
             root.EnsureOpen();
             root._transaction = root._connection.BeginTransaction();
             root._transactionDepth = 1;
+            _threadTransactions++;
+        }
+
+        /// <summary>Runs the action now when no session of this thread holds a transaction, else right after the last
+        /// one ends (committed or rolled back): SQLite lets one connection write at a time, so a write on another
+        /// connection would wait for this thread's own transaction.</summary>
+        internal static void AfterThreadTransactions(Action action)
+        {
+            if (_threadTransactions == 0)
+            {
+                action();
+                return;
+            }
+            (_afterThreadTransactions ??= new List<Action>()).Add(action);
         }
 
         /// <summary>Writes pending changes of this session, then commits (an inner nested Begin only flushes).</summary>
@@ -247,6 +265,12 @@ namespace BrariVan.Core.DataAccess
             _transaction = null;
             _transactionDepth = 0;
             transaction.Dispose();
+            if (_threadTransactions > 0 && --_threadTransactions == 0 && _afterThreadTransactions != null)
+            {
+                List<Action> actions = _afterThreadTransactions;
+                _afterThreadTransactions = null;
+                actions.ForEach(action => action());
+            }
         }
 
         private void CloseConnection()

@@ -271,7 +271,7 @@ namespace BrariVan.Core.Rules
 
         internal static List<RulesPolicy> GetPolicies(DBSession dbSession, string context)
         {
-            string key = context ?? String.Empty;
+            string key = Key(context);
             long generation;
             lock (_sync)
             {
@@ -317,9 +317,17 @@ namespace BrariVan.Core.Rules
             return policy;
         }
 
+        /// <summary>
+        /// Entries are kept per database, so a policy read from one database is never served for another.
+        /// </summary>
+        private static string Key(string context)
+        {
+            return ConnectionManager.DatabasePath + "|" + (context ?? String.Empty);
+        }
+
         internal static void Invalidate(string context)
         {
-            string key = context ?? String.Empty;
+            string key = Key(context);
             lock (_sync)
             {
                 _entries.Remove(key);

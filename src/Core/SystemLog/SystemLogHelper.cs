@@ -1,7 +1,4 @@
 using System;
-using System.Collections.Concurrent;
-using System.Threading;
-using System.Threading.Tasks;
 using BrariVan.Core.BOM.SystemLog;
 using BrariVan.Core.BOM.SystemLog.Event;
 using BrariVan.Core.DataAccess;
@@ -88,80 +85,15 @@ namespace BrariVan.Core.SystemLog
     }
 
     /// <summary>
-    /// Writes entries one after another on a thread of its own. The caller waits until its entry is written, but at
-    /// most a second: a caller that holds a write transaction on the database would otherwise wait for itself,
-    /// since SQLite lets one connection write at a time. Its entry is then written as soon as that transaction ends.
+    /// Writes each entry at once on a connection of its own. While a session of the calling thread holds a transaction
+    /// (SQLite lets one connection write at a time) the entry is written right after that transaction ends, so the
+    /// caller neither waits nor loses the entry when it rolls back.
     /// </summary>
     internal static class SystemLogWriter
     {
-        private static readonly TimeSpan CallerWait = TimeSpan.FromSeconds(1);
-        private const int Attempts = 3;
-
-        private static readonly object SyncRoot = new object();
-        private static BlockingCollection<Pending> _queue;
-        private static Thread _thread;
-
-        private sealed class Pending
-        {
-            public SystemLogEvent Entry;
-            public TaskCompletionSource<bool> Written = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-        }
-
         public static void Write(SystemLogEvent entry)
         {
-            Pending pending = new Pending();
-            pending.Entry = entry;
-            try
-            {
-                Queue().Add(pending);
-            }
-            catch (InvalidOperationException)
-            {
-                // The process is ending and the writer has stopped taking entries.
-                Insert(entry);
-                return;
-            }
-            pending.Written.Task.Wait(CallerWait);
-        }
-
-        private static BlockingCollection<Pending> Queue()
-        {
-            lock (SyncRoot)
-            {
-                if (_queue == null)
-                {
-                    _queue = new BlockingCollection<Pending>();
-                    _thread = new Thread(Run);
-                    _thread.IsBackground = true;
-                    _thread.Name = "SystemLogWriter";
-                    _thread.Start();
-                    AppDomain.CurrentDomain.ProcessExit += (sender, e) => Drain();
-                }
-                return _queue;
-            }
-        }
-
-        private static void Run()
-        {
-            foreach (Pending pending in _queue.GetConsumingEnumerable())
-            {
-                for (int attempt = 1; attempt <= Attempts; attempt++)
-                {
-                    try
-                    {
-                        Insert(pending.Entry);
-                        break;
-                    }
-                    catch (Exception ex)
-                    {
-                        if (attempt == Attempts)
-                        {
-                            Log.Error(ex, "Could not write the system log entry \"{0}\".", pending.Entry.Message);
-                        }
-                    }
-                }
-                pending.Written.TrySetResult(true);
-            }
+            DBSession.AfterThreadTransactions(() => Insert(entry));
         }
 
         private static void Insert(SystemLogEvent entry)
@@ -174,16 +106,14 @@ namespace BrariVan.Core.SystemLog
                     session.Save(entry);
                 }
             }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "Could not write the system log entry \"{0}\".", entry.Message);
+            }
             finally
             {
                 session.Close();
             }
-        }
-
-        private static void Drain()
-        {
-            _queue.CompleteAdding();
-            _thread.Join(TimeSpan.FromSeconds(10));
         }
     }
 }

@@ -189,8 +189,8 @@ namespace BrariVan.Core.DAO.HelpDesk
         }
 
         /// <summary>
-        /// Releases the session owner's lock on each work order; adds the ids that were not locked
-        /// by the owner (or do not exist) to failedIds.
+        /// Releases the session owner's lock on each work order; adds the ids another owner holds
+        /// to failedIds (a work order already unlocked or deleted has no lock left to release).
         /// </summary>
         public void BatchUnlock(DBSession session, IdCollection ids, ref IdCollection failedIds)
         {
@@ -202,7 +202,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             foreach (int id in ids)
             {
                 int changed = session.Execute("UPDATE TASKS SET LOCKEDBY = NULL WHERE WOID = @p0 AND LOCKEDBY = @p1", id, owner);
-                if (changed == 0)
+                if (changed == 0 && GetUnlockableWorkOrderIds(session, new IdCollection { id }, owner).Count > 0)
                 {
                     failedIds.Add(id);
                 }
