@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BrariVan.Core.BOM;
 using BrariVan.Core.DataAccess;
 
@@ -83,6 +84,22 @@ namespace BrariVan.Core.DAO
         protected List<T> All(DBSession s)
         {
             return s.Query<T>(null);
+        }
+
+        /// <summary>The objects in a new collection of the given type.</summary>
+        protected static TCollection ToCollection<TCollection>(IEnumerable<T> items) where TCollection : List<T>, new()
+        {
+            TCollection collection = new TCollection();
+            collection.AddRange(items);
+            return collection;
+        }
+
+        /// <summary>The infos of the objects in a new collection of the given type.</summary>
+        protected static TInfos ToInfos<TInfos, TInfo>(IEnumerable<T> items, Func<T, TInfo> toInfo) where TInfos : List<TInfo>, new()
+        {
+            TInfos infos = new TInfos();
+            infos.AddRange(items.Select(toInfo));
+            return infos;
         }
 
         private static LockableBusinessObject Lockable(T o)

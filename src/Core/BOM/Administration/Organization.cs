@@ -31,9 +31,38 @@ namespace BrariVan.Core.BOM.Administration
     }
 
     /// <summary>
+    /// A value known by one text (a name or a number): equal to another T when the texts are,
+    /// ignoring case (a null text counts as empty); ToString gives the text.
+    /// </summary>
+    public abstract class TextKeyedInfo<T> where T : TextKeyedInfo<T>
+    {
+        protected abstract string Key { get; }
+
+        public bool Equals(T other)
+        {
+            return other != null && String.Equals(Key ?? String.Empty, other.Key ?? String.Empty, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as T);
+        }
+
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(Key ?? String.Empty);
+        }
+
+        public override string ToString()
+        {
+            return Key;
+        }
+    }
+
+    /// <summary>
     /// A department named by its name (equality ignores case and the number).
     /// </summary>
-    public class DepartmentInfo
+    public class DepartmentInfo : TextKeyedInfo<DepartmentInfo>
     {
         public DepartmentInfo(string name)
             : this(name, null)
@@ -50,24 +79,9 @@ namespace BrariVan.Core.BOM.Administration
 
         public string Number { get; private set; }
 
-        public bool Equals(DepartmentInfo other)
+        protected override string Key
         {
-            return other != null && String.Equals(Name ?? String.Empty, other.Name ?? String.Empty, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as DepartmentInfo);
-        }
-
-        public override int GetHashCode()
-        {
-            return StringComparer.OrdinalIgnoreCase.GetHashCode(Name ?? String.Empty);
-        }
-
-        public override string ToString()
-        {
-            return Name;
+            get { return Name; }
         }
     }
 
@@ -101,7 +115,7 @@ namespace BrariVan.Core.BOM.Administration
         }
     }
 
-    public class DepartmentNumberInfo
+    public class DepartmentNumberInfo : TextKeyedInfo<DepartmentNumberInfo>
     {
         public DepartmentNumberInfo(string number)
         {
@@ -110,24 +124,9 @@ namespace BrariVan.Core.BOM.Administration
 
         public string Number { get; private set; }
 
-        public bool Equals(DepartmentNumberInfo other)
+        protected override string Key
         {
-            return other != null && String.Equals(Number ?? String.Empty, other.Number ?? String.Empty, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as DepartmentNumberInfo);
-        }
-
-        public override int GetHashCode()
-        {
-            return StringComparer.OrdinalIgnoreCase.GetHashCode(Number ?? String.Empty);
-        }
-
-        public override string ToString()
-        {
-            return Number;
+            get { return Number; }
         }
     }
 
@@ -167,7 +166,7 @@ namespace BrariVan.Core.BOM.Administration
     }
 
     /// <summary>A location named by its name (equality ignores case).</summary>
-    public class LocationInfo
+    public class LocationInfo : TextKeyedInfo<LocationInfo>
     {
         public LocationInfo(string name)
         {
@@ -176,20 +175,9 @@ namespace BrariVan.Core.BOM.Administration
 
         public string Name { get; private set; }
 
-        public override bool Equals(object obj)
+        protected override string Key
         {
-            LocationInfo other = obj as LocationInfo;
-            return other != null && String.Equals(Name ?? String.Empty, other.Name ?? String.Empty, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public override int GetHashCode()
-        {
-            return StringComparer.OrdinalIgnoreCase.GetHashCode(Name ?? String.Empty);
-        }
-
-        public override string ToString()
-        {
-            return Name;
+            get { return Name; }
         }
     }
 
@@ -212,7 +200,7 @@ namespace BrariVan.Core.BOM.Administration
     }
 
     /// <summary>A priority named by its name (equality ignores case).</summary>
-    public class PriorityInfo
+    public class PriorityInfo : TextKeyedInfo<PriorityInfo>
     {
         public PriorityInfo(string name)
         {
@@ -221,20 +209,9 @@ namespace BrariVan.Core.BOM.Administration
 
         public string Name { get; private set; }
 
-        public override bool Equals(object obj)
+        protected override string Key
         {
-            PriorityInfo other = obj as PriorityInfo;
-            return other != null && String.Equals(Name ?? String.Empty, other.Name ?? String.Empty, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public override int GetHashCode()
-        {
-            return StringComparer.OrdinalIgnoreCase.GetHashCode(Name ?? String.Empty);
-        }
-
-        public override string ToString()
-        {
-            return Name;
+            get { return Name; }
         }
     }
 

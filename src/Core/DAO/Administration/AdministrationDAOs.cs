@@ -162,85 +162,79 @@ namespace BrariVan.Core.DAO.Administration
 
     /// <summary>
     /// The values of the eight user-defined pick lists share table USERLOOKUP; each DAO reads the
-    /// rows of its own list number.
+    /// rows of its own list number into its own collection type.
     /// </summary>
-    public abstract class UserLookupDAOBase : DAOBase<UserLookup>
+    public abstract class UserLookupDAOBase<TCollection> : DAOBase<UserLookup> where TCollection : List<UserLookup>
     {
         private readonly int _lookupNumber;
+        private readonly Func<IEnumerable<UserLookup>, TCollection> _toCollection;
 
-        protected UserLookupDAOBase(int lookupNumber)
+        protected UserLookupDAOBase(int lookupNumber, Func<IEnumerable<UserLookup>, TCollection> toCollection)
         {
             _lookupNumber = lookupNumber;
+            _toCollection = toCollection;
         }
 
-        protected List<UserLookup> FindValues(DBSession session, string name)
+        public TCollection FindByName(DBSession session, string name)
         {
-            return Query(session, "LOOKUPNUMBER = @p0 AND VALUE = @p1 COLLATE NOCASE ORDER BY USERLOOKUPID", _lookupNumber, name);
+            return _toCollection(Query(session, "LOOKUPNUMBER = @p0 AND VALUE = @p1 COLLATE NOCASE ORDER BY USERLOOKUPID", _lookupNumber, name));
         }
     }
 
-    public class UserLookup1DAO : UserLookupDAOBase
+    public class UserLookup1DAO : UserLookupDAOBase<UserLookup1Collection>
     {
         private static readonly UserLookup1DAO _instance = new UserLookup1DAO();
-        private UserLookup1DAO() : base(1) { }
+        private UserLookup1DAO() : base(1, values => new UserLookup1Collection(values)) { }
         public static UserLookup1DAO Instance() { return _instance; }
-        public UserLookup1Collection FindByName(DBSession session, string name) { return new UserLookup1Collection(FindValues(session, name)); }
     }
 
-    public class UserLookup2DAO : UserLookupDAOBase
+    public class UserLookup2DAO : UserLookupDAOBase<UserLookup2Collection>
     {
         private static readonly UserLookup2DAO _instance = new UserLookup2DAO();
-        private UserLookup2DAO() : base(2) { }
+        private UserLookup2DAO() : base(2, values => new UserLookup2Collection(values)) { }
         public static UserLookup2DAO Instance() { return _instance; }
-        public UserLookup2Collection FindByName(DBSession session, string name) { return new UserLookup2Collection(FindValues(session, name)); }
     }
 
-    public class UserLookup3DAO : UserLookupDAOBase
+    public class UserLookup3DAO : UserLookupDAOBase<UserLookup3Collection>
     {
         private static readonly UserLookup3DAO _instance = new UserLookup3DAO();
-        private UserLookup3DAO() : base(3) { }
+        private UserLookup3DAO() : base(3, values => new UserLookup3Collection(values)) { }
         public static UserLookup3DAO Instance() { return _instance; }
-        public UserLookup3Collection FindByName(DBSession session, string name) { return new UserLookup3Collection(FindValues(session, name)); }
     }
 
-    public class UserLookup4DAO : UserLookupDAOBase
+    public class UserLookup4DAO : UserLookupDAOBase<UserLookup4Collection>
     {
         private static readonly UserLookup4DAO _instance = new UserLookup4DAO();
-        private UserLookup4DAO() : base(4) { }
+        private UserLookup4DAO() : base(4, values => new UserLookup4Collection(values)) { }
         public static UserLookup4DAO Instance() { return _instance; }
-        public UserLookup4Collection FindByName(DBSession session, string name) { return new UserLookup4Collection(FindValues(session, name)); }
     }
 
-    public class UserLookup5DAO : UserLookupDAOBase
+    public class UserLookup5DAO : UserLookupDAOBase<UserLookup5Collection>
     {
         private static readonly UserLookup5DAO _instance = new UserLookup5DAO();
-        private UserLookup5DAO() : base(5) { }
+        private UserLookup5DAO() : base(5, values => new UserLookup5Collection(values)) { }
         public static UserLookup5DAO Instance() { return _instance; }
-        public UserLookup5Collection FindByName(DBSession session, string name) { return new UserLookup5Collection(FindValues(session, name)); }
     }
 
-    public class UserLookup6DAO : UserLookupDAOBase
+    public class UserLookup6DAO : UserLookupDAOBase<UserLookup6Collection>
     {
         private static readonly UserLookup6DAO _instance = new UserLookup6DAO();
-        private UserLookup6DAO() : base(6) { }
+        private UserLookup6DAO() : base(6, values => new UserLookup6Collection(values)) { }
         public static UserLookup6DAO Instance() { return _instance; }
-        public UserLookup6Collection FindByName(DBSession session, string name) { return new UserLookup6Collection(FindValues(session, name)); }
     }
 
-    public class UserLookup7DAO : UserLookupDAOBase
+    public class UserLookup7DAO : UserLookupDAOBase<UserLookup7Collection>
     {
         private static readonly UserLookup7DAO _instance = new UserLookup7DAO();
-        private UserLookup7DAO() : base(7) { }
+        private UserLookup7DAO() : base(7, values => new UserLookup7Collection(values)) { }
         public static UserLookup7DAO Instance() { return _instance; }
-        public UserLookup7Collection FindByName(DBSession session, string name) { return new UserLookup7Collection(FindValues(session, name)); }
     }
 
-    public class UserLookup8DAO : UserLookupDAOBase
+    public class UserLookup8DAO : UserLookupDAOBase<UserLookup8Collection>
     {
         private static readonly UserLookup8DAO _instance = new UserLookup8DAO();
-        private UserLookup8DAO() : base(8) { }
+        private UserLookup8DAO() : base(8, values => new UserLookup8Collection(values)) { }
         public static UserLookup8DAO Instance() { return _instance; }
-        public UserLookup8Collection FindByName(DBSession session, string name) { return new UserLookup8Collection(FindValues(session, name)); }
     }
 
     internal static class AdministrationDAOHelper

@@ -30,18 +30,38 @@ namespace BrariVan.Core.DAO.HelpDesk
             object count = session.Scalar("SELECT COUNT(*) FROM " + table + " WHERE " + keyColumn + " = @p0", id);
             return Convert.ToInt32(count, CultureInfo.InvariantCulture) > 0;
         }
+    }
+
+    /// <summary>
+    /// The DAOs of the lockable catalogue objects (knowledge-base topics and solutions): batch lock
+    /// and unlock by id, and an object that was deleted holds no lock any more, so unlocking it
+    /// succeeds (DeleteSolution unlocks after deleting).
+    /// </summary>
+    public abstract class LockableCatalogueDAO<T> : DAOBase<T> where T : LockableBusinessObject
+    {
+        public override bool Unlock(DBSession session, T o)
+        {
+            EntityMap map = EntityMap.For(typeof(T));
+            if (!CatalogueData.RowExists(session, map.Table, map.Key.Name, (int)map.GetKey(o)))
+            {
+                o.LockedBy = null;
+                o.WasLocked = false;
+                return true;
+            }
+            return base.Unlock(session, o);
+        }
 
         /// <summary>
         /// Locks each object; returns the ids that could not be locked (missing or held by another
         /// owner).
         /// </summary>
-        internal static IdCollection BatchLock<T>(DAOBase<T> dao, DBSession session, IdCollection ids) where T : class
+        public IdCollection BatchLock(DBSession session, IdCollection ids)
         {
             IdCollection failed = new IdCollection();
             foreach (int id in ids)
             {
                 T entity = session.Get<T>(id);
-                if (entity == null || !dao.Lock(session, entity))
+                if (entity == null || !Lock(session, entity))
                 {
                     failed.Add(id);
                 }
@@ -53,13 +73,13 @@ namespace BrariVan.Core.DAO.HelpDesk
         /// Unlocks each object; returns the ids that could not be unlocked. A row that no longer
         /// exists holds no lock and is skipped.
         /// </summary>
-        internal static IdCollection BatchUnlock<T>(DAOBase<T> dao, DBSession session, IdCollection ids) where T : class
+        public IdCollection BatchUnlock(DBSession session, IdCollection ids)
         {
             IdCollection failed = new IdCollection();
             foreach (int id in ids)
             {
                 T entity = session.Get<T>(id);
-                if (entity != null && !dao.Unlock(session, entity))
+                if (entity != null && !Unlock(session, entity))
                 {
                     failed.Add(id);
                 }
@@ -90,19 +110,17 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public WorkOrderStatusCollection FindByName(DBSession session, string name)
         {
-            return ToCollection(Query(session, "NAME = @p0 COLLATE NOCASE ORDER BY WorkOrderStatusId", name));
+            return ToCollection<WorkOrderStatusCollection>(Query(session, "NAME = @p0 COLLATE NOCASE ORDER BY WorkOrderStatusId", name));
         }
 
         public WorkOrderStatusCollection GetAllChoosable(DBSession session)
         {
-            return ToCollection(Query(session, "ISCHOOSABLE = 1 ORDER BY WorkOrderStatusId"));
+            return ToCollection<WorkOrderStatusCollection>(Query(session, "ISCHOOSABLE = 1 ORDER BY WorkOrderStatusId"));
         }
 
         public WorkOrderStatusInfoCollection GetAllChoosableInfos(DBSession session)
         {
-            WorkOrderStatusInfoCollection infos = new WorkOrderStatusInfoCollection();
-            infos.AddRange(GetAllChoosable(session).Select(ToInfo));
-            return infos;
+            return ToInfos<WorkOrderStatusInfoCollection, WorkOrderStatusInfo>(GetAllChoosable(session), ToInfo);
         }
 
         /// <summary>
@@ -110,7 +128,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         /// </summary>
         public WorkOrderStatusCollection GetAllParentable(DBSession session)
         {
-            return ToCollection(Query(session, "PARENTSTATUSID IS NULL ORDER BY WorkOrderStatusId"));
+            return ToCollection<WorkOrderStatusCollection>(Query(session, "PARENTSTATUSID IS NULL ORDER BY WorkOrderStatusId"));
         }
 
         public WorkOrderStatus GetClosedStatus(DBSession session)
@@ -139,13 +157,6 @@ namespace BrariVan.Core.DAO.HelpDesk
                 throw new ObjectNotFoundException(String.Format("No work order status with system status {0} exists.", systemStatus));
             }
             return statuses[0];
-        }
-
-        private static WorkOrderStatusCollection ToCollection(IEnumerable<WorkOrderStatus> statuses)
-        {
-            WorkOrderStatusCollection collection = new WorkOrderStatusCollection();
-            collection.AddRange(statuses);
-            return collection;
         }
 
         private static WorkOrderStatusInfo ToInfo(WorkOrderStatus status)
@@ -204,7 +215,7 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public WorkOrderTypeCollection FindByNameAndNullParent(DBSession session, string name)
         {
-            return ToCollection(LoadTree(session).Where(t => t.ParentId == null && NameEquals(t, name)));
+            return ToCollection<WorkOrderTypeCollection>(LoadTree(session).Where(t => t.ParentId == null && NameEquals(t, name)));
         }
 
         /// <summary>
@@ -215,12 +226,12 @@ namespace BrariVan.Core.DAO.HelpDesk
         {
             List<WorkOrderType> all = LoadTree(session);
             HashSet<int> parentIds = ResolveParentIds(all, parent);
-            return ToCollection(all.Where(t => t.ParentId.HasValue && parentIds.Contains(t.ParentId.Value) && NameEquals(t, name)));
+            return ToCollection<WorkOrderTypeCollection>(all.Where(t => t.ParentId.HasValue && parentIds.Contains(t.ParentId.Value) && NameEquals(t, name)));
         }
 
         public WorkOrderTypeInfoCollection FindTypeInfos(DBSession session, IdCollection ids)
         {
-            return ToInfos(LoadTree(session).Where(t => ids.Contains(t.Id)));
+            return ToInfos<WorkOrderTypeInfoCollection, WorkOrderTypeInfo>(LoadTree(session).Where(t => ids.Contains(t.Id)), ToInfo);
         }
 
         /// <summary>
@@ -228,7 +239,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         /// </summary>
         public WorkOrderTypeCollection GetAll(DBSession session)
         {
-            return ToCollection(LoadTree(session));
+            return ToCollection<WorkOrderTypeCollection>(LoadTree(session));
         }
 
         /// <summary>
@@ -241,7 +252,7 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public WorkOrderTypeInfoCollection GetAllInfos(DBSession session)
         {
-            return ToInfos(LoadTree(session));
+            return ToInfos<WorkOrderTypeInfoCollection, WorkOrderTypeInfo>(LoadTree(session), ToInfo);
         }
 
         /// <summary>
@@ -257,7 +268,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         /// </summary>
         public WorkOrderTypeCollection GetAllTypes(DBSession session)
         {
-            return ToCollection(LoadTree(session).Where(t => t.ParentId == null));
+            return ToCollection<WorkOrderTypeCollection>(LoadTree(session).Where(t => t.ParentId == null));
         }
 
         /// <summary>
@@ -355,30 +366,16 @@ namespace BrariVan.Core.DAO.HelpDesk
             return String.Equals(type.Name, name, StringComparison.OrdinalIgnoreCase);
         }
 
-        private static WorkOrderTypeCollection ToCollection(IEnumerable<WorkOrderType> types)
-        {
-            WorkOrderTypeCollection collection = new WorkOrderTypeCollection();
-            collection.AddRange(types);
-            return collection;
-        }
-
         private static WorkOrderTypeInfo ToInfo(WorkOrderType type)
         {
             return new WorkOrderTypeInfo(type.Name) { Id = type.Id };
-        }
-
-        private static WorkOrderTypeInfoCollection ToInfos(IEnumerable<WorkOrderType> types)
-        {
-            WorkOrderTypeInfoCollection infos = new WorkOrderTypeInfoCollection();
-            infos.AddRange(types.Select(ToInfo));
-            return infos;
         }
     }
 
     /// <summary>
     /// Every load links the topic tree, so a topic carries its child topics (KnowledgeBaseTypes).
     /// </summary>
-    public class KnowledgeBaseTypeDAO : DAOBase<KnowledgeBaseType>
+    public class KnowledgeBaseTypeDAO : LockableCatalogueDAO<KnowledgeBaseType>
     {
         private static readonly KnowledgeBaseTypeDAO _instance = new KnowledgeBaseTypeDAO();
 
@@ -394,43 +391,6 @@ namespace BrariVan.Core.DAO.HelpDesk
             return topic;
         }
 
-        public override KnowledgeBaseType Retrieve(DBSession session, object id, bool obtainLock)
-        {
-            KnowledgeBaseType topic = base.Retrieve(session, id, obtainLock);
-            LoadTree(session);
-            return topic;
-        }
-
-        /// <summary>
-        /// A topic that was deleted holds no lock any more: unlocking it succeeds.
-        /// </summary>
-        public override bool Unlock(DBSession session, KnowledgeBaseType o)
-        {
-            if (!CatalogueData.RowExists(session, "KBTYPES", "KB_TYPEID", o.Id))
-            {
-                o.LockedBy = null;
-                o.WasLocked = false;
-                return true;
-            }
-            return base.Unlock(session, o);
-        }
-
-        /// <summary>
-        /// Returns the ids that could not be locked.
-        /// </summary>
-        public IdCollection BatchLock(DBSession session, IdCollection ids)
-        {
-            return CatalogueData.BatchLock(this, session, ids);
-        }
-
-        /// <summary>
-        /// Returns the ids that could not be unlocked.
-        /// </summary>
-        public IdCollection BatchUnlock(DBSession session, IdCollection ids)
-        {
-            return CatalogueData.BatchUnlock(this, session, ids);
-        }
-
         public KnowledgeBaseType Convert(DBSession session, KnowledgeBaseTypeInfo info)
         {
             return Retrieve(session, info.Id);
@@ -444,9 +404,7 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public KnowledgeBaseTypeCollection GetAll(DBSession session)
         {
-            KnowledgeBaseTypeCollection topics = new KnowledgeBaseTypeCollection();
-            topics.AddRange(LoadTree(session));
-            return topics;
+            return ToCollection<KnowledgeBaseTypeCollection>(LoadTree(session));
         }
 
         private List<KnowledgeBaseType> LoadTree(DBSession session)
@@ -469,7 +427,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         }
     }
 
-    public class SolutionDAO : DAOBase<Solution>
+    public class SolutionDAO : LockableCatalogueDAO<Solution>
     {
         private static readonly SolutionDAO _instance = new SolutionDAO();
 
@@ -487,37 +445,6 @@ namespace BrariVan.Core.DAO.HelpDesk
             base.Persist(session, o);
         }
 
-        /// <summary>
-        /// A solution that was deleted holds no lock any more: unlocking it succeeds (DeleteSolution
-        /// unlocks after deleting).
-        /// </summary>
-        public override bool Unlock(DBSession session, Solution o)
-        {
-            if (!CatalogueData.RowExists(session, "SOLUTION", "SOLUTIONID", o.Id))
-            {
-                o.LockedBy = null;
-                o.WasLocked = false;
-                return true;
-            }
-            return base.Unlock(session, o);
-        }
-
-        /// <summary>
-        /// Returns the ids that could not be locked.
-        /// </summary>
-        public IdCollection BatchLock(DBSession session, IdCollection ids)
-        {
-            return CatalogueData.BatchLock(this, session, ids);
-        }
-
-        /// <summary>
-        /// Returns the ids that could not be unlocked.
-        /// </summary>
-        public IdCollection BatchUnlock(DBSession session, IdCollection ids)
-        {
-            return CatalogueData.BatchUnlock(this, session, ids);
-        }
-
         public Solution Convert(DBSession session, SolutionInfo info)
         {
             return Retrieve(session, info.Id);
@@ -531,16 +458,12 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public SolutionCollection GetAll(DBSession session)
         {
-            SolutionCollection solutions = new SolutionCollection();
-            solutions.AddRange(Query(session, "ORDER BY SOLUTIONID"));
-            return solutions;
+            return ToCollection<SolutionCollection>(Query(session, "ORDER BY SOLUTIONID"));
         }
 
         public SolutionInfoCollection GetAllInfos(DBSession session)
         {
-            SolutionInfoCollection infos = new SolutionInfoCollection();
-            infos.AddRange(GetAll(session).Select(ToInfo));
-            return infos;
+            return ToInfos<SolutionInfoCollection, SolutionInfo>(GetAll(session), ToInfo);
         }
 
         /// <summary>
@@ -591,32 +514,23 @@ namespace BrariVan.Core.DAO.HelpDesk
         /// </summary>
         public ServiceLevelAgreementCollection FindByName(DBSession session, string name)
         {
-            return ToCollection(Query(session,
+            return ToCollection<ServiceLevelAgreementCollection>(Query(session,
                 "NAME = @p0 COLLATE NOCASE OR IDENTIFIERNAME = @p0 COLLATE NOCASE ORDER BY ServiceLevelAgreementId", name));
         }
 
         public ServiceLevelAgreementCollection GetAll(DBSession session)
         {
-            return ToCollection(Query(session, "ORDER BY ServiceLevelAgreementId"));
+            return ToCollection<ServiceLevelAgreementCollection>(Query(session, "ORDER BY ServiceLevelAgreementId"));
         }
 
         public ServiceLevelAgreementInfoCollection GetAllInfos(DBSession session)
         {
-            ServiceLevelAgreementInfoCollection infos = new ServiceLevelAgreementInfoCollection();
-            infos.AddRange(GetAll(session).Select(ToInfo));
-            return infos;
+            return ToInfos<ServiceLevelAgreementInfoCollection, ServiceLevelAgreementInfo>(GetAll(session), ToInfo);
         }
 
         public ServiceLevelAgreementInfo RetrieveInfo(DBSession session, object id)
         {
             return ToInfo(Retrieve(session, id));
-        }
-
-        private static ServiceLevelAgreementCollection ToCollection(IEnumerable<ServiceLevelAgreement> agreements)
-        {
-            ServiceLevelAgreementCollection collection = new ServiceLevelAgreementCollection();
-            collection.AddRange(agreements);
-            return collection;
         }
 
         private static ServiceLevelAgreementInfo ToInfo(ServiceLevelAgreement agreement)
@@ -641,36 +555,27 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public EmailMonitorAddressCollection FindByDisplayName(DBSession session, string name)
         {
-            return ToCollection(Query(session, "DISPLAYNAME = @p0 COLLATE NOCASE ORDER BY EmailMonitorAddressId", name));
+            return ToCollection<EmailMonitorAddressCollection>(Query(session, "DISPLAYNAME = @p0 COLLATE NOCASE ORDER BY EmailMonitorAddressId", name));
         }
 
         public EmailMonitorAddressCollection FindByEmailAddress(DBSession session, string address)
         {
-            return ToCollection(Query(session, "EMAILADDRESS = @p0 COLLATE NOCASE ORDER BY EmailMonitorAddressId", address));
+            return ToCollection<EmailMonitorAddressCollection>(Query(session, "EMAILADDRESS = @p0 COLLATE NOCASE ORDER BY EmailMonitorAddressId", address));
         }
 
         public EmailMonitorAddressCollection GetAll(DBSession session)
         {
-            return ToCollection(Query(session, "ORDER BY EmailMonitorAddressId"));
+            return ToCollection<EmailMonitorAddressCollection>(Query(session, "ORDER BY EmailMonitorAddressId"));
         }
 
         public EmailMonitorAddressInfoCollection GetAllInfos(DBSession session)
         {
-            EmailMonitorAddressInfoCollection infos = new EmailMonitorAddressInfoCollection();
-            infos.AddRange(GetAll(session).Select(ToInfo));
-            return infos;
+            return ToInfos<EmailMonitorAddressInfoCollection, EmailMonitorAddressInfo>(GetAll(session), ToInfo);
         }
 
         public EmailMonitorAddressInfo RetrieveInfo(DBSession session, object id)
         {
             return ToInfo(Retrieve(session, id));
-        }
-
-        private static EmailMonitorAddressCollection ToCollection(IEnumerable<EmailMonitorAddress> addresses)
-        {
-            EmailMonitorAddressCollection collection = new EmailMonitorAddressCollection();
-            collection.AddRange(addresses);
-            return collection;
         }
 
         private static EmailMonitorAddressInfo ToInfo(EmailMonitorAddress address)

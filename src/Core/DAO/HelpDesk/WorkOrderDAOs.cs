@@ -11,15 +11,105 @@ using BrariVan.Core.DataAccess;
 namespace BrariVan.Core.DAO.HelpDesk
 {
     /// <summary>
+    /// Work orders of the given kinds (TASKS.WorkOrderTypeId): retrieve, save, lock and unlock.
+    /// </summary>
+    public abstract class WorkOrderDAOBase<T> where T : WorkOrder
+    {
+        private readonly string _entityName;
+        private readonly int[] _kinds;
+
+        protected WorkOrderDAOBase(string entityName, params int[] kinds)
+        {
+            _entityName = entityName;
+            _kinds = kinds;
+        }
+
+        public T Retrieve(DBSession session, object id)
+        {
+            return (T)WorkOrderStore.Retrieve(session, id, false, _entityName, _kinds);
+        }
+
+        public T Retrieve(DBSession session, object id, bool obtainLock)
+        {
+            return (T)WorkOrderStore.Retrieve(session, id, obtainLock, _entityName, _kinds);
+        }
+
+        /// <summary>
+        /// Inserts or updates the work order with its notes, attachments and custom fields; a new
+        /// work order has its id afterwards.
+        /// </summary>
+        public void Persist(DBSession session, T workOrder)
+        {
+            WorkOrderStore.Save(session, workOrder);
+        }
+
+        public bool Lock(DBSession session, T workOrder)
+        {
+            return WorkOrderStore.Lock(session, workOrder);
+        }
+
+        public bool Unlock(DBSession session, T workOrder)
+        {
+            return WorkOrderStore.Unlock(session, workOrder);
+        }
+
+        /// <summary>
+        /// The info of the work order (IncidentInfo or AssignmentInfo); throws ObjectNotFoundException
+        /// for an id of any other kind.
+        /// </summary>
+        protected WorkOrderInfo RetrieveRowInfo(DBSession session, object id)
+        {
+            int workOrderId = WorkOrderStore.ToId(id);
+            List<DataRow> rows = WorkOrderStore.FindRows(session, new[] { workOrderId }, _kinds);
+            if (rows.Count == 0)
+            {
+                throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "{0} ID {1} was not found.", _entityName, workOrderId));
+            }
+            return WorkOrderStore.ToInfo(rows[0]);
+        }
+    }
+
+    /// <summary>
+    /// Work orders of one kind, created and deleted through their DAO.
+    /// </summary>
+    public abstract class WorkOrderKindDAOBase<T> : WorkOrderDAOBase<T> where T : WorkOrder
+    {
+        protected WorkOrderKindDAOBase(string entityName, int kind) : base(entityName, kind)
+        {
+        }
+
+        public T CreateAndLoad(DBSession session, T workOrder)
+        {
+            return WorkOrderStore.CreateAndLoad(session, workOrder);
+        }
+
+        public virtual void Delete(DBSession session, T workOrder)
+        {
+            WorkOrderStore.Delete(session, workOrder);
+        }
+
+        /// <summary>
+        /// Locks the work order of that id; wasAlreadyLockedBySelf tells whether the session's owner
+        /// held the lock already.
+        /// </summary>
+        protected bool LockById(DBSession session, int id, ref bool wasAlreadyLockedBySelf)
+        {
+            T workOrder = Retrieve(session, id);
+            bool locked = WorkOrderStore.Lock(session, workOrder);
+            wasAlreadyLockedBySelf = workOrder.WasAlreadyLockedBySelf;
+            return locked;
+        }
+    }
+
+    /// <summary>
     /// Work orders of either kind: Retrieve gives an Incident or an Assignment by
     /// TASKS.WorkOrderTypeId. Also the batch lock operations over TASKS.LOCKEDBY.
     /// </summary>
-    public class WorkOrderDAO
+    public class WorkOrderDAO : WorkOrderDAOBase<WorkOrder>
     {
-        private const string EntityName = "WorkOrder";
         private static readonly WorkOrderDAO _instance = new WorkOrderDAO();
 
-        private WorkOrderDAO()
+        private WorkOrderDAO() : base("WorkOrder", WorkOrderStore.IncidentKind, WorkOrderStore.AssignmentKind)
         {
         }
 
@@ -28,29 +118,13 @@ namespace BrariVan.Core.DAO.HelpDesk
             return _instance;
         }
 
-        public WorkOrder Retrieve(DBSession session, object id)
-        {
-            return WorkOrderStore.Retrieve(session, id, false, EntityName, WorkOrderStore.IncidentKind, WorkOrderStore.AssignmentKind);
-        }
-
-        public WorkOrder Retrieve(DBSession session, object id, bool obtainLock)
-        {
-            return WorkOrderStore.Retrieve(session, id, obtainLock, EntityName, WorkOrderStore.IncidentKind, WorkOrderStore.AssignmentKind);
-        }
-
         /// <summary>
         /// IncidentInfo or AssignmentInfo of the work order; throws ObjectNotFoundException for
         /// any other id.
         /// </summary>
         public WorkOrderInfo RetrieveInfo(DBSession session, object id)
         {
-            int workOrderId = WorkOrderStore.ToId(id);
-            List<DataRow> rows = WorkOrderStore.FindRows(session, new[] { workOrderId }, WorkOrderStore.IncidentKind, WorkOrderStore.AssignmentKind);
-            if (rows.Count == 0)
-            {
-                throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "WorkOrder ID {0} was not found.", workOrderId));
-            }
-            return WorkOrderStore.ToInfo(rows[0]);
+            return RetrieveRowInfo(session, id);
         }
 
         public WorkOrderInfoCollection GetInfos(DBSession session, IdCollection ids)
@@ -69,20 +143,6 @@ namespace BrariVan.Core.DAO.HelpDesk
         }
 
         /// <summary>
-        /// Inserts or updates the work order with its notes, attachments and custom fields; a new
-        /// work order has its id afterwards.
-        /// </summary>
-        public void Persist(DBSession session, WorkOrder workOrder)
-        {
-            WorkOrderStore.Save(session, workOrder);
-        }
-
-        public bool Lock(DBSession session, WorkOrder workOrder)
-        {
-            return WorkOrderStore.Lock(session, workOrder);
-        }
-
-        /// <summary>
         /// Locks the work order of that id; readOnly is true when another owner holds it.
         /// </summary>
         public bool Lock(DBSession session, int id, out bool readOnly)
@@ -91,11 +151,6 @@ namespace BrariVan.Core.DAO.HelpDesk
             bool locked = WorkOrderStore.Lock(session, workOrder);
             readOnly = !locked;
             return locked;
-        }
-
-        public bool Unlock(DBSession session, WorkOrder workOrder)
-        {
-            return WorkOrderStore.Unlock(session, workOrder);
         }
 
         /// <summary>
@@ -243,13 +298,12 @@ namespace BrariVan.Core.DAO.HelpDesk
     /// <summary>
     /// Incidents (TASKS rows with WorkOrderTypeId 0) and their assignments.
     /// </summary>
-    public class IncidentDAO
+    public class IncidentDAO : WorkOrderKindDAOBase<Incident>
     {
-        private const string EntityName = "Incident";
         private const string OpenCondition = "COMPFLAG IS NULL AND COMPLETED IS NULL";
         private static readonly IncidentDAO _instance = new IncidentDAO();
 
-        private IncidentDAO()
+        private IncidentDAO() : base("Incident", WorkOrderStore.IncidentKind)
         {
         }
 
@@ -258,46 +312,21 @@ namespace BrariVan.Core.DAO.HelpDesk
             return _instance;
         }
 
-        public Incident Retrieve(DBSession session, object id)
-        {
-            return (Incident)WorkOrderStore.Retrieve(session, id, false, EntityName, WorkOrderStore.IncidentKind);
-        }
-
-        public Incident Retrieve(DBSession session, object id, bool obtainLock)
-        {
-            return (Incident)WorkOrderStore.Retrieve(session, id, obtainLock, EntityName, WorkOrderStore.IncidentKind);
-        }
-
         public Incident Convert(DBSession session, IncidentInfo info)
         {
             return Retrieve(session, info.Id);
         }
 
-        public Incident CreateAndLoad(DBSession session, Incident incident)
-        {
-            return WorkOrderStore.CreateAndLoad(session, incident);
-        }
-
-        public void Persist(DBSession session, Incident incident)
-        {
-            WorkOrderStore.Save(session, incident);
-        }
-
         /// <summary>
         /// Deletes the incident with its assignments.
         /// </summary>
-        public void Delete(DBSession session, Incident incident)
+        public override void Delete(DBSession session, Incident incident)
         {
             foreach (Assignment assignment in AssignmentDAO.Instance().FindAll(session, incident.Id))
             {
                 WorkOrderStore.Delete(session, assignment);
             }
-            WorkOrderStore.Delete(session, incident);
-        }
-
-        public bool Lock(DBSession session, Incident incident)
-        {
-            return WorkOrderStore.Lock(session, incident);
+            base.Delete(session, incident);
         }
 
         /// <summary>
@@ -306,15 +335,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         /// </summary>
         public bool Lock(DBSession session, int id, ref bool wasAlreadyLockedBySelf)
         {
-            Incident incident = Retrieve(session, id);
-            bool locked = WorkOrderStore.Lock(session, incident);
-            wasAlreadyLockedBySelf = incident.WasAlreadyLockedBySelf;
-            return locked;
-        }
-
-        public bool Unlock(DBSession session, Incident incident)
-        {
-            return WorkOrderStore.Unlock(session, incident);
+            return LockById(session, id, ref wasAlreadyLockedBySelf);
         }
 
         public int GetAssignmentsCount(DBSession session, int incidentId)
@@ -359,12 +380,11 @@ namespace BrariVan.Core.DAO.HelpDesk
     /// <summary>
     /// Assignments (TASKS rows with WorkOrderTypeId 1, the incident in PARENTWOID).
     /// </summary>
-    public class AssignmentDAO
+    public class AssignmentDAO : WorkOrderKindDAOBase<Assignment>
     {
-        private const string EntityName = "Assignment";
         private static readonly AssignmentDAO _instance = new AssignmentDAO();
 
-        private AssignmentDAO()
+        private AssignmentDAO() : base("Assignment", WorkOrderStore.AssignmentKind)
         {
         }
 
@@ -373,45 +393,14 @@ namespace BrariVan.Core.DAO.HelpDesk
             return _instance;
         }
 
-        public Assignment Retrieve(DBSession session, object id)
-        {
-            return (Assignment)WorkOrderStore.Retrieve(session, id, false, EntityName, WorkOrderStore.AssignmentKind);
-        }
-
-        public Assignment Retrieve(DBSession session, object id, bool obtainLock)
-        {
-            return (Assignment)WorkOrderStore.Retrieve(session, id, obtainLock, EntityName, WorkOrderStore.AssignmentKind);
-        }
-
         public AssignmentInfo RetrieveInfo(DBSession session, object id)
         {
-            int assignmentId = WorkOrderStore.ToId(id);
-            List<DataRow> rows = WorkOrderStore.FindRows(session, new[] { assignmentId }, WorkOrderStore.AssignmentKind);
-            if (rows.Count == 0)
-            {
-                throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "Assignment ID {0} was not found.", assignmentId));
-            }
-            return (AssignmentInfo)WorkOrderStore.ToInfo(rows[0]);
+            return (AssignmentInfo)RetrieveRowInfo(session, id);
         }
 
         public Assignment Convert(DBSession session, AssignmentInfo info)
         {
             return Retrieve(session, info.Id);
-        }
-
-        public Assignment CreateAndLoad(DBSession session, Assignment assignment)
-        {
-            return WorkOrderStore.CreateAndLoad(session, assignment);
-        }
-
-        public void Persist(DBSession session, Assignment assignment)
-        {
-            WorkOrderStore.Save(session, assignment);
-        }
-
-        public void Delete(DBSession session, Assignment assignment)
-        {
-            WorkOrderStore.Delete(session, assignment);
         }
 
         public AssignmentCollection FindAll(DBSession session, int incidentId)
@@ -434,50 +423,26 @@ namespace BrariVan.Core.DAO.HelpDesk
             return infos;
         }
 
-        public bool Lock(DBSession session, Assignment assignment)
-        {
-            return WorkOrderStore.Lock(session, assignment);
-        }
-
         public bool Lock(DBSession session, int id, ref bool wasAlreadyLockedBySelf)
         {
-            Assignment assignment = Retrieve(session, id);
-            bool locked = WorkOrderStore.Lock(session, assignment);
-            wasAlreadyLockedBySelf = assignment.WasAlreadyLockedBySelf;
-            return locked;
-        }
-
-        public bool Unlock(DBSession session, Assignment assignment)
-        {
-            return WorkOrderStore.Unlock(session, assignment);
+            return LockById(session, id, ref wasAlreadyLockedBySelf);
         }
     }
 
     /// <summary>
     /// Incident templates (TASKS rows with WorkOrderTypeId 2).
     /// </summary>
-    public class IncidentTemplateDAO
+    public class IncidentTemplateDAO : WorkOrderKindDAOBase<IncidentTemplate>
     {
-        private const string EntityName = "IncidentTemplate";
         private static readonly IncidentTemplateDAO _instance = new IncidentTemplateDAO();
 
-        private IncidentTemplateDAO()
+        private IncidentTemplateDAO() : base("IncidentTemplate", WorkOrderStore.IncidentTemplateKind)
         {
         }
 
         public static IncidentTemplateDAO Instance()
         {
             return _instance;
-        }
-
-        public IncidentTemplate Retrieve(DBSession session, object id)
-        {
-            return (IncidentTemplate)WorkOrderStore.Retrieve(session, id, false, EntityName, WorkOrderStore.IncidentTemplateKind);
-        }
-
-        public IncidentTemplate Retrieve(DBSession session, object id, bool obtainLock)
-        {
-            return (IncidentTemplate)WorkOrderStore.Retrieve(session, id, obtainLock, EntityName, WorkOrderStore.IncidentTemplateKind);
         }
 
         public IncidentTemplateInfo RetrieveInfo(DBSession session, object id)
@@ -494,26 +459,16 @@ namespace BrariVan.Core.DAO.HelpDesk
             return Retrieve(session, info.Id);
         }
 
-        public IncidentTemplate CreateAndLoad(DBSession session, IncidentTemplate template)
-        {
-            return WorkOrderStore.CreateAndLoad(session, template);
-        }
-
-        public void Persist(DBSession session, IncidentTemplate template)
-        {
-            WorkOrderStore.Save(session, template);
-        }
-
         /// <summary>
         /// Deletes the template with its assignment templates.
         /// </summary>
-        public void Delete(DBSession session, IncidentTemplate template)
+        public override void Delete(DBSession session, IncidentTemplate template)
         {
             foreach (AssignmentTemplate assignmentTemplate in AssignmentTemplateDAO.Instance().FindAllAssignmentTemplates(session, template.Id))
             {
                 WorkOrderStore.Delete(session, assignmentTemplate);
             }
-            WorkOrderStore.Delete(session, template);
+            base.Delete(session, template);
         }
 
         /// <summary>
@@ -551,27 +506,16 @@ namespace BrariVan.Core.DAO.HelpDesk
             }
             return infos;
         }
-
-        public bool Lock(DBSession session, IncidentTemplate template)
-        {
-            return WorkOrderStore.Lock(session, template);
-        }
-
-        public bool Unlock(DBSession session, IncidentTemplate template)
-        {
-            return WorkOrderStore.Unlock(session, template);
-        }
     }
 
     /// <summary>
     /// Assignment templates (TASKS rows with WorkOrderTypeId 3, the incident template in PARENTWOID).
     /// </summary>
-    public class AssignmentTemplateDAO
+    public class AssignmentTemplateDAO : WorkOrderKindDAOBase<AssignmentTemplate>
     {
-        private const string EntityName = "AssignmentTemplate";
         private static readonly AssignmentTemplateDAO _instance = new AssignmentTemplateDAO();
 
-        private AssignmentTemplateDAO()
+        private AssignmentTemplateDAO() : base("AssignmentTemplate", WorkOrderStore.AssignmentTemplateKind)
         {
         }
 
@@ -580,34 +524,9 @@ namespace BrariVan.Core.DAO.HelpDesk
             return _instance;
         }
 
-        public AssignmentTemplate Retrieve(DBSession session, object id)
-        {
-            return (AssignmentTemplate)WorkOrderStore.Retrieve(session, id, false, EntityName, WorkOrderStore.AssignmentTemplateKind);
-        }
-
-        public AssignmentTemplate Retrieve(DBSession session, object id, bool obtainLock)
-        {
-            return (AssignmentTemplate)WorkOrderStore.Retrieve(session, id, obtainLock, EntityName, WorkOrderStore.AssignmentTemplateKind);
-        }
-
         public AssignmentTemplate Convert(DBSession session, AssignmentTemplateInfo info)
         {
             return Retrieve(session, info.Id);
-        }
-
-        public AssignmentTemplate CreateAndLoad(DBSession session, AssignmentTemplate template)
-        {
-            return WorkOrderStore.CreateAndLoad(session, template);
-        }
-
-        public void Persist(DBSession session, AssignmentTemplate template)
-        {
-            WorkOrderStore.Save(session, template);
-        }
-
-        public void Delete(DBSession session, AssignmentTemplate template)
-        {
-            WorkOrderStore.Delete(session, template);
         }
 
         /// <summary>
@@ -655,16 +574,6 @@ namespace BrariVan.Core.DAO.HelpDesk
         {
             return IncidentDAO.Count(session, "PARENTWOID = @p0 AND WorkOrderTypeId = @p1 AND COMPFLAG IS NULL AND COMPLETED IS NULL",
                 incidentTemplateId, WorkOrderStore.AssignmentTemplateKind);
-        }
-
-        public bool Lock(DBSession session, AssignmentTemplate template)
-        {
-            return WorkOrderStore.Lock(session, template);
-        }
-
-        public bool Unlock(DBSession session, AssignmentTemplate template)
-        {
-            return WorkOrderStore.Unlock(session, template);
         }
     }
 }

@@ -90,17 +90,22 @@ namespace BrariVan.Core.DAO.HelpDesk
     /// Note categories (table WorkOrderNoteCategory) of one kind of note, or of every kind when
     /// TCategory is WorkOrderNoteCategory itself.
     /// </summary>
-    internal static class NoteCategoryStore
+    public abstract class NoteCategoryDAOBase<TCategory, TInfo, TCollection>
+        where TCategory : WorkOrderNoteCategory, new()
+        where TInfo : WorkOrderNoteCategoryInfo
+        where TCollection : List<TCategory>, new()
     {
-        internal static string KindCondition<TCategory>() where TCategory : WorkOrderNoteCategory, new()
+        private readonly Func<int, string, TInfo> _newInfo;
+
+        protected NoteCategoryDAOBase(Func<int, string, TInfo> newInfo)
         {
-            return typeof(TCategory) == typeof(WorkOrderNoteCategory) ? "1 = 1" : "NOTETYPE = " + new TCategory().NoteType.ToString(CultureInfo.InvariantCulture);
+            _newInfo = newInfo;
         }
 
-        internal static TCategory Retrieve<TCategory>(DBSession session, object id) where TCategory : WorkOrderNoteCategory, new()
+        public TCategory Retrieve(DBSession session, object id)
         {
             int categoryId = WorkOrderStore.ToId(id);
-            TCategory category = session.Query<TCategory>(KindCondition<TCategory>() + " AND WorkOrderNoteCategoryId = @p0", categoryId).FirstOrDefault();
+            TCategory category = session.Query<TCategory>(KindCondition() + " AND WorkOrderNoteCategoryId = @p0", categoryId).FirstOrDefault();
             if (category == null)
             {
                 throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "{0} ID {1} was not found.", typeof(TCategory).Name, categoryId));
@@ -108,50 +113,57 @@ namespace BrariVan.Core.DAO.HelpDesk
             return category;
         }
 
-        internal static List<TCategory> GetAll<TCategory>(DBSession session) where TCategory : WorkOrderNoteCategory, new()
+        public TInfo RetrieveInfo(DBSession session, object id)
         {
-            return session.Query<TCategory>(KindCondition<TCategory>() + " ORDER BY NAME, WorkOrderNoteCategoryId");
+            TCategory category = Retrieve(session, id);
+            return _newInfo(category.Id, category.Name);
         }
 
-        internal static List<TCategory> FindByName<TCategory>(DBSession session, string name) where TCategory : WorkOrderNoteCategory, new()
+        public TCategory Convert(DBSession session, TInfo info)
         {
-            return session.Query<TCategory>(KindCondition<TCategory>() + " AND NAME = @p0 COLLATE NOCASE ORDER BY WorkOrderNoteCategoryId", name);
+            return Retrieve(session, info.Id);
         }
 
-        internal static void Delete(DBSession session, WorkOrderNoteCategory category)
+        public TCollection GetAll(DBSession session)
+        {
+            TCollection categories = new TCollection();
+            categories.AddRange(session.Query<TCategory>(KindCondition() + " ORDER BY NAME, WorkOrderNoteCategoryId"));
+            return categories;
+        }
+
+        protected TCollection FindByName(DBSession session, string name)
+        {
+            TCollection categories = new TCollection();
+            categories.AddRange(session.Query<TCategory>(KindCondition() + " AND NAME = @p0 COLLATE NOCASE ORDER BY WorkOrderNoteCategoryId", name));
+            return categories;
+        }
+
+        /// <summary>
+        /// Deletes the category; the notes filed under it are left without a category.
+        /// </summary>
+        protected static void DeleteCategory(DBSession session, TCategory category)
         {
             session.Execute("UPDATE TASKNOTE SET CATEGORYID = NULL WHERE CATEGORYID = @p0", category.Id);
             session.Remove(category);
         }
+
+        private static string KindCondition()
+        {
+            return typeof(TCategory) == typeof(WorkOrderNoteCategory) ? "1 = 1" : "NOTETYPE = " + new TCategory().NoteType.ToString(CultureInfo.InvariantCulture);
+        }
     }
 
-    public class WorkOrderNoteCategoryDAO
+    public class WorkOrderNoteCategoryDAO : NoteCategoryDAOBase<WorkOrderNoteCategory, WorkOrderNoteCategoryInfo, WorkOrderNoteCategoryCollection>
     {
         private static readonly WorkOrderNoteCategoryDAO _instance = new WorkOrderNoteCategoryDAO();
 
-        private WorkOrderNoteCategoryDAO()
+        private WorkOrderNoteCategoryDAO() : base((id, name) => new WorkOrderNoteCategoryInfo(id, name))
         {
         }
 
         public static WorkOrderNoteCategoryDAO Instance()
         {
             return _instance;
-        }
-
-        public WorkOrderNoteCategory Retrieve(DBSession session, object id)
-        {
-            return NoteCategoryStore.Retrieve<WorkOrderNoteCategory>(session, id);
-        }
-
-        public WorkOrderNoteCategoryInfo RetrieveInfo(DBSession session, object id)
-        {
-            WorkOrderNoteCategory category = Retrieve(session, id);
-            return new WorkOrderNoteCategoryInfo(category.Id, category.Name);
-        }
-
-        public WorkOrderNoteCategory Convert(DBSession session, WorkOrderNoteCategoryInfo info)
-        {
-            return Retrieve(session, info.Id);
         }
 
         public WorkOrderNoteCategory CreateAndLoad(DBSession session, WorkOrderNoteCategory category)
@@ -170,26 +182,17 @@ namespace BrariVan.Core.DAO.HelpDesk
             session.Save(category);
         }
 
-        public WorkOrderNoteCategoryCollection GetAll(DBSession session)
-        {
-            WorkOrderNoteCategoryCollection categories = new WorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.GetAll<WorkOrderNoteCategory>(session));
-            return categories;
-        }
-
         public WorkOrderNoteCategoryCollection FindWorkOrderNoteCategoriesByName(DBSession session, string name)
         {
-            WorkOrderNoteCategoryCollection categories = new WorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.FindByName<WorkOrderNoteCategory>(session, name));
-            return categories;
+            return FindByName(session, name);
         }
     }
 
-    public class IssueDescriptionWorkOrderNoteCategoryDAO
+    public class IssueDescriptionWorkOrderNoteCategoryDAO : NoteCategoryDAOBase<IssueDescriptionWorkOrderNoteCategory, IssueDescriptionWorkOrderNoteCategoryInfo, IssueDescriptionWorkOrderNoteCategoryCollection>
     {
         private static readonly IssueDescriptionWorkOrderNoteCategoryDAO _instance = new IssueDescriptionWorkOrderNoteCategoryDAO();
 
-        private IssueDescriptionWorkOrderNoteCategoryDAO()
+        private IssueDescriptionWorkOrderNoteCategoryDAO() : base((id, name) => new IssueDescriptionWorkOrderNoteCategoryInfo(id, name))
         {
         }
 
@@ -198,47 +201,22 @@ namespace BrariVan.Core.DAO.HelpDesk
             return _instance;
         }
 
-        public IssueDescriptionWorkOrderNoteCategory Retrieve(DBSession session, object id)
-        {
-            return NoteCategoryStore.Retrieve<IssueDescriptionWorkOrderNoteCategory>(session, id);
-        }
-
-        public IssueDescriptionWorkOrderNoteCategoryInfo RetrieveInfo(DBSession session, object id)
-        {
-            IssueDescriptionWorkOrderNoteCategory category = Retrieve(session, id);
-            return new IssueDescriptionWorkOrderNoteCategoryInfo(category.Id, category.Name);
-        }
-
-        public IssueDescriptionWorkOrderNoteCategory Convert(DBSession session, IssueDescriptionWorkOrderNoteCategoryInfo info)
-        {
-            return Retrieve(session, info.Id);
-        }
-
-        public IssueDescriptionWorkOrderNoteCategoryCollection GetAll(DBSession session)
-        {
-            IssueDescriptionWorkOrderNoteCategoryCollection categories = new IssueDescriptionWorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.GetAll<IssueDescriptionWorkOrderNoteCategory>(session));
-            return categories;
-        }
-
         public IssueDescriptionWorkOrderNoteCategoryCollection FindIssueDescriptionWorkOrderNoteCategoriesByName(DBSession session, string name)
         {
-            IssueDescriptionWorkOrderNoteCategoryCollection categories = new IssueDescriptionWorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.FindByName<IssueDescriptionWorkOrderNoteCategory>(session, name));
-            return categories;
+            return FindByName(session, name);
         }
 
         public void Delete(DBSession session, IssueDescriptionWorkOrderNoteCategory category)
         {
-            NoteCategoryStore.Delete(session, category);
+            DeleteCategory(session, category);
         }
     }
 
-    public class TechnicianWorkOrderNoteCategoryDAO
+    public class TechnicianWorkOrderNoteCategoryDAO : NoteCategoryDAOBase<TechnicianWorkOrderNoteCategory, TechnicianWorkOrderNoteCategoryInfo, TechnicianWorkOrderNoteCategoryCollection>
     {
         private static readonly TechnicianWorkOrderNoteCategoryDAO _instance = new TechnicianWorkOrderNoteCategoryDAO();
 
-        private TechnicianWorkOrderNoteCategoryDAO()
+        private TechnicianWorkOrderNoteCategoryDAO() : base((id, name) => new TechnicianWorkOrderNoteCategoryInfo(id, name))
         {
         }
 
@@ -247,47 +225,22 @@ namespace BrariVan.Core.DAO.HelpDesk
             return _instance;
         }
 
-        public TechnicianWorkOrderNoteCategory Retrieve(DBSession session, object id)
-        {
-            return NoteCategoryStore.Retrieve<TechnicianWorkOrderNoteCategory>(session, id);
-        }
-
-        public TechnicianWorkOrderNoteCategoryInfo RetrieveInfo(DBSession session, object id)
-        {
-            TechnicianWorkOrderNoteCategory category = Retrieve(session, id);
-            return new TechnicianWorkOrderNoteCategoryInfo(category.Id, category.Name);
-        }
-
-        public TechnicianWorkOrderNoteCategory Convert(DBSession session, TechnicianWorkOrderNoteCategoryInfo info)
-        {
-            return Retrieve(session, info.Id);
-        }
-
-        public TechnicianWorkOrderNoteCategoryCollection GetAll(DBSession session)
-        {
-            TechnicianWorkOrderNoteCategoryCollection categories = new TechnicianWorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.GetAll<TechnicianWorkOrderNoteCategory>(session));
-            return categories;
-        }
-
         public TechnicianWorkOrderNoteCategoryCollection FindTechnicianWorkOrderNoteCategoriesByName(DBSession session, string name)
         {
-            TechnicianWorkOrderNoteCategoryCollection categories = new TechnicianWorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.FindByName<TechnicianWorkOrderNoteCategory>(session, name));
-            return categories;
+            return FindByName(session, name);
         }
 
         public void Delete(DBSession session, TechnicianWorkOrderNoteCategory category)
         {
-            NoteCategoryStore.Delete(session, category);
+            DeleteCategory(session, category);
         }
     }
 
-    public class ResolutionWorkOrderNoteCategoryDAO
+    public class ResolutionWorkOrderNoteCategoryDAO : NoteCategoryDAOBase<ResolutionWorkOrderNoteCategory, ResolutionWorkOrderNoteCategoryInfo, ResolutionWorkOrderNoteCategoryCollection>
     {
         private static readonly ResolutionWorkOrderNoteCategoryDAO _instance = new ResolutionWorkOrderNoteCategoryDAO();
 
-        private ResolutionWorkOrderNoteCategoryDAO()
+        private ResolutionWorkOrderNoteCategoryDAO() : base((id, name) => new ResolutionWorkOrderNoteCategoryInfo(id, name))
         {
         }
 
@@ -296,39 +249,14 @@ namespace BrariVan.Core.DAO.HelpDesk
             return _instance;
         }
 
-        public ResolutionWorkOrderNoteCategory Retrieve(DBSession session, object id)
-        {
-            return NoteCategoryStore.Retrieve<ResolutionWorkOrderNoteCategory>(session, id);
-        }
-
-        public ResolutionWorkOrderNoteCategoryInfo RetrieveInfo(DBSession session, object id)
-        {
-            ResolutionWorkOrderNoteCategory category = Retrieve(session, id);
-            return new ResolutionWorkOrderNoteCategoryInfo(category.Id, category.Name);
-        }
-
-        public ResolutionWorkOrderNoteCategory Convert(DBSession session, ResolutionWorkOrderNoteCategoryInfo info)
-        {
-            return Retrieve(session, info.Id);
-        }
-
-        public ResolutionWorkOrderNoteCategoryCollection GetAll(DBSession session)
-        {
-            ResolutionWorkOrderNoteCategoryCollection categories = new ResolutionWorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.GetAll<ResolutionWorkOrderNoteCategory>(session));
-            return categories;
-        }
-
         public ResolutionWorkOrderNoteCategoryCollection FindResolutionWorkOrderNoteCategoriesByName(DBSession session, string name)
         {
-            ResolutionWorkOrderNoteCategoryCollection categories = new ResolutionWorkOrderNoteCategoryCollection();
-            categories.AddRange(NoteCategoryStore.FindByName<ResolutionWorkOrderNoteCategory>(session, name));
-            return categories;
+            return FindByName(session, name);
         }
 
         public void Delete(DBSession session, ResolutionWorkOrderNoteCategory category)
         {
-            NoteCategoryStore.Delete(session, category);
+            DeleteCategory(session, category);
         }
     }
 }
