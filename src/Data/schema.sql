@@ -1,4 +1,4 @@
--- Proposed minimal SQLite schema for the HelpDesk data layer.
+-- SQLite schema of the help desk database; the data access layer creates the database from it on first use.
 -- Dates: REAL julian day numbers (julianday()), so "col + 1" adds one day and
 -- comparisons are numeric.  All *Date/*DATE/COMPLETED/OPENDATE/LASTUPDATED columns are REAL.
 -- Booleans: INTEGER 0/1.  Ids: INTEGER PRIMARY KEY (rowid alias, auto-assigned on insert).
@@ -40,7 +40,7 @@ CREATE TABLE ASSET (ASSETID INTEGER PRIMARY KEY, NAME TEXT, USERID INTEGER,   --
 CREATE TABLE WorkOrderStatus (          -- search-result key "WorkOrderStatus"; vtasks_browse.WorkOrderStatusId
   WorkOrderStatusId INTEGER PRIMARY KEY,
   NAME              TEXT NOT NULL,          -- FindByName; LocalizedName
-  SYSTEMSTATUS      INTEGER NOT NULL,       -- WorkOrderSystemStatus (Open/Closed/Archived...) numbering unclear
+  SYSTEMSTATUS      INTEGER NOT NULL,       -- WorkOrderSystemStatus
   PARENTSTATUSID    INTEGER,                -- NULL = top-level status (GetAllParentable)
   ISCHOOSABLE       INTEGER NOT NULL DEFAULT 1,
   ISDEFAULT         INTEGER NOT NULL DEFAULT 0, -- GetOpenStatus / GetClosedStatus pick the default of their system status
@@ -62,11 +62,11 @@ CREATE TABLE TASKS (
   WOID            INTEGER PRIMARY KEY,     -- named in code
   WO_NUM          INTEGER,                 -- named in code; = WOID (set by trigger below)
   PARENTWOID      INTEGER,                 -- named in code; incident: = own WOID; assignment: parent incident WOID
-  WorkOrderTypeId INTEGER NOT NULL,        -- named in code; 0 Incident, 1 Assignment, 2/3 incident/assignment template (inferred)
+  WorkOrderTypeId INTEGER NOT NULL,        -- named in code; 0 Incident, 1 Assignment, 2/3 incident/assignment template
   COMPFLAG        TEXT,                    -- named in code; NULL = open
   COMPLETED       REAL,                    -- named in code; completion date, NULL = open
   PolicyOverdueAlarmDate REAL,             -- named in code ("+ 1" = one day)
-  -- ---- proposed (DAO needs; names free to change) ----
+  -- ---- columns the DAOs map ----
   SUMMARY         TEXT,
   TEMPLATENAME    TEXT,                    -- IncidentTemplate.TemplateName (types 2/3)
   WorkOrderStatusId INTEGER,               -- also selected by vtasks_browse
@@ -172,7 +172,7 @@ CREATE TABLE WorkOrderEvent (             -- named in code
   WorkOrderEventTypeId INTEGER NOT NULL,   -- named in code; WorkOrderEventType: 1 Escalated, 2 PolicyDue (overdue UPDATE), 3 ExpectedCompletion
   DATEOCCURRED         REAL
 );
-CREATE TABLE RulesPolicy (                -- one table for all policy contexts (proposed)
+CREATE TABLE RulesPolicy (                -- one table for all policy contexts
   RulesPolicyId  INTEGER PRIMARY KEY,
   CONTEXT        TEXT NOT NULL,            -- 'WorkOrderLifecycle' | 'SkillRouting' | 'EmailRequestManagement'
   NAME           TEXT NOT NULL,
@@ -288,7 +288,7 @@ CREATE TABLE WorkOrderAutoLogEntry (AutoLogEntryId INTEGER PRIMARY KEY, WOID INT
   LOGGEDBY TEXT, ACTIVITYTYPE INTEGER, DESCRIPTION TEXT);
 
 
-CREATE TRIGGER TASKS_AD AFTER DELETE ON TASKS          -- clean proposed child tables not covered by the component's delete SQL
+CREATE TRIGGER TASKS_AD AFTER DELETE ON TASKS          -- clean the child tables not covered by the component's delete SQL
 BEGIN
   DELETE FROM TaskUserDefinedField    WHERE WOID = OLD.WOID;
   DELETE FROM WorkOrderEvent          WHERE WOID = OLD.WOID;

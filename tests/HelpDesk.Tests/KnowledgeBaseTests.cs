@@ -171,6 +171,8 @@ namespace HelpDesk.Tests
             {
                 HelpDeskException refused = Assert.Throws<HelpDeskException>(() => helpDesk.SearchKnowledgeBase("toner", true));
                 Assert.Equal(HelpDeskErrorCode.NoKnowledgeBaseLicenseError, refused.ErrorCode);
+                refused = Assert.Throws<HelpDeskException>(() => helpDesk.SearchKnowledgeBase2(null, "toner"));
+                Assert.Equal(HelpDeskErrorCode.NoKnowledgeBaseLicenseError, refused.ErrorCode);
             }
         }
 
@@ -189,6 +191,7 @@ namespace HelpDesk.Tests
             {
                 DataTable results = (DataTable)helpDesk.GetKnowledgeBaseSearchResults(search);
                 Assert.Equal("http://kb/1", results.Rows.Cast<DataRow>().Single()["Url"]);
+                Assert.Equal("http://kb/1", helpDesk.GetKnowledgeBaseSearchResults2(null, search).Tables[0].Rows[0]["Url"]);
             }
         }
 
