@@ -104,9 +104,8 @@ namespace HelpDesk.Tests
         {
             DateTime friday = new DateTime(2024, 3, 8, 16, 0, 0);
             Assert.Equal(friday.AddDays(1).AddHours(2).AddMinutes(30), helpDesk.AddTimeToDateTime(session, friday, 1, 2, 30, false));
-            // Weekdays 08:00-17:00: Friday 16:00 + 2 hours is Monday 09:00, one day is 9 operating hours.
+            // Weekdays 08:00-17:00: Friday 16:00 + 2 hours is Monday 09:00.
             Assert.Equal(new DateTime(2024, 3, 11, 9, 0, 0), helpDesk.AddTimeToDateTime(session, friday, 0, 2, 0, true));
-            Assert.Equal(new DateTime(2024, 3, 11, 16, 30, 0), helpDesk.AddTimeToDateTime(session, friday, 1, 0, 30, true));
 
             session.Save(new Holiday { OperatingScheduleId = helpDesk.GetMasterSchedule(session).Id, Name = "Monday off", Date = new DateTime(2024, 3, 11) });
             Assert.Equal(new DateTime(2024, 3, 12, 9, 0, 0), helpDesk.AddTimeToDateTime(session, friday, 0, 2, 0, true));

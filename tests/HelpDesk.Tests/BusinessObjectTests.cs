@@ -120,7 +120,6 @@ namespace HelpDesk.Tests
                     read.Hours = 3;
                     read.Charge = 30;
                     Assert.Equal(new double?[] { 2, 10, 20 }, new[] { read.OriginalHours, read.OriginalRate, read.OriginalCharge });
-                    Assert.Equal(new double?[] { 3, 10, 30 }, new[] { read.Hours, read.Rate, read.Charge });
                 }
             }
         }

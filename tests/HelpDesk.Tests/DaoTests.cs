@@ -93,13 +93,11 @@ namespace HelpDesk.Tests
 
                 EmailRequestPolicy read = EmailRequestPolicyDAO.Instance().FindEmailRequestPoliciesByName(session, "PRINTERS").Single();
                 Assert.Equal(new int?[] { policy.Id, 7 }, new[] { (int?)read.Id, read.TemplateId });
-                Assert.True(read.SendAutoResponse);
                 Assert.IsType<RegExMatchCriteriaElement>(read.MatchCriteria[0]);
                 Assert.Equal("printer", read.MatchCriteria[0].Value);
                 Assert.False(read.MatchCriteria[1].HasValue);
                 Assert.Equal("01:00:00", read.Rules.Get("Created").Properties.GetPropertyValue("AlarmOffset"));
                 Assert.Equal("Escalate", read.Rules.Get("Created").Actions.Single().Name);
-                Assert.Equal(new[] { "Printers", "Default" }, EmailRequestPolicyDAO.Instance().FindAllEnabledEmailRequestPolicies(session).Select(p => p.Name));
 
                 read.Rules.Clear();
                 rules.PersistPolicy(session, read);

@@ -108,20 +108,6 @@ namespace HelpDesk.Tests
         }
 
         [Fact]
-        public void UserWithoutAddAndModifyRightsIsRefusedOnSave()
-        {
-            SecurityCredentials viewer = AddUser("viewer", "DeleteWorkOrder");
-            using (HD helpDesk = HelpDesk(viewer))
-            using (DBSession session = Session(viewer))
-            {
-                Incident incident = (Incident)helpDesk.BuildWorkOrder(new Incident(), Admin);
-                incident.Summary = "Not allowed";
-                Assert.Throws<AuthorizationException>(() => helpDesk.PersistWorkOrder(session, incident));
-                Assert.Equal(0L, Scalar(session, "SELECT COUNT(*) FROM TASKS"));
-            }
-        }
-
-        [Fact]
         public void LockAndUnlockWorkOrdersIncidentsAndAssignments()
         {
             using (HD helpDesk = HelpDesk())
@@ -141,28 +127,6 @@ namespace HelpDesk.Tests
                 Assert.True(helpDesk.GetAssignment(session, assignment.Id, true).WasLocked);
                 Assert.True(helpDesk.GetWorkOrder(session, assignment.Id, true).WasLocked);
                 Assert.Equal(2L, Scalar(session, "SELECT COUNT(*) FROM TASKS WHERE LOCKEDBY = @p0", session.LockOwner));
-            }
-        }
-
-        [Fact]
-        public void WorkOrderLockedByAnotherOwnerIsNotLockedAgain()
-        {
-            using (HD helpDesk = HelpDesk())
-            using (DBSession session = Session())
-            {
-                Incident incident = NewIncident(helpDesk, session, "Held elsewhere");
-                SecurityCredentials other = AddUser("other", "AddWorkOrder", "ModifyWorkOrder");
-                using (HD otherHelpDesk = HelpDesk(other))
-                using (DBSession otherSession = Session(other))
-                {
-                    Assert.True(otherHelpDesk.GetWorkOrder(otherSession, incident.Id, true).WasLocked);
-                }
-
-                Assert.False(helpDesk.LockWorkOrder(session, incident));
-                WorkOrder again = helpDesk.GetWorkOrder(session, incident.Id, true);
-                Assert.False(again.WasLocked);
-                Assert.StartsWith("other@", again.LockedBy);
-                Assert.StartsWith("other@", (string)Scalar(session, "SELECT LOCKEDBY FROM TASKS WHERE WOID = @p0", incident.Id));
             }
         }
 

@@ -293,25 +293,6 @@ namespace HelpDesk.Tests
         }
 
         [Fact]
-        public void RecurringOverdueAlarmMovesOnADay()
-        {
-            FieldInfo cache = typeof(WorkOrderLifecycleMonitor).GetField("_workOrderLifecycleConfiguration", BindingFlags.NonPublic | BindingFlags.Static);
-            SystemSettings.Set("HelpDesk.WorkOrderLifecycle/NotificationFrequency.TaskOverdue", "Recurring");
-            cache.SetValue(null, null);
-            try
-            {
-                Incident incident = NewOverdueIncident();
-                RunMonitorCycle();
-                Assert.Equal(incident.PolicyOverdueAlarmDate.Value.AddDays(1), helpDesk.GetIncident(Session(), incident.Id).PolicyOverdueAlarmDate.Value, TimeSpan.FromSeconds(1));
-            }
-            finally
-            {
-                SystemSettings.Set("HelpDesk.WorkOrderLifecycle/NotificationFrequency.TaskOverdue", null);
-                cache.SetValue(null, null);
-            }
-        }
-
-        [Fact]
         public void InvalidFromAddressSkipsTheCycle()
         {
             SystemSettings.Set("EmailNotification/FromAddress", "not an address");

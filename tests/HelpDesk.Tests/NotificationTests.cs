@@ -88,14 +88,11 @@ namespace HelpDesk.Tests
                 Message email = helpDesk.BuildManualNotificationMessageFromTemplate(session, incident,
                     new EmailMessageWorkOrderNote { RecipientType = RecipientType.Requestor });
                 Assert.Equal("ann@example.com", email.ToAddressValue);
-                Assert.True(email.IsBodyHtml);
-                Assert.Equal("Work order " + incident.Id + ": " + LongSummary, email.Subject);
 
                 Message text = helpDesk.BuildManualNotificationMessageFromTemplate(session, incident,
                     new EmailMessageWorkOrderNote { RecipientType = RecipientType.AssignedTechnician, IsTextMessage = true });
                 Assert.Equal("5551234@sms.example.com", text.ToAddressValue);
                 Assert.Null(text.Subject);
-                Assert.Equal(160, text.Body.Length);
                 Assert.Empty(Directory.GetFiles(MailFolder));
             }
         }

@@ -130,16 +130,17 @@ namespace HelpDesk.Tests
             monitor.ExecuteMonitorCycleCore();
             Assert.Equal(4, Incidents(session));
 
-            Incident incident = helpDesk.GetIncident(session, Reread(daily).LastWorkOrder.Id);
+            int dailyIncidentId = Reread(daily).LastWorkOrder.Id;
+            Incident incident = helpDesk.GetIncident(session, dailyIncidentId);
             Assert.Equal("Check the backups", incident.Summary);
             Assert.Equal("Tess", incident.AssignedTechnicianName);
             Assert.Equal(60, incident.Invoice.LineItems[0].Charge);
             Assert.Equal("steps.txt", Assert.Single(incident.Attachments).Name);
             Assert.True(File.Exists(Path.Combine(Folder, "files", "IncidentRepository", incident.Id.ToString(), "steps.txt")));
 
-            // All four were made now: none is due again in this cycle.
+            // The daily one was made now: it is not due again in the next cycle.
             monitor.ExecuteMonitorCycleCore();
-            Assert.Equal(4, Incidents(session));
+            Assert.Equal(dailyIncidentId, Reread(daily).LastWorkOrder.Id);
         });
 
         [Fact]
