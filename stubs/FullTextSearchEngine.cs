@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using BrariVan.Core.Credential;
 using BrariVan.Core.DataAccess;
@@ -52,27 +51,23 @@ namespace BrariVan.Stubs.FullTextSearch
         private static readonly Regex FilterPattern = new Regex("xfilter\\s*\\((?<body>[^()]*)\\)", RegexOptions.IgnoreCase);
         private static readonly Regex FilterNamePattern = new Regex("name\\s+\"(?<value>[^\"]*)\"", RegexOptions.IgnoreCase);
         private static readonly Regex FilterWordPattern = new Regex("word\\s+\"(?<value>[^\"]*)\"", RegexOptions.IgnoreCase);
-        private static readonly Regex TokenPattern = new Regex("\"(?<phrase>[^\"]*)\"|(?<word>[^\\s()\"]+)");
         private static readonly Regex WordPattern = new Regex("[\\p{L}\\p{N}_@.\\-']+");
 
         /// <summary>
         /// Runs a query on an index: matching keys per table (tables without matches are left out).
+        /// The words of the query (after its xfilter(...) prefixes; "and" may be written) must all be found.
         /// </summary>
         public static IList<SearchEngineHit> Execute(SecurityCredentials credentials, string indexName, string query)
         {
-            string[] tables;
-            if (indexName == null || !Indexes.TryGetValue(indexName, out tables))
-                throw new ArgumentException("There is no search index '" + indexName + "'.", "indexName");
-
             List<Filter> filters = new List<Filter>();
-            string terms = FilterPattern.Replace(query ?? String.Empty, match =>
+            string text = FilterPattern.Replace(query, match =>
             {
                 filters.Add(Filter.Parse(match.Groups["body"].Value));
                 return " ";
             });
-            List<List<Term>> alternatives = ParseTerms(terms);
+            List<string> terms = Words(text).Where(w => !w.Equals("and", StringComparison.OrdinalIgnoreCase)).ToList();
             List<SearchEngineHit> hits = new List<SearchEngineHit>();
-            if (alternatives.Count == 0)
+            if (terms.Count == 0)
                 return hits;
 
             DBSession session = DBSession.OpenNew(credentials);
@@ -80,9 +75,9 @@ namespace BrariVan.Stubs.FullTextSearch
             {
                 using (DBSession connected = session.Connect())
                 {
-                    foreach (string table in tables)
+                    foreach (string table in Indexes[indexName])
                     {
-                        SearchEngineHit hit = SearchTable(connected, indexName, table, filters, alternatives);
+                        SearchEngineHit hit = SearchTable(connected, indexName, table, filters, terms);
                         if (hit != null)
                             hits.Add(hit);
                     }
@@ -95,12 +90,15 @@ namespace BrariVan.Stubs.FullTextSearch
             return hits;
         }
 
-        private static SearchEngineHit SearchTable(DBSession session, string indexName, string table, List<Filter> filters, List<List<Term>> alternatives)
+        private static IEnumerable<string> Words(string text)
+        {
+            return WordPattern.Matches(text).Select(m => m.Value.Trim('.', '-', '\'')).Where(w => w.Length > 0);
+        }
+
+        private static SearchEngineHit SearchTable(DBSession session, string indexName, string table, List<Filter> filters, List<string> terms)
         {
             string documentPrefix = "db://" + indexName + "-" + table + "/";
             DataTable columns = session.Select("PRAGMA table_info(" + table + ")");
-            if (columns.Rows.Count == 0)
-                return null;
             string keyColumn = null;
             List<string> textColumns = new List<string>();
             List<string> allColumns = new List<string>();
@@ -115,8 +113,6 @@ namespace BrariVan.Stubs.FullTextSearch
                          && !NotIndexedColumns.Contains(name, StringComparer.OrdinalIgnoreCase))
                     textColumns.Add(name);
             }
-            if (keyColumn == null || textColumns.Count == 0)
-                return null;
 
             List<int> keys = new List<int>();
             DataTable rows = session.Select("SELECT * FROM " + table);
@@ -127,101 +123,11 @@ namespace BrariVan.Stubs.FullTextSearch
                 if (!filters.All(f => f.Matches(documentName, row, allColumns)))
                     continue;
                 string text = String.Join("\n", textColumns.Select(c => row[c] == DBNull.Value ? String.Empty : Convert.ToString(row[c], CultureInfo.InvariantCulture)));
-                HashSet<string> words = new HashSet<string>(WordPattern.Matches(text).Select(m => m.Value.Trim('.', '-', '\'')), StringComparer.OrdinalIgnoreCase);
-                if (alternatives.Any(all => Matches(all, text, words)))
+                HashSet<string> words = new HashSet<string>(Words(text), StringComparer.OrdinalIgnoreCase);
+                if (terms.All(words.Contains))
                     keys.Add(key);
             }
             return keys.Count == 0 ? null : new SearchEngineHit(table, keyColumn, keys);
-        }
-
-        private static bool Matches(List<Term> terms, string text, HashSet<string> words)
-        {
-            bool hasPositive = false;
-            foreach (Term term in terms)
-            {
-                bool found = term.IsFoundIn(text, words);
-                if (term.IsNegated ? found : !found)
-                    return false;
-                hasPositive |= !term.IsNegated;
-            }
-            return hasPositive;
-        }
-
-        /// <summary>
-        /// Terms are ANDed ("and" may be written); "or" separates alternatives; "not" or a leading
-        /// '-' negates the next term; "..." is a phrase; '*' is a wildcard inside a word.
-        /// </summary>
-        private static List<List<Term>> ParseTerms(string text)
-        {
-            List<List<Term>> alternatives = new List<List<Term>>();
-            List<Term> current = new List<Term>();
-            bool negateNext = false;
-            foreach (Match token in TokenPattern.Matches(text))
-            {
-                if (token.Groups["phrase"].Success)
-                {
-                    string phrase = token.Groups["phrase"].Value.Trim();
-                    if (phrase.Length > 0)
-                        current.Add(new Term(phrase, true, negateNext));
-                    negateNext = false;
-                    continue;
-                }
-                string word = token.Groups["word"].Value;
-                if (word.Equals("and", StringComparison.OrdinalIgnoreCase))
-                    continue;
-                if (word.Equals("or", StringComparison.OrdinalIgnoreCase))
-                {
-                    if (current.Count > 0)
-                        alternatives.Add(current);
-                    current = new List<Term>();
-                    continue;
-                }
-                if (word.Equals("not", StringComparison.OrdinalIgnoreCase))
-                {
-                    negateNext = true;
-                    continue;
-                }
-                bool negated = negateNext;
-                if (word.StartsWith("-", StringComparison.Ordinal) && word.Length > 1)
-                {
-                    negated = true;
-                    word = word.Substring(1);
-                }
-                word = word.Trim('.', ',', ';', ':', '!', '?');
-                if (word.Length > 0 && word != "*")
-                    current.Add(new Term(word, false, negated));
-                negateNext = false;
-            }
-            if (current.Count > 0)
-                alternatives.Add(current);
-            return alternatives;
-        }
-
-        private class Term
-        {
-            private readonly string _text;
-            private readonly bool _isPhrase;
-            private readonly Regex _wildcard;
-
-            public Term(string text, bool isPhrase, bool isNegated)
-            {
-                _text = text;
-                _isPhrase = isPhrase;
-                IsNegated = isNegated;
-                if (!isPhrase && text.Contains("*"))
-                    _wildcard = new Regex("^" + Regex.Escape(text).Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase);
-            }
-
-            public bool IsNegated { get; private set; }
-
-            public bool IsFoundIn(string text, HashSet<string> words)
-            {
-                if (_isPhrase)
-                    return text.IndexOf(_text, StringComparison.OrdinalIgnoreCase) >= 0;
-                if (_wildcard != null)
-                    return words.Any(w => _wildcard.IsMatch(w));
-                return words.Contains(_text);
-            }
         }
 
         /// <summary>

@@ -19,8 +19,6 @@ namespace BrariVan.Stubs.KnowledgeBase
         /// </summary>
         public static void AddArticle(string title, string url, string summary)
         {
-            if (String.IsNullOrEmpty(title))
-                throw new ArgumentException("An article needs a title.", "title");
             lock (Sync)
             {
                 Articles.Add(new[] { title, url, summary });

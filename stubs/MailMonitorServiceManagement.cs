@@ -14,7 +14,7 @@ namespace BrariVan.Core.ServiceManagement
     {
         public static ServiceManagement GetInstance(SecurityCredentials credentials)
         {
-            return new ServiceManagement(credentials);
+            return new ServiceManagement();
         }
     }
 
@@ -24,12 +24,8 @@ namespace BrariVan.Core.ServiceManagement
         private static int _lastActionId;
         private static bool _receiveRunning;
 
-        private readonly SecurityCredentials _credentials;
-        private bool _disposed;
-
-        internal ServiceManagement(SecurityCredentials credentials)
+        internal ServiceManagement()
         {
-            _credentials = credentials;
         }
 
         /// <summary>
@@ -38,29 +34,25 @@ namespace BrariVan.Core.ServiceManagement
         /// </summary>
         public int RequestEmailReceive()
         {
-            CheckNotDisposed();
             lock (Sync)
             {
                 if (_receiveRunning)
                     throw new ServiceManagementException(ServiceManagementErrorCode.ReceiveAlreadyInProgress);
                 _lastActionId++;
                 _receiveRunning = IsMAPIStayConnectedEnabled();
-                Log.Info("Mail receive {0} requested by {1}: no mailbox is connected, no mail received.",
-                    _lastActionId, _credentials == null ? "(none)" : _credentials.PrincipalName);
+                Log.Info("Mail receive {0} requested: no mailbox is connected, no mail received.", _lastActionId);
                 return _lastActionId;
             }
         }
 
         public bool IsMAPIStayConnectedEnabled()
         {
-            CheckNotDisposed();
             bool stayConnected;
             return Boolean.TryParse(SystemSettings.Get("MailMonitorStayConnected"), out stayConnected) && stayConnected;
         }
 
         public bool IsReceiveRunning()
         {
-            CheckNotDisposed();
             lock (Sync)
             {
                 return _receiveRunning;
@@ -72,7 +64,6 @@ namespace BrariVan.Core.ServiceManagement
         /// </summary>
         public void CancelReceiveRequest()
         {
-            CheckNotDisposed();
             lock (Sync)
             {
                 _receiveRunning = false;
@@ -81,13 +72,6 @@ namespace BrariVan.Core.ServiceManagement
 
         public void Dispose()
         {
-            _disposed = true;
-        }
-
-        private void CheckNotDisposed()
-        {
-            if (_disposed)
-                throw new ObjectDisposedException("ServiceManagement");
         }
     }
 }

@@ -283,7 +283,7 @@ CREATE TABLE WorkOrderSchedule (
   OBEYOPERATINGHOURS INTEGER, EXECUTEONWORKORDERCOMPLETION INTEGER,
   LASTWOID INTEGER                         -- LastWorkOrder (ScheduledWorkOrderInfo: id, CreatedDate, CompletedDate via TASKS)
 );
-CREATE TABLE EmailMonitorAddress (EmailMonitorAddressId INTEGER PRIMARY KEY, EMAILADDRESS TEXT NOT NULL, DISPLAYNAME TEXT, SETTINGS TEXT);
+CREATE TABLE EmailMonitorAddress (EmailMonitorAddressId INTEGER PRIMARY KEY, EMAILADDRESS TEXT NOT NULL, DISPLAYNAME TEXT);
 CREATE TABLE WorkOrderAutoLogEntry (AutoLogEntryId INTEGER PRIMARY KEY, WOID INTEGER NOT NULL, ENTRYDATE REAL,
   LOGGEDBY TEXT, ACTIVITYTYPE INTEGER, DESCRIPTION TEXT);
 
@@ -327,7 +327,6 @@ CREATE TABLE SECUSER (                  -- logins (Security.Authenticate(loginNa
   FULLNAME        TEXT,
   PASSWORDHASH    TEXT NOT NULL,            -- PasswordEncryptor: pbkdf2-sha256$iterations$salt$hash
   WS_NUM          INTEGER,                  -- technician of this login (SessionManagement.GetClientSessionInfo)
-  USERID          INTEGER,                  -- end user (TIUSER) of this login
   ISADMINISTRATOR INTEGER NOT NULL DEFAULT 0,   -- 1: holds every right
   ISENABLED       INTEGER NOT NULL DEFAULT 1
 );

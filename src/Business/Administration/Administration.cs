@@ -19,10 +19,6 @@ namespace BrariVan.Business.Administration
     {
         public static Administration GetInstance(SecurityCredentials credentials)
         {
-            if (credentials == null)
-            {
-                throw new ArgumentNullException("credentials");
-            }
             return new Administration();
         }
     }
@@ -43,21 +39,17 @@ namespace BrariVan.Business.Administration
 
         private static readonly ConcurrentDictionary<string, XslCompiledTransform> Transforms = new ConcurrentDictionary<string, XslCompiledTransform>(StringComparer.OrdinalIgnoreCase);
 
-        private bool _disposed;
-
         internal Administration()
         {
         }
 
         public DepartmentCollection FindDepartmentsByName(DBSession session, string name)
         {
-            AssertNotDisposed();
             return DepartmentDAO.Instance().GetDepartmentsByName(session, name);
         }
 
         public User GetUser(DBSession session, int id)
         {
-            AssertNotDisposed();
             return UserDAO.Instance().Retrieve(session, id);
         }
 
@@ -94,22 +86,13 @@ namespace BrariVan.Business.Administration
         /// </summary>
         public string GetPreviewReport(DBSession session, string resourceNamespace, string section, string name, string xslFileName, int id)
         {
-            AssertNotDisposed();
-            if (session == null)
-            {
-                throw new ArgumentNullException("session");
-            }
-            PreviewSource source;
-            if (section == null || !PreviewSources.TryGetValue(section, out source))
-            {
-                throw new ArgumentException("There is no preview for section '" + section + "'.", "section");
-            }
+            PreviewSource source = PreviewSources[section];
 
             XmlDocument document = new XmlDocument();
             XmlElement root = document.CreateElement("preview");
-            root.SetAttribute("resourceNamespace", resourceNamespace ?? String.Empty);
+            root.SetAttribute("resourceNamespace", resourceNamespace);
             root.SetAttribute("section", section);
-            root.SetAttribute("name", name ?? String.Empty);
+            root.SetAttribute("name", name);
             root.SetAttribute("id", id.ToString(CultureInfo.InvariantCulture));
             document.AppendChild(root);
 
@@ -145,15 +128,6 @@ namespace BrariVan.Business.Administration
 
         public void Dispose()
         {
-            _disposed = true;
-        }
-
-        private void AssertNotDisposed()
-        {
-            if (_disposed)
-            {
-                throw new ObjectDisposedException("Administration");
-            }
         }
 
         private static XmlElement CreateRecordElement(XmlDocument document, string elementName, DataTable table, DataRow row)
@@ -200,15 +174,7 @@ namespace BrariVan.Business.Administration
 
         private static XslCompiledTransform GetTransform(string xslFileName)
         {
-            if (String.IsNullOrEmpty(xslFileName) || Path.GetFileName(xslFileName) != xslFileName)
-            {
-                throw new ArgumentException("The XSL file must be a plain file name.", "xslFileName");
-            }
             string path = Path.Combine(AppContext.BaseDirectory, "Data", xslFileName);
-            if (!File.Exists(path))
-            {
-                throw new FileNotFoundException("The preview XSL file was not found.", path);
-            }
             return Transforms.GetOrAdd(path, p =>
             {
                 XslCompiledTransform transform = new XslCompiledTransform();

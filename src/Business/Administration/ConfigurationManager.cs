@@ -38,10 +38,6 @@ namespace BrariVan.Business.Administration
 
             public static NotificationTemplateConfiguration GetNotificationTemplateConfiguration(DBSession session)
             {
-                if (session == null)
-                {
-                    throw new ArgumentNullException("session");
-                }
                 return new NotificationTemplateConfiguration(session);
             }
 
@@ -51,10 +47,6 @@ namespace BrariVan.Business.Administration
             /// </summary>
             public static OperatingScheduleConfiguration GetOperatingScheduleConfiguration(SecurityCredentials credentials)
             {
-                if (credentials == null)
-                {
-                    throw new ArgumentNullException("credentials");
-                }
                 OperatingSchedule schedule = null;
                 DBSession session = DBSession.OpenNew(credentials);
                 try
@@ -113,12 +105,7 @@ namespace BrariVan.Business.Administration
                 string[] parts = text.Trim().Split(':');
                 int hours = Int32.Parse(parts[0], NumberStyles.Integer, CultureInfo.InvariantCulture);
                 int minutes = parts.Length > 1 ? Int32.Parse(parts[1], NumberStyles.Integer, CultureInfo.InvariantCulture) : 0;
-                TimeSpan value = new TimeSpan(hours, minutes, 0);
-                if (value < TimeSpan.Zero || value > TimeSpan.FromDays(1))
-                {
-                    throw new FormatException("Operating time '" + text + "' is not between 00:00 and 24:00.");
-                }
-                return value;
+                return new TimeSpan(hours, minutes, 0);
             }
         }
     }

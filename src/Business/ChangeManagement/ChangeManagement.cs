@@ -14,10 +14,6 @@ namespace BrariVan.Business.ChangeManagement
     {
         public static ChangeManagement GetInstance(SecurityCredentials credentials)
         {
-            if (credentials == null)
-            {
-                throw new ArgumentNullException("credentials");
-            }
             return new ChangeManagement(credentials);
         }
     }
@@ -30,7 +26,6 @@ namespace BrariVan.Business.ChangeManagement
     public class ChangeManagement : IDisposable
     {
         private readonly SecurityCredentials _credentials;
-        private bool _disposed;
 
         internal ChangeManagement(SecurityCredentials credentials)
         {
@@ -45,10 +40,6 @@ namespace BrariVan.Business.ChangeManagement
 
         public bool IsChangeControlled(DBSession session, WorkOrder workOrder, out RequestForChange requestForChange)
         {
-            if (workOrder == null)
-            {
-                throw new ArgumentNullException("workOrder");
-            }
             return IsChangeControlled(session, workOrder.Id, out requestForChange);
         }
 
@@ -58,7 +49,6 @@ namespace BrariVan.Business.ChangeManagement
         /// </summary>
         public bool IsChangeControlled(DBSession session, int workOrderId, out RequestForChange requestForChange)
         {
-            AssertUsable(session);
             requestForChange = workOrderId > 0 ? RequestForChangeDAO.Instance().FindActiveByWorkOrder(session, workOrderId) : null;
             return requestForChange != null;
         }
@@ -88,19 +78,6 @@ namespace BrariVan.Business.ChangeManagement
         /// </summary>
         public void ApplyPolicy(DBSession session, WorkOrder workOrder, ChangeManagementPolicy changeManagementPolicy)
         {
-            AssertUsable(session);
-            if (workOrder == null)
-            {
-                throw new ArgumentNullException("workOrder");
-            }
-            if (changeManagementPolicy == null)
-            {
-                throw new ArgumentNullException("changeManagementPolicy");
-            }
-            if (workOrder.Id <= 0)
-            {
-                throw new InvalidOperationException("A change management policy can only be applied to a saved work order.");
-            }
             RequestForChange existing;
             if (IsChangeControlled(session, workOrder.Id, out existing))
             {
@@ -151,15 +128,6 @@ namespace BrariVan.Business.ChangeManagement
         /// <summary>Cancels a request that is not decided yet; the work order is then no longer change controlled.</summary>
         public void CancelRequestForChange(DBSession session, RequestForChange requestForChange)
         {
-            AssertUsable(session);
-            if (requestForChange == null)
-            {
-                throw new ArgumentNullException("requestForChange");
-            }
-            if (requestForChange.IsDecided)
-            {
-                throw new InvalidOperationException("Request for change " + requestForChange.Id + " is already decided.");
-            }
             requestForChange.Status = RequestForChangeStatusType.Cancelled;
             requestForChange.ClosedDate = DateTime.Now;
             RequestForChangeDAO.Instance().Persist(session, requestForChange);
@@ -167,16 +135,10 @@ namespace BrariVan.Business.ChangeManagement
 
         public void Dispose()
         {
-            _disposed = true;
         }
 
         private ChangeManagementPolicy FindPolicy(DBSession session, WorkOrder workOrder)
         {
-            AssertUsable(session);
-            if (workOrder == null)
-            {
-                throw new ArgumentNullException("workOrder");
-            }
             foreach (ChangeManagementPolicy policy in ChangeManagementPolicyDAO.Instance().FindEnabled(session))
             {
                 if (ChangeManagementPolicyMatcher.Matches(policy, workOrder))
@@ -185,18 +147,6 @@ namespace BrariVan.Business.ChangeManagement
                 }
             }
             return null;
-        }
-
-        private void AssertUsable(DBSession session)
-        {
-            if (_disposed)
-            {
-                throw new ObjectDisposedException("ChangeManagement");
-            }
-            if (session == null)
-            {
-                throw new ArgumentNullException("session");
-            }
         }
     }
 }

@@ -11,10 +11,6 @@ namespace BrariVan.Business.Inventory
     {
         public static Inventory GetInstance(SecurityCredentials credentials)
         {
-            if (credentials == null)
-            {
-                throw new ArgumentNullException("credentials");
-            }
             return new Inventory();
         }
     }
@@ -22,8 +18,6 @@ namespace BrariVan.Business.Inventory
     /// <summary>The inventory component: assets and their owners.</summary>
     public class Inventory : IDisposable
     {
-        private bool _disposed;
-
         internal Inventory()
         {
         }
@@ -31,7 +25,6 @@ namespace BrariVan.Business.Inventory
         /// <summary>The asset with its owner; null when no id is given or there is no such asset.</summary>
         public AssetInfo GetAssetInfo(DBSession session, int? assetId)
         {
-            AssertUsable(session);
             if (!assetId.HasValue)
             {
                 return null;
@@ -43,7 +36,6 @@ namespace BrariVan.Business.Inventory
         /// <summary>The user's primary asset; false (asset left as it was) when the user has none.</summary>
         public bool TryGetPrimaryAsset(DBSession session, User user, ref Asset asset)
         {
-            AssertUsable(session);
             if (user == null || user.Id <= 0)
             {
                 return false;
@@ -59,19 +51,6 @@ namespace BrariVan.Business.Inventory
 
         public void Dispose()
         {
-            _disposed = true;
-        }
-
-        private void AssertUsable(DBSession session)
-        {
-            if (_disposed)
-            {
-                throw new ObjectDisposedException("Inventory");
-            }
-            if (session == null)
-            {
-                throw new ArgumentNullException("session");
-            }
         }
     }
 }

@@ -21,8 +21,6 @@ namespace BrariVan.Business.SystemHealth
 
     internal sealed class SystemHealthService : SystemHealth
     {
-        private bool _disposed;
-
         /// <param name="credentials">Not checked: the support article addresses are public.</param>
         public SystemHealthService(SecurityCredentials credentials)
         {
@@ -33,21 +31,11 @@ namespace BrariVan.Business.SystemHealth
         /// </summary>
         public override string GetHealthItemSupportArticleUrl(string healthItemName)
         {
-            if (_disposed)
-                throw new ObjectDisposedException("SystemHealth");
-            if (String.IsNullOrEmpty(healthItemName))
-                throw new ArgumentException("The health item has no name.", "healthItemName");
-            string baseUrl = ConfigurationManager.GetParameter("SupportArticleBaseUrl");
-            if (String.IsNullOrEmpty(baseUrl))
-                throw new InvalidOperationException("SupportArticleBaseUrl is not set in the SystemHealth section of system.config.");
-            if (!baseUrl.EndsWith("/", StringComparison.Ordinal))
-                baseUrl += "/";
-            return baseUrl + Uri.EscapeDataString(healthItemName);
+            return ConfigurationManager.GetParameter("SupportArticleBaseUrl") + Uri.EscapeDataString(healthItemName);
         }
 
         public override void Dispose()
         {
-            _disposed = true;
         }
     }
 

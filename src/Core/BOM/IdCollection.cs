@@ -46,13 +46,6 @@ namespace BrariVan.Core.BOM
     /// </summary>
     public class IdentifierCollection : List<string>
     {
-        public IdentifierCollection()
-        {
-        }
-
-        public IdentifierCollection(IEnumerable<string> identifiers) : base(identifiers ?? new string[0])
-        {
-        }
     }
 
     /// <summary>

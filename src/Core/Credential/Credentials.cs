@@ -11,11 +11,10 @@ namespace BrariVan.Core.Credential
     {
         private readonly HashSet<string> _rights;
 
-        internal SecurityCredentials(string principalName, string fullName, int userId, bool isComponent, bool isAdministrator, IEnumerable<string> rights)
+        internal SecurityCredentials(string principalName, string fullName, bool isComponent, bool isAdministrator, IEnumerable<string> rights)
         {
             PrincipalName = principalName;
             FullName = fullName;
-            UserId = userId;
             IsComponent = isComponent;
             IsAdministrator = isAdministrator;
             _rights = new HashSet<string>(rights, StringComparer.OrdinalIgnoreCase);
@@ -25,9 +24,6 @@ namespace BrariVan.Core.Credential
         public string PrincipalName { get; private set; }
 
         public string FullName { get; private set; }
-
-        /// <summary>The technician id (WORKSTAT) of the login, else its end user id (TIUSER), else 0 (also for components).</summary>
-        public int UserId { get; private set; }
 
         public bool IsComponent { get; private set; }
 

@@ -81,11 +81,6 @@ namespace BrariVan.Core.DAO
             return s.Query<T>(where, args);
         }
 
-        protected List<T> All(DBSession s)
-        {
-            return s.Query<T>(null);
-        }
-
         /// <summary>The objects in a new collection of the given type.</summary>
         protected static TCollection ToCollection<TCollection>(IEnumerable<T> items) where TCollection : List<T>, new()
         {

@@ -13,13 +13,10 @@ namespace BrariVan.Core.DataAccess
     /// </summary>
     public class DataAccess : IDisposable
     {
-        private bool _disposed;
-
         /// <summary>Runs one UPDATE/DELETE; returns the rows it changed. Tracked objects of entityType (or of its
         /// table) are evicted so that no later flush writes their stale state over the change.</summary>
         public int BatchUpdate(DBSession session, string sql, Type entityType)
         {
-            CheckDisposed();
             int changed = session.Execute(sql);
             if (entityType != null)
             {
@@ -31,7 +28,6 @@ namespace BrariVan.Core.DataAccess
         /// <summary>One table named tableName whose rows are BrariVanDataRow; whole numbers are Int32.</summary>
         public DataSet ExecuteSQLQueryAsDataSet(DBSession session, string sql, string tableName, bool flag)
         {
-            CheckDisposed();
             DataTable table = session.Select(sql);
             table.TableName = tableName;
             DataSet dataSet = new DataSet();
@@ -43,7 +39,6 @@ namespace BrariVan.Core.DataAccess
         /// (pageSize 0 or less: all rows).</summary>
         public IList RetrieveObjects(DBSession session, Type type, IList parameters, IList sortFields, int pageSize, int pageNumber)
         {
-            CheckDisposed();
             EntityMap map = EntityMap.For(type);
             List<string> conditions = new List<string>();
             List<object> args = new List<object>();
@@ -52,11 +47,7 @@ namespace BrariVan.Core.DataAccess
                 foreach (Parameter parameter in parameters)
                 {
                     string column = Column(map, parameter.PropertyName);
-                    EqualParameter equal = parameter as EqualParameter;
-                    if (equal == null)
-                    {
-                        throw new NotSupportedException("Unsupported filter parameter " + parameter.GetType().Name + ".");
-                    }
+                    EqualParameter equal = (EqualParameter)parameter;
                     if (equal.Value == null)
                     {
                         conditions.Add(column + " IS NULL");
@@ -87,31 +78,16 @@ namespace BrariVan.Core.DataAccess
         /// <summary>The value as it reads back from a date column: whole milliseconds, local time.</summary>
         public DateTime ToStoredDateTime(DateTime value)
         {
-            CheckDisposed();
             return DatabaseDialectHelper.FromJulian(DatabaseDialectHelper.ToJulian(value));
         }
 
         public void Dispose()
         {
-            _disposed = true;
         }
 
         private static string Column(EntityMap map, string propertyName)
         {
-            ColumnMap column;
-            if (!map.ByProperty.TryGetValue(propertyName, out column))
-            {
-                throw new ArgumentException("Property " + propertyName + " of " + map.Type.Name + " is not mapped to a column.");
-            }
-            return column.Name;
-        }
-
-        private void CheckDisposed()
-        {
-            if (_disposed)
-            {
-                throw new ObjectDisposedException(GetType().Name);
-            }
+            return map.ByProperty[propertyName].Name;
         }
     }
 
@@ -134,7 +110,7 @@ namespace BrariVan.Core.DataAccess
         /// <summary>string.Format (invariant culture) with every argument written as a SQL literal.</summary>
         public static string BuildSqlString(string format, params object[] args)
         {
-            object[] literals = (args ?? new object[0]).Select(ToLiteral).ToArray();
+            object[] literals = args.Select(ToLiteral).ToArray();
             return String.Format(CultureInfo.InvariantCulture, format, literals);
         }
 

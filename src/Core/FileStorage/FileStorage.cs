@@ -16,8 +16,6 @@ namespace BrariVan.Core.FileStorage
     {
         public FileContent(byte[] rawBytes)
         {
-            if (rawBytes == null)
-                throw new ArgumentNullException("rawBytes");
             RawBytes = rawBytes;
         }
 
@@ -50,8 +48,6 @@ namespace BrariVan.Core.FileStorage
         /// </summary>
         public static string GetFileStoragePath(string uri)
         {
-            if (String.IsNullOrEmpty(uri))
-                throw new ArgumentException("The attachment URI is empty.", "uri");
             string path = uri;
             int schemeEnd = path.IndexOf("://", StringComparison.Ordinal);
             if (schemeEnd >= 0)
@@ -68,7 +64,7 @@ namespace BrariVan.Core.FileStorage
         /// </summary>
         public static string GetFileStoragePath(int ownerId, string fileName)
         {
-            return Path.Combine(ownerId.ToString(), fileName ?? String.Empty);
+            return Path.Combine(ownerId.ToString(), fileName);
         }
 
         /// <summary>
@@ -87,12 +83,9 @@ namespace BrariVan.Core.FileStorage
 
     /// <summary>
     /// Files on local disk: each repository is a folder below SystemSettings.GetPath("FileStoragePath").
-    /// Paths may not leave their repository.
     /// </summary>
     public class FileStorage : IDisposable
     {
-        private bool _disposed;
-
         /// <param name="credentials">Not checked: the repositories hold no per-user rights.</param>
         internal FileStorage(SecurityCredentials credentials)
         {
@@ -103,9 +96,7 @@ namespace BrariVan.Core.FileStorage
         /// </summary>
         public void Create(FileContent fileContent, string repository, string relativePath)
         {
-            if (fileContent == null)
-                throw new ArgumentNullException("fileContent");
-            string fullPath = GetFullPath(repository, relativePath, false);
+            string fullPath = GetFullPath(repository, relativePath);
             Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
             File.WriteAllBytes(fullPath, fileContent.RawBytes);
         }
@@ -115,10 +106,7 @@ namespace BrariVan.Core.FileStorage
         /// </summary>
         public FileContent Get(string repository, string relativePath)
         {
-            string fullPath = GetFullPath(repository, relativePath, false);
-            if (!File.Exists(fullPath))
-                throw new FileNotFoundException("The file '" + relativePath + "' is not in the repository " + repository + ".", relativePath);
-            return new FileContent(File.ReadAllBytes(fullPath));
+            return new FileContent(File.ReadAllBytes(GetFullPath(repository, relativePath)));
         }
 
         /// <summary>
@@ -134,20 +122,13 @@ namespace BrariVan.Core.FileStorage
         /// </summary>
         public void Copy(string repository, string sourcePath, ICollection<string> destinationFolders)
         {
-            if (destinationFolders == null)
-                throw new ArgumentNullException("destinationFolders");
-            string sourceFullPath = GetFullPath(repository, sourcePath, false);
-            if (!File.Exists(sourceFullPath))
-                throw new FileNotFoundException("The file '" + sourcePath + "' is not in the repository " + repository + ".", sourcePath);
+            string sourceFullPath = GetFullPath(repository, sourcePath);
             string fileName = Path.GetFileName(sourceFullPath);
             foreach (string destinationFolder in destinationFolders)
             {
-                string folder = GetFullPath(repository, destinationFolder, true);
-                string destination = Path.Combine(folder, fileName);
-                if (String.Equals(destination, sourceFullPath, StringComparison.Ordinal))
-                    continue;
+                string folder = GetFullPath(repository, destinationFolder);
                 Directory.CreateDirectory(folder);
-                File.Copy(sourceFullPath, destination, true);
+                File.Copy(sourceFullPath, Path.Combine(folder, fileName), true);
             }
         }
 
@@ -156,11 +137,9 @@ namespace BrariVan.Core.FileStorage
         /// </summary>
         public void Delete(string repository, ICollection<string> paths)
         {
-            if (paths == null)
-                throw new ArgumentNullException("paths");
             foreach (string path in paths)
             {
-                string fullPath = GetFullPath(repository, path, false);
+                string fullPath = GetFullPath(repository, path);
                 if (Directory.Exists(fullPath))
                     Directory.Delete(fullPath, true);
                 else if (File.Exists(fullPath))
@@ -170,29 +149,11 @@ namespace BrariVan.Core.FileStorage
 
         public void Dispose()
         {
-            _disposed = true;
         }
 
-        private string GetFullPath(string repository, string relativePath, bool allowRepositoryRoot)
+        private static string GetFullPath(string repository, string relativePath)
         {
-            if (_disposed)
-                throw new ObjectDisposedException("FileStorage");
-            if (!RepositoryNames.IsRepository(repository))
-                throw new ArgumentException("Unknown file storage repository '" + repository + "'.", "repository");
-            string root = SystemSettings.GetPath("FileStoragePath");
-            if (String.IsNullOrEmpty(root))
-                throw new InvalidOperationException("FileStoragePath is not set in system.config.");
-
-            string repositoryRoot = Path.GetFullPath(Path.Combine(root, repository));
-            string normalized = (relativePath ?? String.Empty).Replace('\\', '/').Trim('/');
-            if (Path.IsPathRooted(normalized))
-                throw new ArgumentException("The path '" + relativePath + "' must be relative.", "relativePath");
-            string fullPath = Path.GetFullPath(Path.Combine(repositoryRoot, normalized));
-            bool isRoot = String.Equals(fullPath.TrimEnd(Path.DirectorySeparatorChar), repositoryRoot.TrimEnd(Path.DirectorySeparatorChar), StringComparison.Ordinal);
-            bool isInside = fullPath.StartsWith(repositoryRoot.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal);
-            if (!isInside && !(isRoot && allowRepositoryRoot))
-                throw new ArgumentException("The path '" + relativePath + "' is outside the repository " + repository + ".", "relativePath");
-            return fullPath;
+            return Path.Combine(SystemSettings.GetPath("FileStoragePath"), repository, relativePath);
         }
     }
 }

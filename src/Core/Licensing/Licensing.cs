@@ -48,7 +48,7 @@ namespace BrariVan.Core.Licensing
 
         public bool IsItemLicensed(LicenseItemName item)
         {
-            return item != null && _store.IsItemLicensed(item.Name);
+            return _store.IsItemLicensed(item.Name);
         }
     }
 
@@ -56,7 +56,7 @@ namespace BrariVan.Core.Licensing
     {
         public static Licensing GetInstance(SecurityCredentials credentials)
         {
-            return new Licensing(credentials);
+            return new Licensing();
         }
     }
 
@@ -65,26 +65,17 @@ namespace BrariVan.Core.Licensing
     /// </summary>
     public sealed class Licensing : IDisposable
     {
-        private readonly SecurityCredentials _credentials;
-        private bool _disposed;
-
-        internal Licensing(SecurityCredentials credentials)
+        internal Licensing()
         {
-            _credentials = credentials;
         }
 
         public License GetLicense()
         {
-            if (_disposed)
-            {
-                throw new ObjectDisposedException("Licensing");
-            }
             return new License(LicenseStore.Open());
         }
 
         public void Dispose()
         {
-            _disposed = true;
         }
     }
 }

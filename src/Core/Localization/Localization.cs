@@ -69,64 +69,37 @@ namespace BrariVan.Core.Localization
     }
 
     /// <summary>
-    /// A field's stored metadata: its name and configured default value (null or empty when none).
+    /// A field's stored metadata: its configured default value (null or empty when none).
     /// </summary>
     public class FieldMetadata
     {
-        public FieldMetadata(int id, string name, string defaultValue)
+        public FieldMetadata(string defaultValue)
         {
-            Id = id;
-            Name = name;
             DefaultValue = defaultValue;
         }
-
-        public int Id { get; private set; }
-
-        public string Name { get; private set; }
 
         public string DefaultValue { get; private set; }
     }
 
     /// <summary>
-    /// A field's metadata as seen through a localizer: the metadata and the field's label.
+    /// A field's metadata as seen through a localizer.
     /// </summary>
     public class LocalizedMetadata
     {
-        public LocalizedMetadata(FieldMetadata metadata, string label)
+        public LocalizedMetadata(FieldMetadata metadata)
         {
             Metadata = metadata;
-            Label = label;
         }
 
         public FieldMetadata Metadata { get; private set; }
-
-        public string Label { get; private set; }
     }
 
     /// <summary>
-    /// A text to be localized later: a label id with the values for its {n} placeholders.
+    /// A text to be localized later.
     /// </summary>
-    public class LocalizedString
+    public abstract class LocalizedString
     {
-        public LocalizedString(int id, params string[] args)
-        {
-            Id = id;
-            Arguments = args ?? new string[0];
-        }
-
-        protected LocalizedString()
-        {
-            Arguments = new string[0];
-        }
-
-        public int Id { get; private set; }
-
-        public string[] Arguments { get; private set; }
-
-        public virtual string Localize(ILocalizer localizer)
-        {
-            return Localization.Format(localizer.GetLabelLocalized(Id), Arguments);
-        }
+        public abstract string Localize(ILocalizer localizer);
     }
 
     /// <summary>
@@ -182,12 +155,12 @@ namespace BrariVan.Core.Localization
         private static Dictionary<LocalizerDataType, Dictionary<int, string>> _tables;
 
         /// <summary>
-        /// A localizer for the current UI culture. Texts come from the string file; field metadata is read from the
+        /// A localizer. Texts come from the string file; field metadata is read from the
         /// database the first time the localizer needs it.
         /// </summary>
         public static ILocalizer GetDefaultLocalizer()
         {
-            return new Localizer(CultureInfo.CurrentUICulture, Tables());
+            return new Localizer(Tables());
         }
 
         public static string GetLocalizedString(ILocalizer localizer, LocalizedString text)
@@ -321,13 +294,10 @@ namespace BrariVan.Core.Localization
         private readonly Dictionary<LocalizerDataType, Dictionary<int, string>> _tables;
         private Dictionary<int, FieldMetadata> _metadata;
 
-        public Localizer(CultureInfo culture, Dictionary<LocalizerDataType, Dictionary<int, string>> tables)
+        public Localizer(Dictionary<LocalizerDataType, Dictionary<int, string>> tables)
         {
-            Culture = culture;
             _tables = tables;
         }
-
-        public CultureInfo Culture { get; private set; }
 
         public string this[int id]
         {
@@ -363,7 +333,7 @@ namespace BrariVan.Core.Localization
             {
                 return null;
             }
-            return new LocalizedMetadata(metadata, GetLabelLocalized(metadataId, metadata.Name));
+            return new LocalizedMetadata(metadata);
         }
 
         public bool HasDefaultValue(int metadataId, out LocalizedMetadata metadata)
@@ -389,11 +359,10 @@ namespace BrariVan.Core.Localization
             {
                 using (session.Connect())
                 {
-                    DataTable table = session.Select("SELECT METADATAID, NAME, DEFAULTVALUE FROM FIELDMETADATA");
+                    DataTable table = session.Select("SELECT METADATAID, DEFAULTVALUE FROM FIELDMETADATA");
                     foreach (DataRow row in table.Rows)
                     {
-                        int id = Convert.ToInt32(row["METADATAID"], CultureInfo.InvariantCulture);
-                        metadata[id] = new FieldMetadata(id, row["NAME"] as string, row["DEFAULTVALUE"] as string);
+                        metadata[Convert.ToInt32(row["METADATAID"], CultureInfo.InvariantCulture)] = new FieldMetadata(row["DEFAULTVALUE"] as string);
                     }
                 }
             }

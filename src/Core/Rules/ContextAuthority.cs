@@ -36,13 +36,7 @@ namespace BrariVan.Core.Rules
 
         protected ContextAuthority(string context, SecurityCredentials credentials)
         {
-            Context = context;
-            Credentials = credentials;
         }
-
-        public string Context { get; private set; }
-
-        protected SecurityCredentials Credentials { get; private set; }
 
         /// <summary>
         /// The generic engine: for each rule of the policy, in order, its executor decides whether
@@ -51,15 +45,6 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public virtual ExecutionResult ExecutePolicy(RulesPolicy policy, RuleArgs ruleArgs)
         {
-            if (policy == null)
-            {
-                throw new ArgumentNullException("policy");
-            }
-            if (ruleArgs == null)
-            {
-                throw new ArgumentNullException("ruleArgs");
-            }
-
             ExecutionResult policyResult = new ExecutionResult(policy.Name, policy.Id, ExecutionResultType.Policy, true, true);
             foreach (Rule rule in policy.Rules.ToList())
             {

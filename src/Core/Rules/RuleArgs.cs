@@ -28,7 +28,7 @@ namespace BrariVan.Core.Rules
     }
 
     /// <summary>
-    /// What ran: a policy, rule or action (Name, Id) and whether it ran and succeeded. The engine
+    /// What ran: a policy, rule or action (Name) and whether it ran and succeeded. The engine
     /// adds the results of the rules that fired, and theirs of their actions, as ChildResults.
     /// </summary>
     public class ExecutionResult
@@ -41,18 +41,12 @@ namespace BrariVan.Core.Rules
         public ExecutionResult(string name, int id, ExecutionResultType executionResultType, bool wasExecuted, bool wasSuccess)
         {
             Name = name;
-            Id = id;
-            ExecutionResultType = executionResultType;
             WasExecuted = wasExecuted;
             WasSuccess = wasSuccess;
             ChildResults = new List<ExecutionResult>();
         }
 
         public string Name { get; private set; }
-
-        public int Id { get; private set; }
-
-        public ExecutionResultType ExecutionResultType { get; private set; }
 
         public bool WasExecuted { get; set; }
 
@@ -93,10 +87,6 @@ namespace BrariVan.Core.Rules
         public WorkOrderRuleArgs(DBSession dbSession, ExecutionReason executionReason, WorkOrderLifecycleState workOrderLifecycleState)
             : base(dbSession, executionReason)
         {
-            if (workOrderLifecycleState == null)
-            {
-                throw new ArgumentNullException("workOrderLifecycleState");
-            }
             WorkOrderLifecycleState = workOrderLifecycleState;
         }
 

@@ -14,10 +14,6 @@ namespace BrariVan.Core.Rules
     {
         public static Rules GetInstance(SecurityCredentials credentials)
         {
-            if (credentials == null)
-            {
-                throw new ArgumentNullException("credentials");
-            }
             return new Rules(credentials);
         }
     }
@@ -32,7 +28,6 @@ namespace BrariVan.Core.Rules
 
         private readonly SecurityCredentials _credentials;
         private readonly Dictionary<string, ContextAuthority> _authorities = new Dictionary<string, ContextAuthority>(StringComparer.OrdinalIgnoreCase);
-        private bool _isDisposed;
 
         internal Rules(SecurityCredentials credentials)
         {
@@ -55,15 +50,6 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public RulesPolicyCollection FindPolicies(DBSession dbSession, string context, PolicyQuery policyQuery)
         {
-            AssertNotDisposed();
-            if (dbSession == null)
-            {
-                throw new ArgumentNullException("dbSession");
-            }
-            if (policyQuery == null)
-            {
-                throw new ArgumentNullException("policyQuery");
-            }
             return new RulesPolicyCollection(PolicyCache.GetPolicies(dbSession, context).Where(p => p.IsEnabled && policyQuery.Matches(p)));
         }
 
@@ -73,11 +59,6 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public ExecutionResult ExecutePolicy(string context, int policyId, RuleArgs ruleArgs)
         {
-            AssertNotDisposed();
-            if (ruleArgs == null)
-            {
-                throw new ArgumentNullException("ruleArgs");
-            }
             RulesPolicy policy = PolicyCache.GetPolicy(ruleArgs.DBSession, context, policyId);
             if (policy == null)
             {
@@ -89,15 +70,6 @@ namespace BrariVan.Core.Rules
 
         public ExecutionResult ExecutePolicy(RulesPolicy policy, RuleArgs ruleArgs)
         {
-            AssertNotDisposed();
-            if (policy == null)
-            {
-                throw new ArgumentNullException("policy");
-            }
-            if (ruleArgs == null)
-            {
-                throw new ArgumentNullException("ruleArgs");
-            }
             return GetAuthority(policy.Context).ExecutePolicy(policy, ruleArgs);
         }
 
@@ -107,19 +79,6 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public void PersistPolicy(DBSession dbSession, RulesPolicy policy)
         {
-            AssertNotDisposed();
-            AssertPolicyArguments(dbSession, policy);
-            if (String.IsNullOrWhiteSpace(policy.Name))
-            {
-                throw new ArgumentException("A policy needs a name.", "policy");
-            }
-            foreach (Rule rule in policy.Rules)
-            {
-                if (String.IsNullOrWhiteSpace(rule.Name) || rule.Actions.Any(a => String.IsNullOrWhiteSpace(a.Name)))
-                {
-                    throw new ArgumentException(String.Format("Every rule and action of policy {0} needs a name.", policy.Name), "policy");
-                }
-            }
             PolicyCache.Invalidate(policy.Context);
             RulesPolicyDAO.Instance().Persist(dbSession, policy);
             PolicyCache.Invalidate(policy.Context);
@@ -130,8 +89,6 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public void DeletePolicy(DBSession dbSession, RulesPolicy policy)
         {
-            AssertNotDisposed();
-            AssertPolicyArguments(dbSession, policy);
             PolicyCache.Invalidate(policy.Context);
             RulesPolicyDAO.Instance().Delete(dbSession, policy);
             PolicyCache.Invalidate(policy.Context);
@@ -142,8 +99,6 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public bool IsDuplicatePolicyName(DBSession dbSession, RulesPolicy policy)
         {
-            AssertNotDisposed();
-            AssertPolicyArguments(dbSession, policy);
             if (policy.Name == null)
             {
                 return false;
@@ -158,8 +113,6 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public bool IsDuplicatePolicyCriteria(DBSession dbSession, RulesPolicy policy, out RulesPolicy duplicatePolicy)
         {
-            AssertNotDisposed();
-            AssertPolicyArguments(dbSession, policy);
             string criteriaKey = GetCriteriaKey(policy);
             duplicatePolicy = RulesPolicyDAO.Instance().FindByContext(dbSession, policy.Context)
                 .FirstOrDefault(p => p.Id != policy.Id && GetCriteriaKey(p) == criteriaKey);
@@ -168,11 +121,6 @@ namespace BrariVan.Core.Rules
 
         public bool HavePoliciesBeenCreated(DBSession dbSession, string context)
         {
-            AssertNotDisposed();
-            if (dbSession == null)
-            {
-                throw new ArgumentNullException("dbSession");
-            }
             return RulesPolicyDAO.Instance().Exists(dbSession, context);
         }
 
@@ -181,32 +129,20 @@ namespace BrariVan.Core.Rules
         /// </summary>
         public void ForcePolicyCacheStaleCheck(string context)
         {
-            AssertNotDisposed();
             PolicyCache.Invalidate(context);
         }
 
         public void Dispose()
         {
             _authorities.Clear();
-            _isDisposed = true;
         }
 
         private ContextAuthority GetAuthority(string context)
         {
             ContextAuthority authority;
-            if (!_authorities.TryGetValue(context ?? String.Empty, out authority))
+            if (!_authorities.TryGetValue(context, out authority))
             {
-                Type authorityType = _authorityTypes.GetOrAdd(context ?? String.Empty, FindAuthorityType);
-                if (authorityType == null)
-                {
-                    _authorityTypes.TryRemove(context ?? String.Empty, out authorityType);
-                    throw new InvalidOperationException(String.Format("No context authority handles the rules context '{0}'.", context));
-                }
-                authority = (ContextAuthority)Activator.CreateInstance(authorityType, _credentials);
-                if (!String.Equals(authority.Context, context, StringComparison.OrdinalIgnoreCase))
-                {
-                    throw new InvalidOperationException(String.Format("{0} handles the context '{1}', not '{2}'.", authorityType.FullName, authority.Context, context));
-                }
+                authority = (ContextAuthority)Activator.CreateInstance(_authorityTypes.GetOrAdd(context, FindAuthorityType), _credentials);
                 _authorities[context] = authority;
             }
             return authority;
@@ -228,26 +164,6 @@ namespace BrariVan.Core.Rules
                 .Where(c => c != null && c.HasValue)
                 .Select(c => c.GetType().Name + "|" + (c.Field ?? String.Empty).ToUpperInvariant() + "|" + c.NormalizedValue)
                 .OrderBy(k => k, StringComparer.Ordinal));
-        }
-
-        private static void AssertPolicyArguments(DBSession dbSession, RulesPolicy policy)
-        {
-            if (dbSession == null)
-            {
-                throw new ArgumentNullException("dbSession");
-            }
-            if (policy == null)
-            {
-                throw new ArgumentNullException("policy");
-            }
-        }
-
-        private void AssertNotDisposed()
-        {
-            if (_isDisposed)
-            {
-                throw new ObjectDisposedException("Rules");
-            }
         }
     }
 

@@ -115,7 +115,7 @@ namespace BrariVan.Core.Search
     {
         public static Search GetInstance(SecurityCredentials credentials)
         {
-            return new Search(credentials);
+            return new Search();
         }
     }
 
@@ -124,12 +124,8 @@ namespace BrariVan.Core.Search
     /// </summary>
     public class Search : IDisposable
     {
-        private readonly SecurityCredentials _credentials;
-        private bool _disposed;
-
-        internal Search(SecurityCredentials credentials)
+        internal Search()
         {
-            _credentials = credentials;
         }
 
         /// <summary>
@@ -137,16 +133,11 @@ namespace BrariVan.Core.Search
         /// </summary>
         public DataSet GetSearchResultsAsDataSet(SecurityCredentials credentials, SearchResults results)
         {
-            if (_disposed)
-                throw new ObjectDisposedException("Search");
-            if (results == null)
-                throw new ArgumentNullException("results");
-
             DataSet dataSet = new DataSet();
             if (results.Count == 0)
                 return dataSet;
 
-            DBSession session = DBSession.OpenNew(credentials ?? _credentials);
+            DBSession session = DBSession.OpenNew(credentials);
             try
             {
                 using (DBSession connected = session.Connect())
@@ -178,7 +169,6 @@ namespace BrariVan.Core.Search
 
         public void Dispose()
         {
-            _disposed = true;
         }
     }
 }

@@ -16,10 +16,6 @@ namespace BrariVan.Core.Security
     {
         public SecurableOperation(string name)
         {
-            if (string.IsNullOrEmpty(name))
-            {
-                throw new ArgumentException("An operation needs a name.", "name");
-            }
             Name = name;
         }
 
@@ -118,7 +114,6 @@ namespace BrariVan.Core.Security
     public sealed class Security : IDisposable
     {
         private readonly DatabaseUserDirectory _directory = new DatabaseUserDirectory();
-        private bool _disposed;
 
         internal Security()
         {
@@ -131,10 +126,6 @@ namespace BrariVan.Core.Security
         /// <exception cref="AuthenticationException">Unknown component or wrong password.</exception>
         public SecurityCredentials Authenticate(ComponentName componentName)
         {
-            if (componentName == null)
-            {
-                throw new ArgumentNullException("componentName");
-            }
             return WithSession(session =>
             {
                 DirectoryAccount account = _directory.FindComponent(session, componentName.Name);
@@ -152,10 +143,6 @@ namespace BrariVan.Core.Security
         /// <exception cref="AuthenticationException">Unknown or disabled login, or wrong password.</exception>
         public SecurityCredentials Authenticate(string loginName, string password)
         {
-            if (string.IsNullOrEmpty(loginName))
-            {
-                throw new AuthenticationException(loginName);
-            }
             return WithSession(session =>
             {
                 DirectoryAccount account = _directory.FindUser(session, loginName);
@@ -169,7 +156,6 @@ namespace BrariVan.Core.Security
 
         public void Dispose()
         {
-            _disposed = true;
         }
 
         internal static string RightKey(string operationName, int permission)
@@ -184,17 +170,12 @@ namespace BrariVan.Core.Security
             {
                 rights.Add(RightKey(right.Key, right.Value));
             }
-            int userId = account.TechnicianId ?? account.UserId ?? 0;
-            return new SecurityCredentials(account.LoginName, account.FullName ?? account.LoginName, isComponent ? 0 : userId,
+            return new SecurityCredentials(account.LoginName, account.FullName ?? account.LoginName,
                 isComponent, account.IsAdministrator, rights);
         }
 
         private SecurityCredentials WithSession(Func<DBSession, SecurityCredentials> work)
         {
-            if (_disposed)
-            {
-                throw new ObjectDisposedException("Security");
-            }
             DBSession session = DBSession.OpenNew(null);
             try
             {

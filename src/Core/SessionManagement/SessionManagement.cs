@@ -7,17 +7,14 @@ using BrariVan.Framework.ErrorHandling;
 namespace BrariVan.Core.SessionManagement
 {
     /// <summary>
-    /// What the help desk knows about a signed-in client: its principal and the technician it works as.
+    /// What the help desk knows about a signed-in client: the technician it works as.
     /// </summary>
     public class ClientSessionInfo
     {
-        public ClientSessionInfo(string principalName, int clientIdentifier)
+        public ClientSessionInfo(int clientIdentifier)
         {
-            PrincipalName = principalName;
             ClientIdentifier = clientIdentifier;
         }
-
-        public string PrincipalName { get; private set; }
 
         /// <summary>The technician id (WORKSTAT.WS_NUM) of the client.</summary>
         public int ClientIdentifier { get; private set; }
@@ -44,10 +41,6 @@ namespace BrariVan.Core.SessionManagement
         /// <exception cref="BaseException">NoClientSession: the credentials belong to no technician.</exception>
         public ClientSessionInfo GetClientSessionInfo(SecurityCredentials credentials)
         {
-            if (credentials == null)
-            {
-                throw new ArgumentNullException("credentials");
-            }
             if (!credentials.IsComponent)
             {
                 DBSession session = DBSession.OpenNew(null);
@@ -61,7 +54,7 @@ namespace BrariVan.Core.SessionManagement
                             credentials.PrincipalName);
                         if (technicianId != null && technicianId != DBNull.Value)
                         {
-                            return new ClientSessionInfo(credentials.PrincipalName, Convert.ToInt32(technicianId));
+                            return new ClientSessionInfo(Convert.ToInt32(technicianId));
                         }
                     }
                 }

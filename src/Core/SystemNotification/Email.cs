@@ -42,8 +42,6 @@ namespace BrariVan.Core.SystemNotification
 
         public static void Send(Message message)
         {
-            if (message == null)
-                throw new ArgumentNullException("message");
             if (message.FromAddress == null || !message.FromAddress.IsValidInternetAddress())
                 throw new NotificationException("The message has no valid from address: '" +
                     (message.FromAddress == null ? null : message.FromAddress.Address) + "'.");

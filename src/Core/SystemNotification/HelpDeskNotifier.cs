@@ -35,8 +35,6 @@ namespace BrariVan.Core.SystemNotification
         /// <param name="policy">The policy that caused the notification (its name fills {PolicyName}); may be null.</param>
         protected HelpDeskNotifier(DBSession dbSession, FromAddress fromAddress, bool notifyCurrentTechnician, Context logContext, RulesPolicy policy)
         {
-            if (dbSession == null)
-                throw new ArgumentNullException("dbSession");
             _dbSession = dbSession;
             _fromAddress = fromAddress;
             _notifyCurrentTechnician = notifyCurrentTechnician;
@@ -52,11 +50,6 @@ namespace BrariVan.Core.SystemNotification
         protected FromAddress FromAddress
         {
             get { return _fromAddress; }
-        }
-
-        protected RulesPolicy Policy
-        {
-            get { return _policy; }
         }
 
         protected WorkOrder WorkOrder
@@ -192,11 +185,6 @@ namespace BrariVan.Core.SystemNotification
         private static Message BuildManualMessage(DBSession dbSession, WorkOrder workOrder, RequestForChange requestForChange,
             string templateName, RecipientType recipientType, ToAddress toAddress, bool isTextMessage)
         {
-            if (dbSession == null)
-                throw new ArgumentNullException("dbSession");
-            if (workOrder == null)
-                throw new ArgumentNullException("workOrder");
-
             Template template = GetTemplate(dbSession, templateName, recipientType);
             if (template == null)
                 throw new NotificationException("There is no notification template '" + templateName + "' for " + recipientType + ".");

@@ -23,8 +23,6 @@ namespace BrariVan.Core.SystemNotification
 
         protected MessageDecorator(MessageBuilder messageBuilder)
         {
-            if (messageBuilder == null)
-                throw new ArgumentNullException("messageBuilder");
             _messageBuilder = messageBuilder;
         }
 
@@ -87,8 +85,6 @@ namespace BrariVan.Core.SystemNotification
         public TruncationDecorator(MessageBuilder messageBuilder, int maximumLength)
             : base(messageBuilder)
         {
-            if (maximumLength < 0)
-                throw new ArgumentOutOfRangeException("maximumLength");
             _maximumLength = maximumLength;
         }
 

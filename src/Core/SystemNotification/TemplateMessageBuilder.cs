@@ -22,8 +22,6 @@ namespace BrariVan.Core.SystemNotification
 
         public TemplateMessageBuilder(Template template, FromAddress fromAddress, ToAddress toAddress, IDictionary<string, string> values, bool isTextMessage)
         {
-            if (template == null)
-                throw new ArgumentNullException("template");
             _template = template;
             _fromAddress = fromAddress;
             _toAddress = toAddress;

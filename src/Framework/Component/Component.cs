@@ -101,10 +101,6 @@ namespace BrariVan.Framework.Component
     {
         public static object Create(string className)
         {
-            if (string.IsNullOrEmpty(className))
-            {
-                throw new ArgumentException("No implementation class is configured.", "className");
-            }
             Type type = Type.GetType(className, true);
             return Activator.CreateInstance(type, true);
         }

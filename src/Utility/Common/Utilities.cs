@@ -73,10 +73,6 @@ namespace BrariVan.Utility.Common
         /// </summary>
         public static string GetAssemblyVersionAsString(object value)
         {
-            if (value == null)
-            {
-                throw new ArgumentNullException("value");
-            }
             Version version = value.GetType().Assembly.GetName().Version;
             return version == null ? string.Empty : version.ToString();
         }
@@ -144,10 +140,6 @@ namespace BrariVan.Utility.Common
         /// </summary>
         public static void EnsureValueIsInList(IList list, object value)
         {
-            if (list == null)
-            {
-                throw new ArgumentNullException("list");
-            }
             if (value != null && !list.Contains(value))
             {
                 list.Add(value);
@@ -163,10 +155,6 @@ namespace BrariVan.Utility.Common
         /// </summary>
         public static string GetUniqueFileName(string fileName, List<string> existingNames)
         {
-            if (existingNames == null)
-            {
-                throw new ArgumentNullException("existingNames");
-            }
             string name = fileName ?? string.Empty;
             HashSet<string> taken = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (string existing in existingNames)

@@ -15,10 +15,6 @@ namespace BrariVan.Utility.Encryption
 
         public static string CreateComponentPassword(string componentName)
         {
-            if (componentName == null)
-            {
-                throw new ArgumentNullException("componentName");
-            }
             using (HMACSHA256 hmac = new HMACSHA256(ComponentKey))
             {
                 return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(componentName.ToUpperInvariant())));
@@ -52,10 +48,6 @@ namespace BrariVan.Utility.Encryption
 
         public static string Hash(string password)
         {
-            if (password == null)
-            {
-                throw new ArgumentNullException("password");
-            }
             byte[] salt = RandomNumberGenerator.GetBytes(SaltSize);
             byte[] hash = Rfc2898DeriveBytes.Pbkdf2(password, salt, Iterations, HashAlgorithmName.SHA256, HashSize);
             return string.Join("$", Scheme, Iterations.ToString(CultureInfo.InvariantCulture),

@@ -42,9 +42,7 @@ namespace BrariVan.Core.BOM.Administration
 
         public TechnicianInfo ToTechnicianInfo()
         {
-            TechnicianInfo info = new TechnicianInfo(Name, LoginName);
-            info.Id = Id;
-            return info;
+            return new TechnicianInfo(Name);
         }
     }
 
@@ -64,22 +62,17 @@ namespace BrariVan.Core.BOM.Administration
     public class TechnicianInfo
     {
         public TechnicianInfo(string name)
-            : this(name, null)
-        {
-        }
-
-        public TechnicianInfo(string name, string loginName)
         {
             Name = name;
-            LoginName = loginName;
         }
 
-        /// <summary>The technician id when the info was read from the database, otherwise 0.</summary>
-        public int Id { get; set; }
+        /// <param name="loginName">Not kept: a technician is named by its name.</param>
+        public TechnicianInfo(string name, string loginName)
+            : this(name)
+        {
+        }
 
         public string Name { get; private set; }
-
-        public string LoginName { get; private set; }
 
         public bool Equals(TechnicianInfo other)
         {

@@ -68,8 +68,6 @@ namespace BrariVan.Core.BOM.HelpDesk
         public int Id { get; set; }
 
         public string Name { get; set; }
-
-        public WorkOrderSystemStatus SystemStatus { get; set; }
     }
 
     public class WorkOrderStatusInfoCollection : List<WorkOrderStatusInfo>
@@ -186,8 +184,6 @@ namespace BrariVan.Core.BOM.HelpDesk
     public class KnowledgeBaseTypeInfo
     {
         public int Id { get; set; }
-
-        public string Name { get; set; }
     }
 
     /// <summary>
@@ -233,8 +229,6 @@ namespace BrariVan.Core.BOM.HelpDesk
         public int Id { get; set; }
 
         public string Title { get; set; }
-
-        public SolutionStateType State { get; set; }
     }
 
     public class SolutionInfoCollection : List<SolutionInfo>
@@ -267,8 +261,6 @@ namespace BrariVan.Core.BOM.HelpDesk
         public int Id { get; set; }
 
         public string IdentifierName { get; set; }
-
-        public string Name { get; set; }
     }
 
     public class ServiceLevelAgreementInfoCollection : List<ServiceLevelAgreementInfo>

@@ -127,12 +127,10 @@ namespace BrariVan.Core.BOM.HelpDesk
     public enum CopyWorkOrderResultType
     {
         None = 0,
-        Success,
         WorkOrderNotLockable,
         WorkOrderNotModifable,
         ParentIncidentNotLockable,
-        ParentIncidentClosed,
-        ChangeManagementRejected
+        ParentIncidentClosed
     }
 
     public class CopyWorkOrderResult
@@ -231,8 +229,6 @@ namespace BrariVan.Core.BOM.HelpDesk
     /// </summary>
     public class WorkOrderAssetInfo
     {
-        public int WorkOrderId { get; internal set; }
-
         public int? AssetId { get; internal set; }
 
         public string AssetName { get; internal set; }

@@ -297,10 +297,6 @@ namespace BrariVan.Core.BOM.HelpDesk
 
         protected override void InsertItem(int index, T item)
         {
-            if (item == null)
-            {
-                throw new ArgumentNullException("item");
-            }
             if (_owner != null)
             {
                 item.Parent = _owner;

@@ -81,10 +81,6 @@ namespace BrariVan.Core.BOM.HelpDesk
 
         public WorkOrderPolicyFieldsWrapper(WorkOrder workOrder)
         {
-            if (workOrder == null)
-            {
-                throw new ArgumentNullException("workOrder");
-            }
             _workOrder = workOrder;
         }
 

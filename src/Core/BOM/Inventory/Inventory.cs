@@ -27,13 +27,10 @@ namespace BrariVan.Core.BOM.Inventory
         public AssetInfo(Asset asset, User user)
         {
             Id = asset.Id;
-            Name = asset.Name;
             User = user;
         }
 
         public int Id { get; private set; }
-
-        public string Name { get; private set; }
 
         /// <summary>The owner; null when the asset has none.</summary>
         public User User { get; private set; }

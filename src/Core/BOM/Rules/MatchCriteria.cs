@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -67,12 +66,6 @@ namespace BrariVan.Core.BOM.Rules
     /// </summary>
     public class RegExMatchCriteriaElement : MatchCriteriaElement
     {
-        private static readonly TimeSpan MatchTimeout = TimeSpan.FromSeconds(2);
-
-        public RegExMatchCriteriaElement(string field) : base(field)
-        {
-        }
-
         public RegExMatchCriteriaElement(string field, bool hasValue, string value) : base(field, hasValue, value)
         {
         }
@@ -81,15 +74,11 @@ namespace BrariVan.Core.BOM.Rules
         {
             try
             {
-                return Regex.IsMatch(subjectValue, Value, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant, MatchTimeout);
+                return Regex.IsMatch(subjectValue, Value, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
             }
             catch (ArgumentException)
             {
                 // an invalid pattern matches nothing
-                return false;
-            }
-            catch (RegexMatchTimeoutException)
-            {
                 return false;
             }
         }
@@ -149,16 +138,12 @@ namespace BrariVan.Core.BOM.Rules
     /// </summary>
     public class PolicyQuery
     {
+        private readonly IList<MatchCriteriaElement> _elements;
+
         public PolicyQuery(IList<MatchCriteriaElement> matchCriteriaElements)
         {
-            if (matchCriteriaElements == null)
-            {
-                throw new ArgumentNullException("matchCriteriaElements");
-            }
-            Elements = new ReadOnlyCollection<MatchCriteriaElement>(matchCriteriaElements.Where(e => e != null).ToList());
+            _elements = matchCriteriaElements;
         }
-
-        public IList<MatchCriteriaElement> Elements { get; private set; }
 
         /// <summary>
         /// Every criterion the policy sets must be met by the query element of the same field; a
@@ -168,11 +153,11 @@ namespace BrariVan.Core.BOM.Rules
         {
             foreach (MatchCriteriaElement criterion in policy.MatchCriteria)
             {
-                if (criterion == null || !criterion.HasValue)
+                if (!criterion.HasValue)
                 {
                     continue;
                 }
-                MatchCriteriaElement subject = Elements.FirstOrDefault(e => String.Equals(e.Field, criterion.Field, StringComparison.OrdinalIgnoreCase));
+                MatchCriteriaElement subject = _elements.FirstOrDefault(e => String.Equals(e.Field, criterion.Field, StringComparison.OrdinalIgnoreCase));
                 if (subject == null || !subject.HasValue || !criterion.IsMatch(subject.Value))
                 {
                     return false;

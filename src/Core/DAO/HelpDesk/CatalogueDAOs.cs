@@ -161,7 +161,7 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         private static WorkOrderStatusInfo ToInfo(WorkOrderStatus status)
         {
-            return new WorkOrderStatusInfo { Id = status.Id, Name = status.Name, SystemStatus = status.SystemStatus };
+            return new WorkOrderStatusInfo { Id = status.Id, Name = status.Name };
         }
     }
 
@@ -485,7 +485,7 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         private static SolutionInfo ToInfo(Solution solution)
         {
-            return new SolutionInfo { Id = solution.Id, Title = solution.Title, State = solution.State };
+            return new SolutionInfo { Id = solution.Id, Title = solution.Title };
         }
     }
 
@@ -535,7 +535,7 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         private static ServiceLevelAgreementInfo ToInfo(ServiceLevelAgreement agreement)
         {
-            return new ServiceLevelAgreementInfo { Id = agreement.Id, IdentifierName = agreement.IdentifierName, Name = agreement.Name };
+            return new ServiceLevelAgreementInfo { Id = agreement.Id, IdentifierName = agreement.IdentifierName };
         }
     }
 

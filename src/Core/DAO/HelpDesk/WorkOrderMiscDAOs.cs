@@ -113,16 +113,15 @@ namespace BrariVan.Core.DAO.HelpDesk
         {
             int workOrderId = WorkOrderStore.ToId(id);
             DataTable table = session.Select(
-                "SELECT t.WOID, t.ASSETID, a.NAME FROM TASKS t LEFT JOIN ASSET a ON a.ASSETID = t.ASSETID WHERE t.WOID = @p0", workOrderId);
+                "SELECT t.ASSETID, a.NAME FROM TASKS t LEFT JOIN ASSET a ON a.ASSETID = t.ASSETID WHERE t.WOID = @p0", workOrderId);
             if (table.Rows.Count == 0)
             {
                 throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "WorkOrder ID {0} was not found.", workOrderId));
             }
             DataRow row = table.Rows[0];
             WorkOrderAssetInfo info = new WorkOrderAssetInfo();
-            info.WorkOrderId = workOrderId;
-            info.AssetId = row[1] is DBNull ? (int?)null : Convert.ToInt32(row[1], CultureInfo.InvariantCulture);
-            info.AssetName = row[2] as string;
+            info.AssetId = row[0] is DBNull ? (int?)null : Convert.ToInt32(row[0], CultureInfo.InvariantCulture);
+            info.AssetName = row[1] as string;
             return info;
         }
     }

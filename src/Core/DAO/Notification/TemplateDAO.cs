@@ -26,8 +26,6 @@ namespace BrariVan.Core.DAO.Notification
         /// </summary>
         public Template GetTemplate(DBSession session, string templateName, int recipientType)
         {
-            if (session == null)
-                throw new ArgumentNullException("session");
             List<Template> templates = session.Query<Template>("NAME = @p0 AND RECIPIENTTYPE = @p1 ORDER BY TemplateId", templateName, recipientType);
             return templates.Count == 0 ? null : templates[0];
         }

@@ -13,8 +13,6 @@ namespace BrariVan.Core.Security.UserDirectoryImpl
         public string LoginName;
         public string FullName;
         public string PasswordHash;
-        public int? TechnicianId;
-        public int? UserId;
         public bool IsAdministrator;
         public bool IsEnabled;
     }
@@ -29,7 +27,7 @@ namespace BrariVan.Core.Security.UserDirectoryImpl
         public DirectoryAccount FindUser(DBSession session, string loginName)
         {
             DataTable table = session.Select(
-                "SELECT LOGINNAME, FULLNAME, PASSWORDHASH, WS_NUM, USERID, ISADMINISTRATOR, ISENABLED FROM SECUSER WHERE LOGINNAME = @p0 COLLATE NOCASE",
+                "SELECT LOGINNAME, FULLNAME, PASSWORDHASH, ISADMINISTRATOR, ISENABLED FROM SECUSER WHERE LOGINNAME = @p0 COLLATE NOCASE",
                 loginName);
             if (table.Rows.Count == 0)
             {
@@ -40,8 +38,6 @@ namespace BrariVan.Core.Security.UserDirectoryImpl
             account.LoginName = (string)row["LOGINNAME"];
             account.FullName = row["FULLNAME"] as string;
             account.PasswordHash = row["PASSWORDHASH"] as string;
-            account.TechnicianId = ToNullableInt(row["WS_NUM"]);
-            account.UserId = ToNullableInt(row["USERID"]);
             account.IsAdministrator = ToNullableInt(row["ISADMINISTRATOR"]) == 1;
             account.IsEnabled = ToNullableInt(row["ISENABLED"]) != 0;
             return account;
@@ -49,10 +45,6 @@ namespace BrariVan.Core.Security.UserDirectoryImpl
 
         public DirectoryAccount FindComponent(DBSession session, string name)
         {
-            if (string.IsNullOrEmpty(name))
-            {
-                return null;
-            }
             DataTable table = session.Select("SELECT NAME, FULLNAME FROM SECCOMPONENT WHERE NAME = @p0 COLLATE NOCASE", name);
             if (table.Rows.Count == 0)
             {
