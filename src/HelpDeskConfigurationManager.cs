@@ -31,8 +31,7 @@ namespace BrariVan.Business.HelpDesk
     {
         internal static string Get(string sectionName, string parameterName)
         {
-            ConfigurationSection section = SystemSettings.GetSection(sectionName);
-            return section == null ? null : section.GetStringParameterValue(parameterName);
+            return SystemSettings.GetSection(sectionName).GetStringParameterValue(parameterName);
         }
 
         internal static bool GetBool(string sectionName, string parameterName, bool defaultValue)
@@ -188,12 +187,9 @@ namespace BrariVan.Business.HelpDesk
             string rules = HelpDeskSettings.Get(SectionName, "RetroEnabledRules");
             if (!string.IsNullOrWhiteSpace(rules))
             {
-                foreach (string rule in rules.Split(','))
+                foreach (string rule in rules.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
                 {
-                    if (rule.Trim().Length > 0)
-                    {
-                        configuration._retroEnabledRules.Add(rule.Trim());
-                    }
+                    configuration._retroEnabledRules.Add(rule);
                 }
             }
             return configuration;

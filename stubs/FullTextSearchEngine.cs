@@ -101,12 +101,10 @@ namespace BrariVan.Stubs.FullTextSearch
             DataTable columns = session.Select("PRAGMA table_info(" + table + ")");
             string keyColumn = null;
             List<string> textColumns = new List<string>();
-            List<string> allColumns = new List<string>();
             foreach (DataRow column in columns.Rows)
             {
                 string name = (string)column["name"];
                 string type = column["type"] == DBNull.Value ? String.Empty : ((string)column["type"]).ToUpperInvariant();
-                allColumns.Add(name);
                 if (Convert.ToInt32(column["pk"], CultureInfo.InvariantCulture) == 1)
                     keyColumn = name;
                 else if ((type.Contains("TEXT") || type.Contains("CHAR") || type.Contains("CLOB"))
@@ -120,7 +118,7 @@ namespace BrariVan.Stubs.FullTextSearch
             {
                 int key = Convert.ToInt32(row[keyColumn], CultureInfo.InvariantCulture);
                 string documentName = documentPrefix + key.ToString(CultureInfo.InvariantCulture);
-                if (!filters.All(f => f.Matches(documentName, row, allColumns)))
+                if (!filters.All(f => f.Matches(documentName, row)))
                     continue;
                 string text = String.Join("\n", textColumns.Select(c => row[c] == DBNull.Value ? String.Empty : Convert.ToString(row[c], CultureInfo.InvariantCulture)));
                 HashSet<string> words = new HashSet<string>(Words(text), StringComparer.OrdinalIgnoreCase);
@@ -155,13 +153,13 @@ namespace BrariVan.Stubs.FullTextSearch
                 return filter;
             }
 
-            public bool Matches(string documentName, DataRow row, List<string> columns)
+            public bool Matches(string documentName, DataRow row)
             {
                 if (_name != null && !_name.IsMatch(documentName))
                     return false;
                 foreach (KeyValuePair<string, string> word in _words)
                 {
-                    string column = columns.FirstOrDefault(c => c.Equals(word.Key, StringComparison.OrdinalIgnoreCase));
+                    DataColumn column = row.Table.Columns[word.Key];
                     if (column == null || row[column] == DBNull.Value)
                         return false;
                     if (!String.Equals(Convert.ToString(row[column], CultureInfo.InvariantCulture), word.Value, StringComparison.OrdinalIgnoreCase))

@@ -133,6 +133,7 @@ namespace HelpDesk.Tests
             int dailyIncidentId = Reread(daily).LastWorkOrder.Id;
             Incident incident = helpDesk.GetIncident(session, dailyIncidentId);
             Assert.Equal("Check the backups", incident.Summary);
+            Assert.Equal("Activities", session.Scalar("SELECT ACTIVITY FROM WorkOrderAutoLogEntry WHERE WOID = @p0 AND ACTIVITYTYPE = 0", dailyIncidentId));
             Assert.Equal("Tess", incident.AssignedTechnicianName);
             Assert.Equal(60, incident.Invoice.LineItems[0].Charge);
             Assert.Equal("steps.txt", Assert.Single(incident.Attachments).Name);

@@ -156,7 +156,7 @@ namespace BrariVan.Business.Administration
         {
             if (value is double && IsDateColumn(columnName))
             {
-                DateTime date = DateTime.FromOADate((double)value - 2415018.5);
+                DateTime date = DatabaseDialectHelper.FromJulian((double)value);
                 return date.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
             }
             if (value is byte[])

@@ -68,24 +68,20 @@ namespace BrariVan.Business.Administration
                 }
 
                 OperatingScheduleConfiguration configuration = new OperatingScheduleConfiguration();
-                if (schedule == null)
+                foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
                 {
-                    foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+                    OperatingWeekDays flag = (OperatingWeekDays)(1 << (int)day);
+                    if (schedule == null || (schedule.OperatingDays & flag) == flag)
                     {
                         configuration.OperatingDaysOfWeek.Add(day);
                     }
+                }
+                if (schedule == null)
+                {
                     configuration.OperatingHours = new Range<TimeSpan>(TimeSpan.Zero, TimeSpan.FromDays(1));
                     return configuration;
                 }
 
-                foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
-                {
-                    OperatingWeekDays flag = (OperatingWeekDays)(1 << (int)day);
-                    if ((schedule.OperatingDays & flag) == flag)
-                    {
-                        configuration.OperatingDaysOfWeek.Add(day);
-                    }
-                }
                 foreach (Holiday holiday in schedule.Holidays)
                 {
                     configuration.Holidays[holiday.Date.DayOfYear] = holiday.Date.Date;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BrariVan.Core.BOM.ChangeManagement;
 using BrariVan.Core.BOM.HelpDesk;
 using BrariVan.Core.ChangeManagement;
@@ -112,10 +113,11 @@ namespace BrariVan.Business.ChangeManagement
                 }
             }
 
+            List<ChangeManagementPolicy> policies = ChangeManagementPolicyDAO.Instance().FindEnabled(session);
             bool hasMatchingPolicies = false;
             foreach (WorkOrder candidate in workOrders)
             {
-                ChangeManagementPolicy policy = FindPolicy(session, candidate);
+                ChangeManagementPolicy policy = FindPolicy(policies, candidate);
                 if (policy != null)
                 {
                     changeManagementPoliciesByWorkOrder[candidate] = policy;
@@ -139,14 +141,12 @@ namespace BrariVan.Business.ChangeManagement
 
         private ChangeManagementPolicy FindPolicy(DBSession session, WorkOrder workOrder)
         {
-            foreach (ChangeManagementPolicy policy in ChangeManagementPolicyDAO.Instance().FindEnabled(session))
-            {
-                if (ChangeManagementPolicyMatcher.Matches(policy, workOrder))
-                {
-                    return policy;
-                }
-            }
-            return null;
+            return FindPolicy(ChangeManagementPolicyDAO.Instance().FindEnabled(session), workOrder);
+        }
+
+        private static ChangeManagementPolicy FindPolicy(IEnumerable<ChangeManagementPolicy> policies, WorkOrder workOrder)
+        {
+            return policies.FirstOrDefault(policy => ChangeManagementPolicyMatcher.Matches(policy, workOrder));
         }
     }
 }

@@ -20,10 +20,10 @@ namespace BrariVan.Core.ChangeManagement
             {
                 return false;
             }
-            return MatchesName(policy.TypeName, workOrder.Type == null ? null : workOrder.Type.Name)
-                && MatchesName(policy.SubTypeName, workOrder.SubType == null ? null : workOrder.SubType.Name)
-                && MatchesName(policy.CategoryName, workOrder.Category == null ? null : workOrder.Category.Name)
-                && MatchesName(policy.PriorityName, workOrder.Priority == null ? null : workOrder.Priority.Name);
+            return MatchesName(policy.TypeName, workOrder.TypeName)
+                && MatchesName(policy.SubTypeName, workOrder.SubTypeName)
+                && MatchesName(policy.CategoryName, workOrder.CategoryName)
+                && MatchesName(policy.PriorityName, workOrder.PriorityName);
         }
 
         /// <summary>TASKS.WorkOrderTypeId of the work order: 1 for assignments, 0 for incidents.</summary>

@@ -15,7 +15,7 @@ namespace BrariVan.Core.DAO
         /// read from the database even when the session already holds the object.</summary>
         public virtual T Retrieve(DBSession s, object id)
         {
-            T o = id == null ? null : s.Get<T>(id);
+            T o = s.Get<T>(id);
             if (o == null)
             {
                 throw new ObjectNotFoundException(String.Format("{0} ID {1} was not found.", typeof(T).Name, id));

@@ -19,13 +19,12 @@ namespace BrariVan.Core.DataAccess
         private static readonly Dictionary<Type, Action<DBSession, object>> Savers = new Dictionary<Type, Action<DBSession, object>>();
 
         private readonly SecurityCredentials _credentials;
-        private readonly DBSession _parent;
         private readonly DBSession _root;
+        private readonly Stack<object> _autoLogActivities = new Stack<object>();
         private readonly List<DBSession> _childSessions = new List<DBSession>();
         private readonly List<Entry> _entries = new List<Entry>();
         private readonly Dictionary<object, Entry> _byEntity = new Dictionary<object, Entry>(ReferenceEqualityComparer.Instance);
         private readonly Dictionary<string, List<Entry>> _byKey = new Dictionary<string, List<Entry>>(StringComparer.OrdinalIgnoreCase);
-        private readonly Stack<object> _autoLogActivities = new Stack<object>();
         private int _connects;
         private bool _closed;
         private bool _flushing;
@@ -51,7 +50,6 @@ namespace BrariVan.Core.DataAccess
         private DBSession(SecurityCredentials credentials, DBSession parent)
         {
             _credentials = credentials;
-            _parent = parent;
             _root = parent == null ? this : parent._root;
         }
 
@@ -88,22 +86,6 @@ namespace BrariVan.Core.DataAccess
         public IDbTransaction CurrentTransaction
         {
             get { return _root._transaction; }
-        }
-
-        /// <summary>The innermost auto-log activity (an AutoLogOptions or LoggedActivityType), or null.</summary>
-        public object AutoLogActivity
-        {
-            get
-            {
-                for (DBSession s = this; s != null; s = s._parent)
-                {
-                    if (s._autoLogActivities.Count > 0)
-                    {
-                        return s._autoLogActivities.Peek();
-                    }
-                }
-                return null;
-            }
         }
 
         #region Connection, transaction, life time
@@ -212,7 +194,6 @@ namespace BrariVan.Core.DataAccess
                 child.Close();
             }
             ClearTracking();
-            _autoLogActivities.Clear();
             _root._totalConnects -= _connects;
             _connects = 0;
             _closed = true;
@@ -224,22 +205,28 @@ namespace BrariVan.Core.DataAccess
             }
         }
 
+        /// <summary>
+        /// The activity of the innermost auto-log scope (Begin/End pairs, shared with child sessions): the
+        /// auto-log entries written inside it carry it. Null outside any scope.
+        /// </summary>
+        public object AutoLogActivity
+        {
+            get { return _root._autoLogActivities.Count == 0 ? null : _root._autoLogActivities.Peek(); }
+        }
+
         public void BeginAutoLogActivity(AutoLogOptions options)
         {
-            _autoLogActivities.Push(options);
+            _root._autoLogActivities.Push(options);
         }
 
         public void BeginAutoLogActivity(LoggedActivityType activityType)
         {
-            _autoLogActivities.Push(activityType);
+            _root._autoLogActivities.Push(activityType);
         }
 
         public void EndAutoLogActivity()
         {
-            if (_autoLogActivities.Count > 0)
-            {
-                _autoLogActivities.Pop();
-            }
+            _root._autoLogActivities.Pop();
         }
 
         private void EnsureOpen()
@@ -525,8 +512,7 @@ namespace BrariVan.Core.DataAccess
             else
             {
                 string names = String.Join(", ", columns.Select(c => c.Name));
-                string parameters = String.Join(", ", columns.Select((c, i) => "@p" + i.ToString(CultureInfo.InvariantCulture)));
-                Execute("INSERT INTO " + map.Table + " (" + names + ") VALUES (" + parameters + ")", columns.Select(c => c.GetDbValue(entity)).ToArray());
+                Execute("INSERT INTO " + map.Table + " (" + names + ") VALUES (" + DatabaseDialectHelper.Parameters(0, columns.Count) + ")", columns.Select(c => c.GetDbValue(entity)).ToArray());
             }
             if (!withKey)
             {

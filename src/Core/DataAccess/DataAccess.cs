@@ -44,10 +44,9 @@ namespace BrariVan.Core.DataAccess
             List<object> args = new List<object>();
             if (parameters != null)
             {
-                foreach (Parameter parameter in parameters)
+                foreach (EqualParameter equal in parameters)
                 {
-                    string column = Column(map, parameter.PropertyName);
-                    EqualParameter equal = (EqualParameter)parameter;
+                    string column = Column(map, equal.PropertyName);
                     if (equal.Value == null)
                     {
                         conditions.Add(column + " IS NULL");
@@ -67,10 +66,6 @@ namespace BrariVan.Core.DataAccess
             if (pageSize > 0)
             {
                 where += " LIMIT " + pageSize.ToString(CultureInfo.InvariantCulture) + " OFFSET " + ((long)(Math.Max(pageNumber, 1) - 1) * pageSize).ToString(CultureInfo.InvariantCulture);
-            }
-            if (conditions.Count == 0)
-            {
-                where = where.TrimStart();
             }
             return new ArrayList(session.Load(type, map, where, args.ToArray()));
         }
@@ -112,6 +107,12 @@ namespace BrariVan.Core.DataAccess
         {
             object[] literals = args.Select(ToLiteral).ToArray();
             return String.Format(CultureInfo.InvariantCulture, format, literals);
+        }
+
+        /// <summary>"@pN, @pN+1, ..." for count parameters starting at first.</summary>
+        internal static string Parameters(int first, int count)
+        {
+            return String.Join(", ", Enumerable.Range(first, count).Select(i => "@p" + i.ToString(CultureInfo.InvariantCulture)));
         }
 
         public static string GetSqlDateString(DateTime value)

@@ -53,7 +53,7 @@ namespace BrariVan.Core.DataAccess
 
         public void SetDbValue(object entity, object dbValue)
         {
-            if (Property.GetSetMethod(true) != null)
+            if (Property.CanWrite)
             {
                 Property.SetValue(entity, EntityMap.FromDb(dbValue, Property.PropertyType));
             }

@@ -13,9 +13,8 @@ namespace BrariVan.Core.ServiceManagement
     /// <summary>
     /// Base of the monitor services. Start signs the monitor in when it has no credentials, checks
     /// the licence item LicenseKey names (when set), runs PreStartNotification and then runs
-    /// ExecuteMonitorCycleCore at once and again after each interval (never shorter than
-    /// MinimumMonitorCycleSleepInterval) on a background thread, until Stop. What a cycle throws
-    /// is logged and the monitor goes on.
+    /// ExecuteMonitorCycleCore at once and again after each MinimumMonitorCycleSleepInterval on a
+    /// background thread, until Stop. What a cycle throws is logged and the monitor goes on.
     /// </summary>
     public abstract class MonitorServiceSessionBase
     {
@@ -24,7 +23,6 @@ namespace BrariVan.Core.ServiceManagement
         private Thread _thread;
         private volatile bool _isRunning;
         private volatile bool _isRequestedMonitorCycle;
-        private bool _isCycleRequested;
 
         public abstract string ServiceName { get; }
 
@@ -40,12 +38,6 @@ namespace BrariVan.Core.ServiceManagement
         {
             get { return TimeSpan.FromMinutes(1); }
         }
-
-        /// <summary>
-        /// The wanted time between cycles; shorter values (and the default, zero) mean
-        /// MinimumMonitorCycleSleepInterval.
-        /// </summary>
-        public TimeSpan MonitorCycleSleepInterval { get; set; }
 
         /// <summary>
         /// The credentials the cycles run with; Start signs in when they are null.
@@ -66,7 +58,7 @@ namespace BrariVan.Core.ServiceManagement
         }
 
         /// <summary>
-        /// True during a cycle that was asked for (RequestMonitorCycle, RunMonitorCycle(true)).
+        /// True during a cycle that was asked for (RunMonitorCycle(true)).
         /// </summary>
         public bool IsRequestedMonitorCycle
         {
@@ -105,18 +97,6 @@ namespace BrariVan.Core.ServiceManagement
                 _thread.Start();
             }
             return true;
-        }
-
-        /// <summary>
-        /// Runs a requested cycle now, or as soon as the current cycle ends.
-        /// </summary>
-        public void RequestMonitorCycle()
-        {
-            lock (_sync)
-            {
-                _isCycleRequested = true;
-            }
-            _wakeUp.Set();
         }
 
         /// <summary>
@@ -215,41 +195,18 @@ namespace BrariVan.Core.ServiceManagement
         /// </summary>
         private static LicenseItemName FindLicenseItem(string name)
         {
-            Type type = typeof(LicenseItemName);
-            var fieldValues = type.GetFields(BindingFlags.Public | BindingFlags.Static).Select(f => f.GetValue(null));
-            var propertyValues = type.GetProperties(BindingFlags.Public | BindingFlags.Static)
-                .Where(p => p.GetIndexParameters().Length == 0).Select(p => p.GetValue(null));
-            return fieldValues.Concat(propertyValues).OfType<LicenseItemName>().FirstOrDefault(i => i.Name == name);
+            return typeof(LicenseItemName).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Select(f => f.GetValue(null)).OfType<LicenseItemName>().FirstOrDefault(i => i.Name == name);
         }
 
         private void RunLoop()
         {
             while (_isRunning)
             {
-                bool isRequested;
-                lock (_sync)
-                {
-                    isRequested = _isCycleRequested;
-                    _isCycleRequested = false;
-                }
-                RunCycle(isRequested);
+                RunCycle(false);
                 if (!_isRunning)
                     break;
-                lock (_sync)
-                {
-                    if (_isCycleRequested)
-                        continue;
-                }
-                _wakeUp.WaitOne(CycleSleepInterval);
-            }
-        }
-
-        private TimeSpan CycleSleepInterval
-        {
-            get
-            {
-                TimeSpan minimum = MinimumMonitorCycleSleepInterval;
-                return MonitorCycleSleepInterval > minimum ? MonitorCycleSleepInterval : minimum;
+                _wakeUp.WaitOne(MinimumMonitorCycleSleepInterval);
             }
         }
 

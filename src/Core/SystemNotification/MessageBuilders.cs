@@ -3,6 +3,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using BrariVan.Core.BOM.Notification;
+using BrariVan.Utility.Common;
 
 namespace BrariVan.Core.SystemNotification
 {
@@ -91,12 +92,10 @@ namespace BrariVan.Core.SystemNotification
         public override Message BuildMessage()
         {
             Message message = base.BuildMessage();
-            if (message.Body != null)
-                message.Body = message.Body.Trim();
-            if (message.Body != null && message.Body.Length > _maximumLength)
-            {
-                message.Body = message.Body.Substring(0, _maximumLength);
-            }
+            string body = message.Body;
+            if (body != null)
+                StringUtility.Truncate(body.Trim(), ref body, _maximumLength);
+            message.Body = body;
             return message;
         }
     }

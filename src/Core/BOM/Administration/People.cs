@@ -59,7 +59,7 @@ namespace BrariVan.Core.BOM.Administration
     /// <summary>
     /// A technician named by its name; two infos are equal when their names are (ignoring case).
     /// </summary>
-    public class TechnicianInfo
+    public class TechnicianInfo : TextKeyedInfo<TechnicianInfo>
     {
         public TechnicianInfo(string name)
         {
@@ -74,24 +74,9 @@ namespace BrariVan.Core.BOM.Administration
 
         public string Name { get; private set; }
 
-        public bool Equals(TechnicianInfo other)
+        protected override string Key
         {
-            return other != null && String.Equals(Name, other.Name, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as TechnicianInfo);
-        }
-
-        public override int GetHashCode()
-        {
-            return Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
-        }
-
-        public override string ToString()
-        {
-            return Name;
+            get { return Name; }
         }
     }
 

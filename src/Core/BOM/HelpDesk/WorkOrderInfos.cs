@@ -216,6 +216,12 @@ namespace BrariVan.Core.BOM.HelpDesk
         [Column("ACTIVITYTYPE")]
         public int ActivityType { get; set; }
 
+        /// <summary>
+        /// The auto-log scope the entry was written in (DBSession.BeginAutoLogActivity), or null.
+        /// </summary>
+        [Column("ACTIVITY")]
+        public string Activity { get; set; }
+
         [Column("DESCRIPTION")]
         public string Description { get; set; }
     }

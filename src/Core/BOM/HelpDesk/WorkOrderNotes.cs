@@ -111,7 +111,6 @@ namespace BrariVan.Core.BOM.HelpDesk
         {
             WorkOrderNote copy = (WorkOrderNote)Activator.CreateInstance(GetType(), true);
             CopyContentTo(copy);
-            copy.IsNew = true;
             return copy;
         }
 
@@ -242,7 +241,7 @@ namespace BrariVan.Core.BOM.HelpDesk
     public class WorkOrderNoteList<T> : Collection<T> where T : WorkOrderNote
     {
         private readonly WorkOrder _owner;
-        private string _sortProperty;
+        private PropertyInfo _sortProperty;
         private ListSortDirection _sortDirection;
 
         internal WorkOrderNoteList(WorkOrder owner) : base(new List<T>())
@@ -262,7 +261,7 @@ namespace BrariVan.Core.BOM.HelpDesk
             {
                 throw new ArgumentException("WorkOrderNote has no property " + propertyName, "propertyName");
             }
-            _sortProperty = propertyName;
+            _sortProperty = property;
             _sortDirection = direction;
             Sort(property, direction);
             IsDirty = true;
@@ -282,7 +281,7 @@ namespace BrariVan.Core.BOM.HelpDesk
             ((List<T>)Items).AddRange(notes);
             if (_sortProperty != null)
             {
-                Sort(typeof(T).GetProperty(_sortProperty), _sortDirection);
+                Sort(_sortProperty, _sortDirection);
             }
         }
 

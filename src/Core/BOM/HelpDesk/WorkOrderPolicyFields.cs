@@ -254,11 +254,10 @@ namespace BrariVan.Core.BOM.HelpDesk
 
         public PolicyQuery GetPolicyQuery()
         {
-            WorkOrderLineItem lineItem = LineItem;
             return WorkOrder.CreatePolicyQuery(
                 RequestorName,
-                lineItem.Department == null ? null : lineItem.Department.Name,
-                lineItem.Location == null ? null : lineItem.Location.Name,
+                _workOrder.LineItemDepartmentName,
+                _workOrder.LineItemLocationName,
                 _workOrder.TypeName,
                 _workOrder.SubTypeName,
                 _workOrder.CategoryName,

@@ -25,8 +25,7 @@ namespace BrariVan.Core.DAO.Administration
                 return new TechnicianCollection();
             }
             List<int> idList = ids.Distinct().ToList();
-            string parameters = String.Join(",", idList.Select((id, i) => "@p" + i));
-            return new TechnicianCollection(Query(session, "WS_NUM IN (" + parameters + ") ORDER BY WS_NUM", idList.Cast<object>().ToArray()));
+            return new TechnicianCollection(Query(session, "WS_NUM IN (" + DatabaseDialectHelper.Parameters(0, idList.Count) + ") ORDER BY WS_NUM", idList.Cast<object>().ToArray()));
         }
 
         /// <summary>The technician with that name (ignoring case); throws ObjectNotFoundException when there is none.</summary>

@@ -41,14 +41,18 @@ namespace BrariVan.Core.DAO.HelpDesk
     {
         public override bool Unlock(DBSession session, T o)
         {
-            EntityMap map = EntityMap.For(typeof(T));
-            if (!CatalogueData.RowExists(session, map.Table, map.Key.Name, (int)map.GetKey(o)))
+            if (base.Unlock(session, o))
             {
-                o.LockedBy = null;
-                o.WasLocked = false;
                 return true;
             }
-            return base.Unlock(session, o);
+            EntityMap map = EntityMap.For(typeof(T));
+            if (CatalogueData.RowExists(session, map.Table, map.Key.Name, (int)map.GetKey(o)))
+            {
+                return false;
+            }
+            o.LockedBy = null;
+            o.WasLocked = false;
+            return true;
         }
 
         /// <summary>

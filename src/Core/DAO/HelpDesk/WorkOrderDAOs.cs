@@ -11,46 +11,37 @@ using BrariVan.Core.DataAccess;
 namespace BrariVan.Core.DAO.HelpDesk
 {
     /// <summary>
-    /// Work orders of the given kinds (TASKS.WorkOrderTypeId): retrieve, save, lock and unlock.
+    /// Work orders of the given kinds (TASKS.WorkOrderTypeId): retrieve, save and delete with their
+    /// notes, attachments and custom fields; lock and unlock as DAOBase does.
     /// </summary>
-    public abstract class WorkOrderDAOBase<T> where T : WorkOrder
+    public abstract class WorkOrderDAOBase<T> : DAOBase<T> where T : WorkOrder
     {
-        private readonly string _entityName;
         private readonly int[] _kinds;
 
-        protected WorkOrderDAOBase(string entityName, params int[] kinds)
+        protected WorkOrderDAOBase(params int[] kinds)
         {
-            _entityName = entityName;
             _kinds = kinds;
         }
 
-        public T Retrieve(DBSession session, object id)
+        public override T Retrieve(DBSession session, object id)
         {
-            return (T)WorkOrderStore.Retrieve(session, id, false, _entityName, _kinds);
-        }
-
-        public T Retrieve(DBSession session, object id, bool obtainLock)
-        {
-            return (T)WorkOrderStore.Retrieve(session, id, obtainLock, _entityName, _kinds);
+            T workOrder = (T)WorkOrderStore.Load(session, id, typeof(T).Name, _kinds);
+            workOrder.LockedBy = session.ReadLockHolder(workOrder);
+            return workOrder;
         }
 
         /// <summary>
         /// Inserts or updates the work order with its notes, attachments and custom fields; a new
         /// work order has its id afterwards.
         /// </summary>
-        public void Persist(DBSession session, T workOrder)
+        public override void Persist(DBSession session, T workOrder)
         {
             WorkOrderStore.Save(session, workOrder);
         }
 
-        public bool Lock(DBSession session, T workOrder)
+        public override void Delete(DBSession session, T workOrder)
         {
-            return WorkOrderStore.Lock(session, workOrder);
-        }
-
-        public bool Unlock(DBSession session, T workOrder)
-        {
-            return WorkOrderStore.Unlock(session, workOrder);
+            WorkOrderStore.Delete(session, workOrder);
         }
 
         /// <summary>
@@ -63,29 +54,24 @@ namespace BrariVan.Core.DAO.HelpDesk
             List<DataRow> rows = WorkOrderStore.FindRows(session, new[] { workOrderId }, _kinds);
             if (rows.Count == 0)
             {
-                throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "{0} ID {1} was not found.", _entityName, workOrderId));
+                throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "{0} ID {1} was not found.", typeof(T).Name, workOrderId));
             }
             return WorkOrderStore.ToInfo(rows[0]);
         }
     }
 
     /// <summary>
-    /// Work orders of one kind, created and deleted through their DAO.
+    /// Work orders of one kind, created through their DAO.
     /// </summary>
     public abstract class WorkOrderKindDAOBase<T> : WorkOrderDAOBase<T> where T : WorkOrder
     {
-        protected WorkOrderKindDAOBase(string entityName, int kind) : base(entityName, kind)
+        protected WorkOrderKindDAOBase(int kind) : base(kind)
         {
         }
 
         public T CreateAndLoad(DBSession session, T workOrder)
         {
             return WorkOrderStore.CreateAndLoad(session, workOrder);
-        }
-
-        public virtual void Delete(DBSession session, T workOrder)
-        {
-            WorkOrderStore.Delete(session, workOrder);
         }
 
         /// <summary>
@@ -95,7 +81,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         protected bool LockById(DBSession session, int id, ref bool wasAlreadyLockedBySelf)
         {
             T workOrder = Retrieve(session, id);
-            bool locked = WorkOrderStore.Lock(session, workOrder);
+            bool locked = Lock(session, workOrder);
             wasAlreadyLockedBySelf = workOrder.WasAlreadyLockedBySelf;
             return locked;
         }
@@ -109,7 +95,7 @@ namespace BrariVan.Core.DAO.HelpDesk
     {
         private static readonly WorkOrderDAO _instance = new WorkOrderDAO();
 
-        private WorkOrderDAO() : base("WorkOrder", WorkOrderStore.IncidentKind, WorkOrderStore.AssignmentKind)
+        private WorkOrderDAO() : base(WorkOrderStore.IncidentKind, WorkOrderStore.AssignmentKind)
         {
         }
 
@@ -148,7 +134,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         public bool Lock(DBSession session, int id, out bool readOnly)
         {
             WorkOrder workOrder = Retrieve(session, id);
-            bool locked = WorkOrderStore.Lock(session, workOrder);
+            bool locked = Lock(session, workOrder);
             readOnly = !locked;
             return locked;
         }
@@ -181,7 +167,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             }
             object[] args = new object[] { WorkOrderStore.AssignmentKind }.Concat(ids.Cast<object>()).ToArray();
             return WorkOrderStore.SelectIds(session,
-                "SELECT PARENTWOID FROM TASKS WHERE WorkOrderTypeId = @p0 AND WOID IN (" + WorkOrderStore.Parameters(1, ids.Count) + ") ORDER BY WOID",
+                "SELECT PARENTWOID FROM TASKS WHERE WorkOrderTypeId = @p0 AND WOID IN (" + DatabaseDialectHelper.Parameters(1, ids.Count) + ") ORDER BY WOID",
                 args);
         }
 
@@ -273,7 +259,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             }
             object[] args = new object[] { childKind }.Concat(parentIds.Cast<object>()).ToArray();
             DataTable table = session.Select(
-                "SELECT WOID, PARENTWOID FROM TASKS WHERE WorkOrderTypeId = @p0 AND PARENTWOID IN (" + WorkOrderStore.Parameters(1, parentIds.Count) + ") ORDER BY WOID",
+                "SELECT WOID, PARENTWOID FROM TASKS WHERE WorkOrderTypeId = @p0 AND PARENTWOID IN (" + DatabaseDialectHelper.Parameters(1, parentIds.Count) + ") ORDER BY WOID",
                 args);
             foreach (DataRow row in table.Rows)
             {
@@ -290,7 +276,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             }
             object[] args = new object[] { lockedBy }.Concat(ids.Cast<object>()).ToArray();
             return WorkOrderStore.SelectIds(session,
-                "SELECT WOID FROM TASKS WHERE " + condition + " AND WOID IN (" + WorkOrderStore.Parameters(1, ids.Count) + ") ORDER BY WOID",
+                "SELECT WOID FROM TASKS WHERE " + condition + " AND WOID IN (" + DatabaseDialectHelper.Parameters(1, ids.Count) + ") ORDER BY WOID",
                 args);
         }
     }
@@ -300,10 +286,10 @@ namespace BrariVan.Core.DAO.HelpDesk
     /// </summary>
     public class IncidentDAO : WorkOrderKindDAOBase<Incident>
     {
-        private const string OpenCondition = "COMPFLAG IS NULL AND COMPLETED IS NULL";
+        internal const string OpenCondition = "COMPFLAG IS NULL AND COMPLETED IS NULL";
         private static readonly IncidentDAO _instance = new IncidentDAO();
 
-        private IncidentDAO() : base("Incident", WorkOrderStore.IncidentKind)
+        private IncidentDAO() : base(WorkOrderStore.IncidentKind)
         {
         }
 
@@ -384,7 +370,7 @@ namespace BrariVan.Core.DAO.HelpDesk
     {
         private static readonly AssignmentDAO _instance = new AssignmentDAO();
 
-        private AssignmentDAO() : base("Assignment", WorkOrderStore.AssignmentKind)
+        private AssignmentDAO() : base(WorkOrderStore.AssignmentKind)
         {
         }
 
@@ -413,10 +399,10 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public AssignmentInfoCollection FindAllInfos(DBSession session, int incidentId)
         {
-            IdCollection ids = WorkOrderStore.SelectIds(session,
-                "SELECT WOID FROM TASKS WHERE PARENTWOID = @p0 AND WorkOrderTypeId = @p1 ORDER BY WOID", incidentId, WorkOrderStore.AssignmentKind);
             AssignmentInfoCollection infos = new AssignmentInfoCollection();
-            foreach (DataRow row in WorkOrderStore.FindRows(session, ids, WorkOrderStore.AssignmentKind))
+            DataTable table = session.Select(WorkOrderStore.InfoRowSelect + " WHERE PARENTWOID = @p0 AND WorkOrderTypeId = @p1 ORDER BY WOID",
+                incidentId, WorkOrderStore.AssignmentKind);
+            foreach (DataRow row in table.Rows)
             {
                 infos.Add((AssignmentInfo)WorkOrderStore.ToInfo(row));
             }
@@ -436,7 +422,7 @@ namespace BrariVan.Core.DAO.HelpDesk
     {
         private static readonly IncidentTemplateDAO _instance = new IncidentTemplateDAO();
 
-        private IncidentTemplateDAO() : base("IncidentTemplate", WorkOrderStore.IncidentTemplateKind)
+        private IncidentTemplateDAO() : base(WorkOrderStore.IncidentTemplateKind)
         {
         }
 
@@ -481,7 +467,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             {
                 object[] args = new object[] { WorkOrderStore.IncidentTemplateKind }.Concat(ids.Cast<object>()).ToArray();
                 templates.AddRange(WorkOrderStore.Find<IncidentTemplate>(session,
-                    "WorkOrderTypeId = @p0 AND WOID IN (" + WorkOrderStore.Parameters(1, ids.Count) + ") ORDER BY WOID", args));
+                    "WorkOrderTypeId = @p0 AND WOID IN (" + DatabaseDialectHelper.Parameters(1, ids.Count) + ") ORDER BY WOID", args));
             }
             return templates;
         }
@@ -515,7 +501,7 @@ namespace BrariVan.Core.DAO.HelpDesk
     {
         private static readonly AssignmentTemplateDAO _instance = new AssignmentTemplateDAO();
 
-        private AssignmentTemplateDAO() : base("AssignmentTemplate", WorkOrderStore.AssignmentTemplateKind)
+        private AssignmentTemplateDAO() : base(WorkOrderStore.AssignmentTemplateKind)
         {
         }
 
@@ -572,7 +558,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         /// </summary>
         public int GetOpenAssignmentTemplateCount(DBSession session, int incidentTemplateId)
         {
-            return IncidentDAO.Count(session, "PARENTWOID = @p0 AND WorkOrderTypeId = @p1 AND COMPFLAG IS NULL AND COMPLETED IS NULL",
+            return IncidentDAO.Count(session, "PARENTWOID = @p0 AND WorkOrderTypeId = @p1 AND " + IncidentDAO.OpenCondition,
                 incidentTemplateId, WorkOrderStore.AssignmentTemplateKind);
         }
     }

@@ -46,7 +46,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             {
                 return new WorkOrderNoteCollection();
             }
-            return Load(session, "TaskNoteId IN (" + WorkOrderStore.Parameters(0, ids.Count) + ")", ids.Cast<object>().ToArray());
+            return Load(session, "TaskNoteId IN (" + DatabaseDialectHelper.Parameters(0, ids.Count) + ")", ids.Cast<object>().ToArray());
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using BrariVan.Core.BOM;
@@ -76,11 +75,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         {
             int workOrderId = ToId(id);
             int? kind = GetKind(session, workOrderId);
-            if (kind == null || !kinds.Contains(kind.Value))
-            {
-                throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "{0} ID {1} was not found.", entityName, workOrderId));
-            }
-            WorkOrder workOrder = (WorkOrder)session.Get(TypeOfKind(kind.Value), workOrderId);
+            WorkOrder workOrder = kind != null && kinds.Contains(kind.Value) ? (WorkOrder)session.Get(TypeOfKind(kind.Value), workOrderId) : null;
             if (workOrder == null)
             {
                 throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "{0} ID {1} was not found.", entityName, workOrderId));
@@ -221,7 +216,7 @@ namespace BrariVan.Core.DAO.HelpDesk
                 session.Save(attachment);
                 keep.Add(attachment.Id);
             }
-            string kept = keep.Count > 2 ? " AND AttachmentId NOT IN (" + Parameters(2, keep.Count - 2) + ")" : String.Empty;
+            string kept = keep.Count > 2 ? " AND AttachmentId NOT IN (" + DatabaseDialectHelper.Parameters(2, keep.Count - 2) + ")" : String.Empty;
             session.Execute("DELETE FROM Attachment WHERE AttachmentOwnerTypeId = @p0 AND AttachmentOwnerId = @p1" + kept, keep.ToArray());
 
             session.Execute("DELETE FROM TaskUserDefinedField WHERE WOID = @p0", workOrder.Id);
@@ -236,6 +231,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             entry.EntryDate = now;
             entry.LoggedBy = session.Credentials == null ? null : session.Credentials.FullName;
             entry.ActivityType = isNew ? WorkOrderAutoLogEntry.Created : WorkOrderAutoLogEntry.Modified;
+            entry.Activity = session.AutoLogActivity == null ? null : session.AutoLogActivity.ToString();
             entry.Description = String.Format(CultureInfo.InvariantCulture, "{0} {1} {2}.", workOrder.GetType().Name, workOrder.Id, isNew ? "created" : "modified");
             session.Save(entry);
             session.Detach(entry);
@@ -280,46 +276,9 @@ namespace BrariVan.Core.DAO.HelpDesk
         }
 
         /// <summary>
-        /// Locks the work order for the session's lock owner (rules of DAO locking: on success
-        /// WasLocked, and WasAlreadyLockedBySelf when the owner held it already; on failure
-        /// LockedBy is the holder).
+        /// The TASKS columns ToInfo reads: id, kind, summary and parent.
         /// </summary>
-        internal static bool Lock(DBSession session, WorkOrder workOrder)
-        {
-            string owner = session.LockOwner;
-            object before = session.Scalar("SELECT LOCKEDBY FROM TASKS WHERE WOID = @p0", workOrder.Id);
-            string holder;
-            bool locked = session.TryLock(workOrder, owner, out holder);
-            workOrder.WasLocked = locked;
-            workOrder.WasAlreadyLockedBySelf = locked && owner == (before as string);
-            return locked;
-        }
-
-        internal static bool Unlock(DBSession session, WorkOrder workOrder)
-        {
-            bool unlocked = session.Unlock(workOrder, session.LockOwner);
-            if (unlocked)
-            {
-                workOrder.WasLocked = false;
-                workOrder.WasAlreadyLockedBySelf = false;
-            }
-            return unlocked;
-        }
-
-        internal static WorkOrder Retrieve(DBSession session, object id, bool obtainLock, string entityName, params int[] kinds)
-        {
-            WorkOrder workOrder = Load(session, id, entityName, kinds);
-            if (obtainLock)
-            {
-                Lock(session, workOrder);
-            }
-            else
-            {
-                object holder = session.Scalar("SELECT LOCKEDBY FROM TASKS WHERE WOID = @p0", workOrder.Id);
-                workOrder.LockedBy = holder as string;
-            }
-            return workOrder;
-        }
+        internal const string InfoRowSelect = "SELECT WOID, WorkOrderTypeId, SUMMARY, PARENTWOID FROM TASKS";
 
         /// <summary>
         /// The ids among ids that have a row of one of the kinds, with their kind, summary and
@@ -334,7 +293,7 @@ namespace BrariVan.Core.DAO.HelpDesk
                 return rows;
             }
             DataTable table = session.Select(
-                "SELECT WOID, WorkOrderTypeId, SUMMARY, PARENTWOID, TEMPLATENAME FROM TASKS WHERE WOID IN (" + Parameters(0, idList.Count) + ")",
+                InfoRowSelect + " WHERE WOID IN (" + DatabaseDialectHelper.Parameters(0, idList.Count) + ")",
                 idList.Cast<object>().ToArray());
             Dictionary<int, DataRow> byId = new Dictionary<int, DataRow>();
             foreach (DataRow row in table.Rows)
@@ -372,14 +331,6 @@ namespace BrariVan.Core.DAO.HelpDesk
             info.Id = Convert.ToInt32(row[0], CultureInfo.InvariantCulture);
             info.Summary = row[2] as string;
             return info;
-        }
-
-        /// <summary>
-        /// "@pN, @pN+1, ..." for count parameters starting at first.
-        /// </summary>
-        internal static string Parameters(int first, int count)
-        {
-            return String.Join(", ", Enumerable.Range(first, count).Select(i => "@p" + i.ToString(CultureInfo.InvariantCulture)));
         }
 
         internal static IdCollection SelectIds(DBSession session, string sql, params object[] args)
@@ -432,24 +383,12 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         private static void AppendColumns(StringBuilder state, object entity)
         {
-            foreach (PropertyInfo property in entity.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (ColumnMap column in EntityMap.For(entity.GetType()).Columns)
             {
-                ColumnAttribute column = property.GetCustomAttribute<ColumnAttribute>(true);
-                if (column == null || column.Lock || property.GetIndexParameters().Length > 0)
+                if (!column.IsLock)
                 {
-                    continue;
+                    state.Append(column.Name).Append('=').Append(Convert.ToString(column.GetDbValue(entity), CultureInfo.InvariantCulture)).Append(';');
                 }
-                object value = property.GetValue(entity, null);
-                state.Append(column.Name).Append('=');
-                if (value is DateTime)
-                {
-                    state.Append(((DateTime)value).Ticks.ToString(CultureInfo.InvariantCulture));
-                }
-                else if (value != null)
-                {
-                    state.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
-                }
-                state.Append(';');
             }
         }
 

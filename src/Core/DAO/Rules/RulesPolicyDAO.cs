@@ -47,7 +47,7 @@ namespace BrariVan.Core.DAO.Rules
 
         internal List<RulesPolicy> FindByContext(DBSession dbSession, string context)
         {
-            return Load(dbSession, "CONTEXT = @p0", context);
+            return FindByContext<RulesPolicy>(dbSession, context, null);
         }
 
         internal List<T> FindByContext<T>(DBSession dbSession, string context, string where, params object[] args) where T : RulesPolicy
@@ -86,8 +86,7 @@ namespace BrariVan.Core.DAO.Rules
             object[] values = GetColumnValues(policy);
             if (policy.Id == 0)
             {
-                string parameters = String.Join(", ", PolicyColumns.Select((c, i) => "@p" + i));
-                dbSession.Execute("INSERT INTO RulesPolicy (" + String.Join(", ", PolicyColumns) + ") VALUES (" + parameters + ")", values);
+                dbSession.Execute("INSERT INTO RulesPolicy (" + String.Join(", ", PolicyColumns) + ") VALUES (" + DatabaseDialectHelper.Parameters(0, PolicyColumns.Length) + ")", values);
                 policy.Id = LastInsertId(dbSession);
             }
             else
@@ -108,7 +107,7 @@ namespace BrariVan.Core.DAO.Rules
                 rule.Id = LastInsertId(dbSession);
                 foreach (RuleProperty property in rule.Properties)
                 {
-                    dbSession.Execute("INSERT INTO RuleProperty (RuleId, NAME, VALUE) VALUES (@p0, @p1, @p2)", rule.Id, property.Name, DbValue(property.Value));
+                    dbSession.Execute("INSERT INTO RuleProperty (RuleId, NAME, VALUE) VALUES (@p0, @p1, @p2)", rule.Id, property.Name, property.Value);
                 }
                 foreach (RuleAction action in rule.Actions)
                 {
@@ -207,13 +206,13 @@ namespace BrariVan.Core.DAO.Rules
                 policy.IsEnabled ? 1 : 0,
                 emailRequestPolicy != null && emailRequestPolicy.IsDefault ? 1 : 0,
                 SerializeCriteria(policy.MatchCriteria),
-                DbValue(lifecyclePolicy != null && lifecyclePolicy.ServiceLevelAgreement != null ? (object)lifecyclePolicy.ServiceLevelAgreement.Id : null),
-                DbValue(lifecyclePolicy != null ? FromTimeSpan(lifecyclePolicy.RequiredTimeToResolution, WorkOrderLifecyclePolicy.RequiredTimeToResolutionNotDefined) : null),
-                DbValue(lifecyclePolicy != null ? FromTimeSpan(lifecyclePolicy.ExpectedTimeToResolution, WorkOrderLifecyclePolicy.ExpectedTimeToResolutionNotDefined) : null),
+                lifecyclePolicy != null && lifecyclePolicy.ServiceLevelAgreement != null ? (object)lifecyclePolicy.ServiceLevelAgreement.Id : null,
+                lifecyclePolicy != null ? FromTimeSpan(lifecyclePolicy.RequiredTimeToResolution, WorkOrderLifecyclePolicy.RequiredTimeToResolutionNotDefined) : null,
+                lifecyclePolicy != null ? FromTimeSpan(lifecyclePolicy.ExpectedTimeToResolution, WorkOrderLifecyclePolicy.ExpectedTimeToResolutionNotDefined) : null,
                 lifecyclePolicy != null && lifecyclePolicy.ShouldObeyOperatingSchedule ? 1 : 0,
-                DbValue(skillRoutingPolicy != null ? skillRoutingPolicy.TechnicianId : null),
-                DbValue(emailRequestPolicy != null ? emailRequestPolicy.TemplateId : null),
-                DbValue(emailRequestPolicy != null ? emailRequestPolicy.AssignedTechnicianId : null),
+                skillRoutingPolicy != null ? skillRoutingPolicy.TechnicianId : null,
+                emailRequestPolicy != null ? emailRequestPolicy.TemplateId : null,
+                emailRequestPolicy != null ? emailRequestPolicy.AssignedTechnicianId : null,
                 emailRequestPolicy != null && emailRequestPolicy.SendAutoResponse ? 1 : 0,
                 emailRequestPolicy != null && emailRequestPolicy.UseToAddressForNotifications ? 1 : 0
             };
@@ -297,11 +296,6 @@ namespace BrariVan.Core.DAO.Rules
         private static int LastInsertId(DBSession dbSession)
         {
             return Convert.ToInt32(dbSession.Scalar("SELECT last_insert_rowid()"), CultureInfo.InvariantCulture);
-        }
-
-        private static object DbValue(object value)
-        {
-            return value ?? DBNull.Value;
         }
 
         private static int? ToInt(object value)
