@@ -3,7 +3,6 @@ using BrariVan.Core.BOM.HelpDesk;
 using BrariVan.Core.Credential;
 using BrariVan.Core.DataAccess;
 using BrariVan.Core.Security;
-using BrariVan.Utility.Encryption;
 using Xunit;
 
 namespace HelpDesk.Tests
@@ -119,12 +118,7 @@ namespace HelpDesk.Tests
         [Fact]
         public void DeletingATypeNeedsAdministratorSecurity()
         {
-            using (DBSession session = Session())
-            {
-                session.Execute("INSERT INTO SECUSER (LOGINNAME, FULLNAME, PASSWORDHASH) VALUES ('clerk', 'Clerk', @p0)", PasswordEncryptor.Hash("pw"));
-                session.Execute("INSERT INTO SECRIGHT (PRINCIPALNAME, OPERATION) VALUES ('clerk', 'ModifyWorkOrder')");
-            }
-            SecurityCredentials clerk = SignIn("clerk", "pw");
+            SecurityCredentials clerk = AddUser("clerk", "ModifyWorkOrder");
             using (BrariVan.Business.HelpDesk.HelpDesk helpDesk = HelpDesk(clerk))
             using (DBSession session = Session(clerk))
             {

@@ -18,15 +18,6 @@ namespace HelpDesk.Tests
     /// </summary>
     public class DataAccessTests : TestDatabase
     {
-        private SecurityCredentials AddUser(string loginName)
-        {
-            using (DBSession session = Session())
-            {
-                session.Execute("INSERT INTO SECUSER (LOGINNAME, FULLNAME, PASSWORDHASH) VALUES (@p0, @p0, @p1)", loginName, PasswordEncryptor.Hash("secret"));
-            }
-            return SignIn(loginName, "secret");
-        }
-
         [Fact]
         public void ChildSessionChangesCommitAndRollBackWithTheParent()
         {

@@ -6,7 +6,6 @@ using BrariVan.Core.BOM.HelpDesk;
 using BrariVan.Core.Credential;
 using BrariVan.Core.DataAccess;
 using BrariVan.Core.Security;
-using BrariVan.Utility.Encryption;
 using Xunit;
 using HD = BrariVan.Business.HelpDesk.HelpDesk;
 
@@ -37,20 +36,6 @@ namespace HelpDesk.Tests
         private static object Scalar(DBSession session, string sql, params object[] args)
         {
             return session.Scalar(sql, args);
-        }
-
-        private SecurityCredentials AddUser(string loginName, params string[] rights)
-        {
-            using (DBSession session = Session())
-            {
-                session.Execute("INSERT INTO SECUSER (LOGINNAME, FULLNAME, PASSWORDHASH, ISADMINISTRATOR) VALUES (@p0, @p0, @p1, 0)",
-                    loginName, PasswordEncryptor.Hash("secret"));
-                foreach (string right in rights)
-                {
-                    session.Execute("INSERT INTO SECRIGHT (PRINCIPALNAME, ISCOMPONENT, OPERATION, PERMISSION) VALUES (@p0, 0, @p1, 0)", loginName, right);
-                }
-            }
-            return SignIn(loginName, "secret");
         }
 
         [Fact]

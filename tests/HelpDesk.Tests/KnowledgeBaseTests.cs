@@ -10,7 +10,6 @@ using BrariVan.Core.FileStorage;
 using BrariVan.Core.Search;
 using BrariVan.Core.Security;
 using BrariVan.Stubs.KnowledgeBase;
-using BrariVan.Utility.Encryption;
 using Xunit;
 
 namespace HelpDesk.Tests
@@ -67,11 +66,7 @@ namespace HelpDesk.Tests
         [Fact]
         public void DeletingTopicsInBatchNeedsDeleteTopic()
         {
-            using (DBSession session = Session())
-            {
-                session.Execute("INSERT INTO SECUSER (LOGINNAME, FULLNAME, PASSWORDHASH) VALUES ('clerk', 'Clerk', @p0)", PasswordEncryptor.Hash("pw"));
-            }
-            SecurityCredentials clerk = SignIn("clerk", "pw");
+            SecurityCredentials clerk = AddUser("clerk");
             using (BrariVan.Business.HelpDesk.HelpDesk helpDesk = HelpDesk(clerk))
             using (DBSession session = Session(clerk))
             {

@@ -26,20 +26,6 @@ namespace HelpDesk.Tests
     {
         private static readonly TechnicianInfo Admin = new TechnicianInfo("Administrator", "admin");
 
-        /// <summary>A login with the given rights only (table SECUSER, SECRIGHT).</summary>
-        private SecurityCredentials AddUser(string loginName, params string[] rights)
-        {
-            using (DBSession session = Session())
-            {
-                session.Execute("INSERT OR IGNORE INTO SECUSER (LOGINNAME, FULLNAME, PASSWORDHASH) VALUES (@p0, @p0, @p1)", loginName, PasswordEncryptor.Hash("secret"));
-                foreach (string right in rights)
-                {
-                    session.Execute("INSERT INTO SECRIGHT (PRINCIPALNAME, ISCOMPONENT, OPERATION, PERMISSION) VALUES (@p0, 0, @p1, 0)", loginName, right);
-                }
-            }
-            return SignIn(loginName, "secret");
-        }
-
         private static Incident NewIncident(HD helpDesk, DBSession session)
         {
             Incident incident = (Incident)helpDesk.BuildWorkOrder(new Incident(), Admin);

@@ -5,6 +5,7 @@ using BrariVan.Core.Configuration;
 using BrariVan.Core.Credential;
 using BrariVan.Core.DataAccess;
 using BrariVan.Core.Security;
+using BrariVan.Utility.Encryption;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -39,6 +40,20 @@ namespace HelpDesk.Tests
             {
                 return security.Authenticate(loginName, password);
             }
+        }
+
+        /// <summary>Signs in a new login (password "secret") that holds the given rights only (tables SECUSER, SECRIGHT).</summary>
+        public SecurityCredentials AddUser(string loginName, params string[] rights)
+        {
+            using (DBSession session = Session())
+            {
+                session.Execute("INSERT OR IGNORE INTO SECUSER (LOGINNAME, FULLNAME, PASSWORDHASH) VALUES (@p0, @p0, @p1)", loginName, PasswordEncryptor.Hash("secret"));
+                foreach (string right in rights)
+                {
+                    session.Execute("INSERT INTO SECRIGHT (PRINCIPALNAME, ISCOMPONENT, OPERATION, PERMISSION) VALUES (@p0, 0, @p1, 0)", loginName, right);
+                }
+            }
+            return SignIn(loginName, "secret");
         }
 
         public BrariVan.Business.HelpDesk.HelpDesk HelpDesk(SecurityCredentials credentials = null)
