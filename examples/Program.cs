@@ -22,26 +22,36 @@ namespace BrariVan.Example
             }
 
             using (HelpDesk helpDesk = HelpDeskFactory.GetInstance(credentials))
-            using (DBSession session = DBSession.OpenNew(credentials))
-            using (session.Connect())
             {
-                TechnicianInfo technician = new TechnicianInfo(credentials.FullName);
-                Incident incident = (Incident)helpDesk.BuildWorkOrder(new Incident(), technician);
-                incident.Summary = "The printer on the second floor does not print";
-                helpDesk.PersistWorkOrder(session, incident);
-
-                incident = helpDesk.GetIncident(session, incident.Id, true);
-                incident.AddNote(new TechnicianWorkOrderNote(credentials.PrincipalName) { Text = "Replaced the toner." });
-                helpDesk.PersistWorkOrder(session, incident);
-
-                helpDesk.CloseIncident(session, incident.Id, helpDesk.GetClosedWorkOrderStatus(session), DateTime.Now, technician, null);
-
-                Incident closed = helpDesk.GetIncident(session, incident.Id);
-                Console.WriteLine("Incident {0}: {1}", closed.Id, closed.Summary);
-                Console.WriteLine("Status: {0}", closed.Status.Name);
-                foreach (WorkOrderNote note in closed.TechnicianNotes)
+                int incidentId;
+                using (DBSession session = DBSession.OpenNew(credentials))
+                using (session.Connect())
                 {
-                    Console.WriteLine("Note by {0}: {1}", note.CreatedBy, note.Text);
+                    TechnicianInfo technician = new TechnicianInfo(credentials.FullName);
+                    Incident incident = (Incident)helpDesk.BuildWorkOrder(new Incident(), technician);
+                    incident.Summary = "The printer on the second floor does not print";
+                    helpDesk.PersistWorkOrder(session, incident);
+
+                    incident = helpDesk.GetIncident(session, incident.Id, true);
+                    incident.AddNote(new TechnicianWorkOrderNote(credentials.PrincipalName) { Text = "Replaced the toner." });
+                    helpDesk.PersistWorkOrder(session, incident);
+
+                    helpDesk.CloseIncident(session, incident.Id, helpDesk.GetClosedWorkOrderStatus(session), DateTime.Now, technician, null);
+                    session.SaveChanges();
+                    incidentId = incident.Id;
+                }
+
+                // What was stored, read back in a new session.
+                using (DBSession session = DBSession.OpenNew(credentials))
+                using (session.Connect())
+                {
+                    Incident closed = helpDesk.GetIncident(session, incidentId);
+                    Console.WriteLine("Incident {0}: {1}", closed.Id, closed.Summary);
+                    Console.WriteLine("Status: {0}", closed.Status.Name);
+                    foreach (WorkOrderNote note in closed.TechnicianNotes)
+                    {
+                        Console.WriteLine("Note by {0}: {1}", note.CreatedBy, note.Text);
+                    }
                 }
             }
         }
