@@ -338,7 +338,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl {
 
             // An assignment with no technician returns early and leaves its rate and charge
             // untouched.
-            if (workOrderPolicyFields is Assignment && workOrderPolicyFields.AssignedTechnician == null) {
+            if (workOrderPolicyFields.WorkOrderType == typeof(Assignment) && workOrderPolicyFields.AssignedTechnician == null) {
                 Log.Warn("Could not calculate billing for Assignment #{0} because no technician has been assigned.", workOrderPolicyFields.WorkOrderId);
                 return;
             }

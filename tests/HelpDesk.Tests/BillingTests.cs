@@ -89,6 +89,22 @@ namespace HelpDesk.Tests
         }
 
         [Fact]
+        public void AssignmentWithoutTechnicianKeepsItsBilling() => Run((helpDesk, session) =>
+        {
+            Incident incident = (Incident)helpDesk.BuildWorkOrder(new Incident(), Technician(session, "Ann", 12));
+            helpDesk.PersistWorkOrder(session, incident);
+            Assignment assignment = (Assignment)helpDesk.BuildWorkOrder(helpDesk.BuildAssignment(incident), new TechnicianInfo("Ann"));
+            assignment.Invoice.LineItems[0].Hours = 3;
+            helpDesk.HandleAssignmentBillingChanged(session, assignment);
+            Assert.Equal(36, assignment.Invoice.LineItems[0].Charge);
+
+            assignment.AssignedTechnician = null;
+            helpDesk.HandleAssignmentBillingChanged(session, assignment);
+            Assert.Equal(12, assignment.Invoice.LineItems[0].Rate);
+            Assert.Equal(36, assignment.Invoice.LineItems[0].Charge);
+        });
+
+        [Fact]
         public void MasterScheduleGivesOperatingDaysHoursAndHolidays() => Run((helpDesk, session) =>
         {
             OperatingSchedule schedule = helpDesk.GetMasterSchedule(session);

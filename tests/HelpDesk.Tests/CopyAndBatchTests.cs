@@ -96,6 +96,21 @@ namespace HelpDesk.Tests
         });
 
         [Fact]
+        public void CopiesKeepTheStateOfSentMessageNotes() => Run((helpDesk, session) =>
+        {
+            Incident incident = Saved(helpDesk, session, new Incident());
+            incident.AddNote(new EmailMessageWorkOrderNote("admin") { ToAddress = "ann@example.com", Text = "On it", MessageNoteState = MessageNoteState.Sent });
+            helpDesk.PersistWorkOrder(session, incident);
+
+            IdCollection ids;
+            CopyWorkOrderResult result;
+            Assert.True(helpDesk.TryCopyWorkOrder(session, incident.Id, 2, false, false, out ids, out result));
+            session.SaveChanges();
+            Assert.Empty(helpDesk.GetQueuedMessageNotes(session));
+            Assert.All(ids, id => Assert.Equal(MessageNoteState.Sent, helpDesk.GetIncident(session, id).MessageNotes.Single().MessageNoteState));
+        });
+
+        [Fact]
         public void CopyIsRefusedOutsideTheRangeOrWhenTheSourceIsLockedElsewhere() => Run((helpDesk, session) =>
         {
             Incident incident = Saved(helpDesk, session, new Incident());

@@ -223,6 +223,8 @@ namespace BrariVan.Core.BOM.HelpDesk
         {
             base.CopyContentTo(target);
             EmailMessageWorkOrderNote note = (EmailMessageWorkOrderNote)target;
+            note.MessageNoteState = MessageNoteState;
+            note.MessageSentDate = MessageSentDate;
             note.RecipientType = RecipientType;
             note.IsTextMessage = IsTextMessage;
             note.ToAddress = ToAddress;
