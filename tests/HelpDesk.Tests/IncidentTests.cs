@@ -287,6 +287,71 @@ namespace HelpDesk.Tests
         }
 
         [Fact]
+        public void AssignToIncidentStoresEveryIncidentUnderTheParent()
+        {
+            int parentId;
+            IdCollection ids;
+            using (HD helpDesk = HelpDesk())
+            using (DBSession session = Session())
+            {
+                parentId = NewIncident(helpDesk, session, "Main incident").Id;
+                ids = new IdCollection(new[] { NewIncident(helpDesk, session, "C").Id, NewIncident(helpDesk, session, "D").Id });
+                helpDesk.AssignToIncident(session, ids, parentId, Admin);
+                session.SaveChanges();
+            }
+            using (DBSession session = Session())
+            {
+                Assert.All(ids, id => Assert.Equal((long)parentId, Scalar(session, "SELECT PARENTWOID FROM TASKS WHERE WOID = @p0", id)));
+            }
+        }
+
+        [Fact]
+        public void SaveRolledBackForALockedParentIsWrittenOnRetry()
+        {
+            using (HD helpDesk = HelpDesk())
+            using (DBSession session = Session())
+            {
+                Incident incident = NewIncident(helpDesk, session, "Parent", 1);
+                Assignment assignment = helpDesk.GetAssignment(session, helpDesk.FindAllAssignments(session, incident.Id)[0].Id, true);
+                session.Execute("UPDATE TASKS SET LOCKEDBY = 'someone@elsewhere' WHERE WOID = @p0", incident.Id);
+                assignment.Summary = "Two hours";
+                assignment.Invoice.LineItems[0].Hours = 2;
+                session.BeginTransaction();
+                Assert.Throws<WorkOrderLockingException>(() => helpDesk.PersistWorkOrder(session, assignment));
+                session.RollbackTransaction();
+
+                session.Execute("UPDATE TASKS SET LOCKEDBY = NULL WHERE WOID = @p0", incident.Id);
+                helpDesk.PersistWorkOrder(session, assignment);
+                session.SaveChanges();
+                Assert.Equal(2.0, Scalar(session, "SELECT HOURS FROM TASKS WHERE WOID = @p0 AND SUMMARY = 'Two hours'", assignment.Id));
+            }
+        }
+
+        [Fact]
+        public void ReadingAWorkOrderWithSortedNotesChangesNothing()
+        {
+            int incidentId;
+            using (HD helpDesk = HelpDesk())
+            using (DBSession session = Session())
+            {
+                Incident incident = NewIncident(helpDesk, session, "Notes");
+                incident.AddNote(new TechnicianWorkOrderNote("admin") { Text = "First", CreatedDate = DateTime.Now.AddHours(-1) });
+                incident.AddNote(new TechnicianWorkOrderNote("admin") { Text = "Second", CreatedDate = DateTime.Now });
+                helpDesk.PersistWorkOrder(session, incident);
+                session.SaveChanges();
+                incidentId = incident.Id;
+            }
+            using (HD helpDesk = HelpDesk())
+            using (DBSession session = Session())
+            {
+                long entries = (long)Scalar(session, "SELECT COUNT(*) FROM WorkOrderAutoLogEntry");
+                helpDesk.GetWorkOrder(session, incidentId);
+                session.SaveChanges();
+                Assert.Equal(entries, Scalar(session, "SELECT COUNT(*) FROM WorkOrderAutoLogEntry"));
+            }
+        }
+
+        [Fact]
         public void DeleteAnAssignmentAndAnIncident()
         {
             using (HD helpDesk = HelpDesk())

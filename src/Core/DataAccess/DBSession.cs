@@ -34,6 +34,7 @@ namespace BrariVan.Core.DataAccess
         private SqliteTransaction _transaction;
         private int _transactionDepth;
         private int _totalConnects;
+        private readonly List<Action> _rollbackActions = new List<Action>();
 
         // Transactions open on this thread, and what waits for the last of them to end.
         [ThreadStatic] private static int _threadTransactions;
@@ -167,7 +168,8 @@ namespace BrariVan.Core.DataAccess
             root.EndTransaction();
         }
 
-        /// <summary>Rolls back the whole transaction; no-op when none is open.</summary>
+        /// <summary>Rolls back the whole transaction; no-op when none is open. What was written in it counts as
+        /// unsaved again.</summary>
         public void RollbackTransaction()
         {
             DBSession root = _root;
@@ -175,6 +177,7 @@ namespace BrariVan.Core.DataAccess
             {
                 return;
             }
+            List<Action> undo = root._rollbackActions.ToList();
             try
             {
                 root._transaction.Rollback();
@@ -182,6 +185,16 @@ namespace BrariVan.Core.DataAccess
             finally
             {
                 root.EndTransaction();
+            }
+            undo.ForEach(action => action());
+        }
+
+        /// <summary>Runs undo when the open transaction is rolled back (nothing when none is open).</summary>
+        internal void OnRollback(Action undo)
+        {
+            if (_root._transaction != null)
+            {
+                _root._rollbackActions.Add(undo);
             }
         }
 
@@ -251,6 +264,7 @@ namespace BrariVan.Core.DataAccess
             SqliteTransaction transaction = _transaction;
             _transaction = null;
             _transactionDepth = 0;
+            _rollbackActions.Clear();
             transaction.Dispose();
             if (_threadTransactions > 0 && --_threadTransactions == 0 && _afterThreadTransactions != null)
             {
@@ -493,6 +507,7 @@ namespace BrariVan.Core.DataAccess
                 Insert(entity, map, key != 0);
             }
             Track(entity, map, map.Snapshot(entity));
+            OnRollback(() => Unsaved(entity));
         }
 
         public void Remove(object entity)
@@ -653,18 +668,29 @@ namespace BrariVan.Core.DataAccess
                 saver(this, entity);
                 return;
             }
-            if (entry.Map.GetKey(entity) == 0)
+            if (entry.Map.GetKey(entity) == 0 || entry.Snapshot == null)
             {
                 Save(entity);
                 return;
             }
             Dictionary<string, object> current = entry.Map.Snapshot(entity);
-            List<ColumnMap> changed = entry.Map.Columns.Where(c => entry.Snapshot == null || !SameValue(entry.Snapshot[c.Name], current[c.Name])).ToList();
+            List<ColumnMap> changed = entry.Map.Columns.Where(c => !SameValue(entry.Snapshot[c.Name], current[c.Name])).ToList();
             if (changed.Count > 0)
             {
                 Update(entity, entry.Map, changed);
+                OnRollback(() => Unsaved(entity));
             }
             entry.Snapshot = current;
+        }
+
+        /// <summary>After a rollback: the object's row is written whole (inserted when missing) at the next flush.</summary>
+        private void Unsaved(object entity)
+        {
+            Entry entry;
+            if (_byEntity.TryGetValue(entity, out entry))
+            {
+                entry.Snapshot = null;
+            }
         }
 
         private static bool SameValue(object a, object b)
@@ -778,27 +804,52 @@ namespace BrariVan.Core.DataAccess
             _byKey.Clear();
         }
 
-        /// <summary>Forgets, in the whole session tree, tracked objects of the type or stored in its table
-        /// (after raw SQL changed their rows).</summary>
-        internal void Evict(Type entityType)
+        /// <summary>Runs raw SQL (UPDATE/DELETE); in the whole session tree, the tracked objects of entityType or
+        /// stored in its table whose rows it changed or deleted are forgotten, so that no later flush writes their
+        /// stale state over the change. The others stay tracked with their pending changes.</summary>
+        internal int ExecuteAndEvict(string sql, Type entityType)
         {
             EntityMap map = EntityMap.Find(entityType);
-            Evict(_root, entityType, map == null ? null : map.Table);
+            List<Tuple<DBSession, Entry, object[]>> tracked = new List<Tuple<DBSession, Entry, object[]>>();
+            Collect(_root, entityType, map == null ? null : map.Table, tracked);
+            int changed = Execute(sql);
+            foreach (Tuple<DBSession, Entry, object[]> item in tracked)
+            {
+                object[] row = RowOf(item.Item2);
+                if (row == null || !row.SequenceEqual(item.Item3, EqualityComparer<object>.Create((a, b) => SameValue(a, b))))
+                {
+                    item.Item1.Untrack(item.Item2.Entity);
+                }
+            }
+            return changed;
         }
 
-        private static void Evict(DBSession session, Type entityType, string table)
+        private static void Collect(DBSession session, Type entityType, string table, List<Tuple<DBSession, Entry, object[]>> tracked)
         {
-            foreach (Entry entry in session._entries.ToList())
+            foreach (Entry entry in session._entries)
             {
                 if (entityType.IsInstanceOfType(entry.Entity) || (table != null && String.Equals(entry.Map.Table, table, StringComparison.OrdinalIgnoreCase)))
                 {
-                    session.Untrack(entry.Entity);
+                    object[] row = session.RowOf(entry);
+                    if (row != null)
+                    {
+                        tracked.Add(Tuple.Create(session, entry, row));
+                    }
                 }
             }
             foreach (DBSession child in session._childSessions)
             {
-                Evict(child, entityType, table);
+                Collect(child, entityType, table, tracked);
             }
+        }
+
+        /// <summary>The object's row as stored now; null when there is none.</summary>
+        private object[] RowOf(Entry entry)
+        {
+            string[] names;
+            string[] declaredTypes;
+            List<object[]> rows = Read("SELECT * FROM " + entry.Map.Table + " WHERE " + entry.Map.Key.Name + " = @p0", new object[] { entry.Map.GetKey(entry.Entity) }, out names, out declaredTypes);
+            return rows.Count == 0 ? null : rows[0];
         }
 
         #endregion

@@ -14,15 +14,11 @@ namespace BrariVan.Core.DataAccess
     public class DataAccess : IDisposable
     {
         /// <summary>Runs one UPDATE/DELETE; returns the rows it changed. Tracked objects of entityType (or of its
-        /// table) are evicted so that no later flush writes their stale state over the change.</summary>
+        /// table) whose rows it changed or deleted are evicted, so that no later flush writes their stale state over
+        /// the change.</summary>
         public int BatchUpdate(DBSession session, string sql, Type entityType)
         {
-            int changed = session.Execute(sql);
-            if (entityType != null)
-            {
-                session.Evict(entityType);
-            }
-            return changed;
+            return entityType == null ? session.Execute(sql) : session.ExecuteAndEvict(sql, entityType);
         }
 
         /// <summary>One table named tableName whose rows are BrariVanDataRow; whole numbers are Int32.</summary>
@@ -65,7 +61,9 @@ namespace BrariVan.Core.DataAccess
             }
             if (pageSize > 0)
             {
-                where += " LIMIT " + pageSize.ToString(CultureInfo.InvariantCulture) + " OFFSET " + ((long)(Math.Max(pageNumber, 1) - 1) * pageSize).ToString(CultureInfo.InvariantCulture);
+                where += " LIMIT " + DatabaseDialectHelper.Parameters(args.Count, 1) + " OFFSET " + DatabaseDialectHelper.Parameters(args.Count + 1, 1);
+                args.Add(pageSize);
+                args.Add((long)(Math.Max(pageNumber, 1) - 1) * pageSize);
             }
             return new ArrayList(session.Load(type, map, where, args.ToArray()));
         }

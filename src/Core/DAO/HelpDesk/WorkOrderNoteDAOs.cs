@@ -105,7 +105,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         public TCategory Retrieve(DBSession session, object id)
         {
             int categoryId = WorkOrderStore.ToId(id);
-            TCategory category = session.Query<TCategory>(KindCondition() + " AND WorkOrderNoteCategoryId = @p0", categoryId).FirstOrDefault();
+            TCategory category = session.Query<TCategory>(KindCondition() + " AND WorkOrderNoteCategoryId = @p1", NoteType(), categoryId).FirstOrDefault();
             if (category == null)
             {
                 throw new ObjectNotFoundException(String.Format(CultureInfo.InvariantCulture, "{0} ID {1} was not found.", typeof(TCategory).Name, categoryId));
@@ -127,14 +127,14 @@ namespace BrariVan.Core.DAO.HelpDesk
         public TCollection GetAll(DBSession session)
         {
             TCollection categories = new TCollection();
-            categories.AddRange(session.Query<TCategory>(KindCondition() + " ORDER BY NAME, WorkOrderNoteCategoryId"));
+            categories.AddRange(session.Query<TCategory>(KindCondition() + " ORDER BY NAME, WorkOrderNoteCategoryId", NoteType()));
             return categories;
         }
 
         protected TCollection FindByName(DBSession session, string name)
         {
             TCollection categories = new TCollection();
-            categories.AddRange(session.Query<TCategory>(KindCondition() + " AND NAME = @p0 COLLATE NOCASE ORDER BY WorkOrderNoteCategoryId", name));
+            categories.AddRange(session.Query<TCategory>(KindCondition() + " AND NAME = @p1 COLLATE NOCASE ORDER BY WorkOrderNoteCategoryId", NoteType(), name));
             return categories;
         }
 
@@ -147,9 +147,17 @@ namespace BrariVan.Core.DAO.HelpDesk
             session.Remove(category);
         }
 
+        /// <summary>
+        /// The categories of this kind: NOTETYPE is parameter @p0 (every kind for WorkOrderNoteCategory).
+        /// </summary>
         private static string KindCondition()
         {
-            return typeof(TCategory) == typeof(WorkOrderNoteCategory) ? "1 = 1" : "NOTETYPE = " + new TCategory().NoteType.ToString(CultureInfo.InvariantCulture);
+            return typeof(TCategory) == typeof(WorkOrderNoteCategory) ? "1 = 1" : "NOTETYPE = @p0";
+        }
+
+        private static int NoteType()
+        {
+            return new TCategory().NoteType;
         }
     }
 

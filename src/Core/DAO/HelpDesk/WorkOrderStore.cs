@@ -25,7 +25,7 @@ namespace BrariVan.Core.DAO.HelpDesk
         internal const int AssignmentTemplateKind = 3;
 
         // The state each work order was last loaded or saved with, so unchanged work orders are
-        // not written again by SaveChanges.
+        // not written again by SaveChanges (null: loaded, but its save was rolled back).
         private static readonly ConditionalWeakTable<WorkOrder, string> SavedStates = new ConditionalWeakTable<WorkOrder, string>();
 
         static WorkOrderStore()
@@ -237,6 +237,8 @@ namespace BrariVan.Core.DAO.HelpDesk
             session.Detach(entry);
 
             SavedStates.AddOrUpdate(workOrder, GetState(workOrder));
+            // Rolled back: loaded still, but no longer saved.
+            session.OnRollback(() => SavedStates.AddOrUpdate(workOrder, null));
         }
 
         /// <summary>
@@ -357,17 +359,17 @@ namespace BrariVan.Core.DAO.HelpDesk
         }
 
         /// <summary>
-        /// Everything Save writes, as text: the mapped columns of the work order, its notes and
-        /// attachments, and the custom fields.
+        /// Everything Save writes, as text: the mapped columns of the work order, its notes (in a
+        /// fixed order, so sorting them for display is no change) and attachments, and the custom
+        /// fields.
         /// </summary>
         private static string GetState(WorkOrder workOrder)
         {
             StringBuilder state = new StringBuilder();
             AppendColumns(state, workOrder);
-            foreach (WorkOrderNote note in workOrder.AllNotes)
+            foreach (string note in workOrder.AllNotes.Select(note => AppendColumns(new StringBuilder("|N"), note).ToString()).OrderBy(note => note, StringComparer.Ordinal))
             {
-                state.Append("|N");
-                AppendColumns(state, note);
+                state.Append(note);
             }
             foreach (BaseAttachment attachment in workOrder.Attachments)
             {
@@ -381,7 +383,7 @@ namespace BrariVan.Core.DAO.HelpDesk
             return state.ToString();
         }
 
-        private static void AppendColumns(StringBuilder state, object entity)
+        private static StringBuilder AppendColumns(StringBuilder state, object entity)
         {
             foreach (ColumnMap column in EntityMap.For(entity.GetType()).Columns)
             {
@@ -390,6 +392,7 @@ namespace BrariVan.Core.DAO.HelpDesk
                     state.Append(column.Name).Append('=').Append(Convert.ToString(column.GetDbValue(entity), CultureInfo.InvariantCulture)).Append(';');
                 }
             }
+            return state;
         }
 
         /// <summary>
