@@ -162,7 +162,7 @@ CREATE TABLE WorkOrderLifecycleState (    -- what the lifecycle monitor recorded
   WOID              INTEGER PRIMARY KEY,
   LastMonitoredDate REAL,
   PolicyAppliedDate REAL,
-  MonitoredPolicyId INTEGER,               -- policy, status and technician seen at the last visit
+  MonitoredPolicyId INTEGER,               -- policy, status and technician after the rules ran at the last visit
   MonitoredStatusId INTEGER,
   MonitoredTechnicianId INTEGER
 );

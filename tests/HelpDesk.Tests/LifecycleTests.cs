@@ -254,11 +254,12 @@ namespace HelpDesk.Tests
             Assert.True(new WorkOrderLifecycleMonitor().RunMonitorCycle(true));
         }
 
-        /// <summary>An incident of Tech A (escalated to Tech B), three hours old, under a one-hour policy whose Created rule escalates.</summary>
-        private Incident NewOverdueIncident()
+        /// <summary>An incident of Tech A (escalated to Tech B, or the given technician), three hours old, under a one-hour policy whose Created rule escalates.</summary>
+        private Incident NewOverdueIncident(Technician escalation = null)
         {
-            session.Save(new Technician { Name = "Tech A", EscalationTechnicianName = "Tech B" });
-            session.Save(new Technician { Name = "Tech B" });
+            escalation = escalation ?? new Technician { Name = "Tech B" };
+            session.Save(new Technician { Name = "Tech A", EscalationTechnicianName = escalation.Name });
+            session.Save(escalation);
             WorkOrderLifecyclePolicy policy = NewPolicy("Urgent", "High", null, false, "Created");
             policy.RequiredTimeToResolution = policy.ExpectedTimeToResolution = TimeSpan.FromHours(1);
             helpDesk.PersistWorkOrderLifecyclePolicy(session, policy);
@@ -290,6 +291,19 @@ namespace HelpDesk.Tests
                 Assert.Equal(new object[] { 1, 2, 3 }, read.Select("SELECT WorkOrderEventTypeId FROM WorkOrderEvent WHERE WOID = @p0 ORDER BY 1", incident.Id).Rows.Cast<DataRow>().Select(r => r[0]));
                 Assert.Contains(read.Select("SELECT MESSAGE FROM SystemLog").Rows.Cast<DataRow>(), r => ((string)r[0]).Contains("from technician Tech A to technician Tech B"));
             }
+        }
+
+        [Fact]
+        public void MonitorDoesNotEscalateItsOwnEscalationAgain()
+        {
+            session.Save(new Technician { Name = "Xena" });
+            Incident incident = NewOverdueIncident(new Technician { Name = "Walt", EscalationTechnicianName = "Xena" });
+
+            RunMonitorCycle();
+            RunMonitorCycle();
+
+            Assert.Equal("Walt", helpDesk.GetIncident(Session(), incident.Id).AssignedTechnician.Name);
+            Assert.Equal(1L, session.Scalar("SELECT COUNT(*) FROM WorkOrderEvent WHERE WorkOrderEventTypeId = 1 AND WOID = @p0", incident.Id));
         }
 
         [Fact]

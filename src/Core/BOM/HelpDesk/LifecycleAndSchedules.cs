@@ -237,16 +237,6 @@ namespace BrariVan.Core.BOM.HelpDesk
             }
         }
 
-        /// <summary>
-        /// Records the policy, status and technician seen at this visit.
-        /// </summary>
-        internal void RecordMonitoredValues()
-        {
-            MonitoredPolicyId = PolicyId;
-            MonitoredStatusId = StatusId;
-            MonitoredTechnicianId = TechnicianId;
-        }
-
         private bool IsInInterval(DateTime? date)
         {
             return date.HasValue && date.Value <= _evaluatedAt

@@ -590,8 +590,9 @@ namespace BrariVan.Core.DAO.HelpDesk
 
     /// <summary>
     /// Lifecycle states are read from the view vWorkOrderLifecycleState; what the monitor records
-    /// (last visit, policy applied date, the policy, status and technician seen) is written to the
-    /// table WorkOrderLifecycleState, and new events to WorkOrderEvent.
+    /// (last visit, policy applied date, and the policy, status and technician the work order has
+    /// after the rules ran) is written to the table WorkOrderLifecycleState, and new events to
+    /// WorkOrderEvent.
     /// </summary>
     public class WorkOrderLifecycleStateDAO : DAOBase<WorkOrderLifecycleState>
     {
@@ -646,11 +647,10 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public override void Persist(DBSession session, WorkOrderLifecycleState o)
         {
-            o.RecordMonitoredValues();
             session.Execute(
                 "INSERT OR REPLACE INTO WorkOrderLifecycleState (WOID, LastMonitoredDate, PolicyAppliedDate, MonitoredPolicyId, MonitoredStatusId, MonitoredTechnicianId) "
-                + "VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
-                o.Id, o.LastMonitoredDate, o.PolicyAppliedDate, o.MonitoredPolicyId, o.MonitoredStatusId, o.MonitoredTechnicianId);
+                + "SELECT WOID, @p1, @p2, PolicyId, WorkOrderStatusId, TechnicianId FROM vWorkOrderLifecycleState WHERE WOID = @p0",
+                o.Id, o.LastMonitoredDate, o.PolicyAppliedDate);
             foreach (WorkOrderEvent workOrderEvent in o.WorkOrderEvents)
             {
                 if (workOrderEvent.Id == 0)
