@@ -226,14 +226,27 @@ namespace BrariVan.Core.BOM.HelpDesk
 
         /// <summary>
         /// Sets the end of the interval the flags look at (last visit .. now), and dates a policy that
-        /// differs from the one recorded at the last visit as applied now.
+        /// differs from the one recorded at the last visit as applied at the last visit (none before a
+        /// first visit): this visit is recorded at now, so retro rules see it as newly applied only once.
         /// </summary>
         internal void Evaluate(DateTime now)
         {
             _evaluatedAt = now;
             if (PolicyId.HasValue && PolicyId != MonitoredPolicyId)
             {
-                PolicyAppliedDate = now;
+                PolicyAppliedDate = _previousMonitoredDate;
+            }
+        }
+
+        /// <summary>
+        /// Dates a visit the caller stamped at the end of the interval the flags looked at, so the next
+        /// visit looks on from there and no date falling between the two is missed.
+        /// </summary>
+        internal void RecordVisit()
+        {
+            if (IsVisitRecorded)
+            {
+                LastMonitoredDate = _evaluatedAt;
             }
         }
 

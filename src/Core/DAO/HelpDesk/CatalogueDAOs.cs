@@ -647,6 +647,7 @@ namespace BrariVan.Core.DAO.HelpDesk
 
         public override void Persist(DBSession session, WorkOrderLifecycleState o)
         {
+            o.RecordVisit();
             session.Execute(
                 "INSERT OR REPLACE INTO WorkOrderLifecycleState (WOID, LastMonitoredDate, PolicyAppliedDate, MonitoredPolicyId, MonitoredStatusId, MonitoredTechnicianId) "
                 + "SELECT WOID, @p1, @p2, PolicyId, WorkOrderStatusId, TechnicianId FROM vWorkOrderLifecycleState WHERE WOID = @p0",
