@@ -366,7 +366,8 @@ INSERT INTO FIELDMETADATA (METADATAID, NAME) VALUES
   (1231, 'SingleLineTextField1'), (1232, 'SingleLineTextField2'), (1233, 'SingleLineTextField3'),
   (1234, 'SingleLineTextField4'), (1235, 'SingleLineTextField5'), (1236, 'SingleLineTextField6'),
   (1241, 'NumericField1'), (1242, 'NumericField2'), (1243, 'TypeMenu'), (1244, 'SubtypeMenu'), (1245, 'CategoryMenu'),
-  (1251, 'AssignedTechnician'), (1252, 'ExpectedCompletionDate'), (1253, 'EnterCompletionDate'), (1254, 'Status');
+  (1251, 'AssignedTechnician'), (1252, 'ExpectedCompletionDate'), (1253, 'EnterCompletionDate');
+INSERT INTO FIELDMETADATA (METADATAID, NAME, DEFAULTVALUE) VALUES (1254, 'Status', 'Open');  -- the seeded open status
 
 CREATE TABLE SystemLog (                -- SystemLogHelper (BOM Core.BOM.SystemLog.Event.SystemLogEvent)
   SystemLogId INTEGER PRIMARY KEY,
