@@ -1,12 +1,23 @@
 // Stand-in for the service manager's mail monitor (outside this program), which reads the help
-// desk mailbox and hands each message to HelpDesk.ExecuteEmailRequestPolicy. There is no mailbox
-// here: a requested receive finds no mail. With MailMonitorStayConnected = true in system.config
-// (the MAPI "stay connected" mode) a receive stays running until it is cancelled; otherwise it
-// ends at once. The state is shared by the whole process, like the one mail monitor it stands for.
+// desk mailbox and hands each message to HelpDesk.ExecuteEmailRequestPolicy. The mailbox here is
+// the folder MailInboxDirectory of system.config: a requested receive reads each *.eml file there
+// (MimeKit), hands it to ExecuteEmailRequestPolicy on a session of its own with the credentials
+// given to ServiceManagementFactory.GetInstance, saves that session and moves the file into the
+// subfolder "processed"; a message that fails stays and is logged. Answering status requests (the
+// STATUS / ALLSTATUS links MailToLinksDecorator writes) is the real mail monitor's own work and is
+// not rebuilt. With MailMonitorStayConnected = true in system.config (the MAPI "stay connected"
+// mode) a receive stays running until it is cancelled; otherwise it ends when the folder is read.
+// The state is shared by the whole process, like the one mail monitor it stands for.
 using System;
+using System.IO;
+using System.Linq;
+using BrariVan.Business.HelpDesk;
+using BrariVan.Core.BOM.Notification;
 using BrariVan.Core.Configuration;
 using BrariVan.Core.Credential;
+using BrariVan.Core.DataAccess;
 using BrariVan.Utility.Common.Logging;
+using MimeKit;
 
 namespace BrariVan.Core.ServiceManagement
 {
@@ -14,7 +25,7 @@ namespace BrariVan.Core.ServiceManagement
     {
         public static ServiceManagement GetInstance(SecurityCredentials credentials)
         {
-            return new ServiceManagement();
+            return new ServiceManagement(credentials);
         }
     }
 
@@ -23,9 +34,11 @@ namespace BrariVan.Core.ServiceManagement
         private static readonly object Sync = new object();
         private static int _lastActionId;
         private static bool _receiveRunning;
+        private readonly SecurityCredentials _credentials;
 
-        internal ServiceManagement()
+        internal ServiceManagement(SecurityCredentials credentials)
         {
+            _credentials = credentials;
         }
 
         /// <summary>
@@ -34,15 +47,75 @@ namespace BrariVan.Core.ServiceManagement
         /// </summary>
         public int RequestEmailReceive()
         {
+            int actionId;
             lock (Sync)
             {
                 if (_receiveRunning)
                     throw new ServiceManagementException(ServiceManagementErrorCode.ReceiveAlreadyInProgress);
-                _lastActionId++;
-                _receiveRunning = IsMAPIStayConnectedEnabled();
-                Log.Info("Mail receive {0} requested: no mailbox is connected, no mail received.", _lastActionId);
-                return _lastActionId;
+                _receiveRunning = true;
+                actionId = ++_lastActionId;
             }
+            try
+            {
+                Receive(actionId);
+            }
+            finally
+            {
+                lock (Sync)
+                {
+                    _receiveRunning = _receiveRunning && IsMAPIStayConnectedEnabled();
+                }
+            }
+            return actionId;
+        }
+
+        private void Receive(int actionId)
+        {
+            string inbox = SystemSettings.GetPath("MailInboxDirectory");
+            string processed = Path.Combine(inbox, "processed");
+            Directory.CreateDirectory(processed);
+            string[] files = Directory.GetFiles(inbox, "*.eml");
+            Log.Info("Mail receive {0} requested: {1} message(s) in {2}.", actionId, files.Length, inbox);
+            foreach (string file in files)
+            {
+                try
+                {
+                    Message message = ToMessage(MimeMessage.Load(file));
+                    using (HelpDesk helpDesk = HelpDeskFactory.GetInstance(_credentials))
+                    using (DBSession session = DBSession.OpenNew(_credentials))
+                    {
+                        helpDesk.ExecuteEmailRequestPolicy(session, message);
+                        session.SaveChanges();
+                    }
+                    File.Move(file, Path.Combine(processed, Path.GetFileName(file)), true);
+                }
+                catch (Exception e)
+                {
+                    Log.Error(e, "Mail receive {0}: the message {1} could not be processed and stays in the inbox.", actionId, file);
+                }
+            }
+        }
+
+        private static Message ToMessage(MimeMessage mail)
+        {
+            Message message = new Message();
+            MailboxAddress from = mail.From.Mailboxes.First();
+            message.FromAddress = new FromAddress(from.Address, from.Name);
+            foreach (MailboxAddress to in mail.To.Mailboxes)
+                message.ToAddresses.Add(new ToAddress(to.Address, to.Name));
+            foreach (MailboxAddress cc in mail.Cc.Mailboxes)
+                message.CcAddresses.Add(new CcAddress(cc.Address, cc.Name));
+            message.Subject = mail.Subject;
+            message.Body = mail.TextBody;
+            foreach (MimePart part in mail.Attachments.OfType<MimePart>())
+            {
+                using (MemoryStream data = new MemoryStream())
+                {
+                    part.Content.DecodeTo(data);
+                    message.Attachments.Add(new Attachment { FileName = part.FileName, FileData = data.ToArray() });
+                }
+            }
+            return message;
         }
 
         public bool IsMAPIStayConnectedEnabled()

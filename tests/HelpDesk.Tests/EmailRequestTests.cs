@@ -242,6 +242,28 @@ namespace HelpDesk.Tests
             }
         }
 
+        [Fact]
+        public void CheckingForMailTurnsEachMessageInTheInboxIntoAnOpenIncident()
+        {
+            string inbox = Path.Combine(Folder, "inbox");
+            Directory.CreateDirectory(inbox);
+            File.WriteAllText(Path.Combine(inbox, "1.eml"), "From: Ann <ann@example.com>\r\nTo: help@example.com\r\nSubject: Water leak in room 4.12\r\n\r\nWater on the floor.\r\n");
+            File.WriteAllText(Path.Combine(inbox, "2.eml"), "From: bob@example.com\r\nTo: help@example.com\r\nSubject: Printer jammed\r\n\r\nPaper stuck.\r\n");
+            using (BrariVan.Business.HelpDesk.HelpDesk helpDesk = HelpDesk())
+            using (DBSession session = Session())
+            {
+                helpDesk.CheckEmailRequestMessages(session);
+            }
+            using (BrariVan.Business.HelpDesk.HelpDesk helpDesk = HelpDesk())
+            using (DBSession session = Session())
+            {
+                Assert.Equal(new[] { "Printer jammed bob@example.com Open", "Water leak in room 4.12 ann@example.com Open" },
+                    new[] { 1, 2 }.Select(id => helpDesk.GetIncident(session, id)).Select(i => i.Summary + " " + i.Requestor.ReplyBack.Address + " " + i.Status.Name).OrderBy(s => s));
+            }
+            Assert.Empty(Directory.GetFiles(inbox));
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(inbox, "processed")).Length);
+        }
+
         private class FailingMonitor : MonitorServiceSessionBase
         {
             public int Cycles;

@@ -26,6 +26,7 @@ namespace HelpDesk.Tests
             SystemSettings.Set("DatabasePath", Path.Combine(Folder, "helpdesk.db"));
             SystemSettings.Set("FileStoragePath", Path.Combine(Folder, "files"));
             SystemSettings.Set("SmtpPickupDirectory", MailFolder);
+            SystemSettings.Set("MailInboxDirectory", Path.Combine(Folder, "inbox"));
             Directory.CreateDirectory(MailFolder);
         }
 
