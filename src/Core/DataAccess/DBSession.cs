@@ -497,17 +497,19 @@ namespace BrariVan.Core.DataAccess
         }
 
         /// <summary>INSERT when the key is 0 (the key is then set), else UPDATE of all mapped columns but the lock
-        /// column (INSERT with the given key when no row has it). The object is tracked afterwards.</summary>
+        /// column (INSERT with the given key when no row has it). The object is tracked afterwards; when the
+        /// transaction is rolled back, an inserted one is no longer tracked (a later Save inserts it again).</summary>
         public void Save(object entity)
         {
             EntityMap map = EntityMap.For(entity.GetType());
             long key = map.GetKey(entity);
-            if (key == 0 || Update(entity, map, map.Columns) == 0)
+            bool inserted = key == 0 || Update(entity, map, map.Columns) == 0;
+            if (inserted)
             {
                 Insert(entity, map, key != 0);
             }
             Track(entity, map, map.Snapshot(entity));
-            OnRollback(() => Unsaved(entity));
+            OnRollback(inserted ? () => Untrack(entity) : () => Unsaved(entity));
         }
 
         public void Remove(object entity)
