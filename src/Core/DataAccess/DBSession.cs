@@ -621,11 +621,10 @@ namespace BrariVan.Core.DataAccess
                 return;
             }
             string[] names;
-            string[] declaredTypes;
-            List<object[]> rows = Read("SELECT * FROM " + map.Table + " WHERE " + map.Key.Name + " = @p0", new object[] { key }, out names, out declaredTypes);
-            if (rows.Count > 0)
+            object[] row = RowOf(map, entity, out names);
+            if (row != null)
             {
-                Populate(entity, map, names, rows[0]);
+                Populate(entity, map, names, row);
                 Track(entity, map, map.Snapshot(entity));
             }
         }
@@ -813,11 +812,12 @@ namespace BrariVan.Core.DataAccess
         {
             EntityMap map = EntityMap.Find(entityType);
             List<Tuple<DBSession, Entry, object[]>> tracked = new List<Tuple<DBSession, Entry, object[]>>();
+            string[] names;
             Collect(_root, entityType, map == null ? null : map.Table, tracked);
             int changed = Execute(sql);
             foreach (Tuple<DBSession, Entry, object[]> item in tracked)
             {
-                object[] row = RowOf(item.Item2);
+                object[] row = RowOf(item.Item2.Map, item.Item2.Entity, out names);
                 if (row == null || !row.SequenceEqual(item.Item3, EqualityComparer<object>.Create((a, b) => SameValue(a, b))))
                 {
                     item.Item1.Untrack(item.Item2.Entity);
@@ -832,7 +832,8 @@ namespace BrariVan.Core.DataAccess
             {
                 if (entityType.IsInstanceOfType(entry.Entity) || (table != null && String.Equals(entry.Map.Table, table, StringComparison.OrdinalIgnoreCase)))
                 {
-                    object[] row = session.RowOf(entry);
+                    string[] names;
+                    object[] row = session.RowOf(entry.Map, entry.Entity, out names);
                     if (row != null)
                     {
                         tracked.Add(Tuple.Create(session, entry, row));
@@ -845,12 +846,11 @@ namespace BrariVan.Core.DataAccess
             }
         }
 
-        /// <summary>The object's row as stored now; null when there is none.</summary>
-        private object[] RowOf(Entry entry)
+        /// <summary>The object's row as stored now, with its column names; null when there is none.</summary>
+        private object[] RowOf(EntityMap map, object entity, out string[] names)
         {
-            string[] names;
             string[] declaredTypes;
-            List<object[]> rows = Read("SELECT * FROM " + entry.Map.Table + " WHERE " + entry.Map.Key.Name + " = @p0", new object[] { entry.Map.GetKey(entry.Entity) }, out names, out declaredTypes);
+            List<object[]> rows = Read("SELECT * FROM " + map.Table + " WHERE " + map.Key.Name + " = @p0", new object[] { map.GetKey(entity) }, out names, out declaredTypes);
             return rows.Count == 0 ? null : rows[0];
         }
 
