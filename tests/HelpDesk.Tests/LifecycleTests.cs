@@ -249,6 +249,20 @@ namespace HelpDesk.Tests
             Assert.Equal(new[] { "Completed" }, monitor());
         }
 
+        [Fact]
+        public void VisitDateSetByTheCallerIsStoredAsGiven()
+        {
+            helpDesk.PersistWorkOrderLifecyclePolicy(session, NewPolicy("Urgent", "High"));
+            Incident incident = NewIncident("High", new DateTime(2026, 3, 9, 9, 0, 0));
+            helpDesk.HandlePriorityChanged(session, incident);
+            helpDesk.PersistWorkOrder(session, incident);
+            WorkOrderLifecycleState state = helpDesk.GetWorkOrderLifecycleState(session, incident.Id);
+            state.LastMonitoredDate = new DateTime(2026, 3, 9, 12, 0, 0);
+            helpDesk.PersistWorkOrderLifecycleState(session, state);
+            session.SaveChanges();
+            Assert.Equal(new DateTime(2026, 3, 9, 12, 0, 0), helpDesk.GetWorkOrderLifecycleState(Session(), incident.Id).LastMonitoredDate);
+        }
+
         private static void RunMonitorCycle()
         {
             Assert.True(new WorkOrderLifecycleMonitor().RunMonitorCycle(true));

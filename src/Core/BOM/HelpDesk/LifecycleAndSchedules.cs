@@ -239,12 +239,13 @@ namespace BrariVan.Core.BOM.HelpDesk
         }
 
         /// <summary>
-        /// Dates a visit the caller stamped at the end of the interval the flags looked at, so the next
-        /// visit looks on from there and no date falling between the two is missed.
+        /// Brings a visit stamped after the end of the interval the flags looked at back to that end, so the
+        /// next visit looks on from there and no date falling between the two is missed; an earlier date
+        /// is a visit the caller recorded and is kept as set.
         /// </summary>
         internal void RecordVisit()
         {
-            if (IsVisitRecorded)
+            if (IsVisitRecorded && LastMonitoredDate > _evaluatedAt)
             {
                 LastMonitoredDate = _evaluatedAt;
             }
