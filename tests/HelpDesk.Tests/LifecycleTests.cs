@@ -260,7 +260,9 @@ namespace HelpDesk.Tests
             state.LastMonitoredDate = new DateTime(2026, 3, 9, 12, 0, 0);
             helpDesk.PersistWorkOrderLifecycleState(session, state);
             session.SaveChanges();
-            Assert.Equal(new DateTime(2026, 3, 9, 12, 0, 0), helpDesk.GetWorkOrderLifecycleState(Session(), incident.Id).LastMonitoredDate);
+            WorkOrderLifecycleState stored = helpDesk.GetWorkOrderLifecycleState(Session(), incident.Id);
+            Assert.Equal(new DateTime(2026, 3, 9, 12, 0, 0), stored.LastMonitoredDate);
+            Assert.True(stored.IsExpectedCompletionSinceLastMonitor);
         }
 
         private static void RunMonitorCycle()
