@@ -198,6 +198,11 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
             Incident parentIncident = GetIncident(session, incidentId, true);
             if (!parentIncident.WasLocked)
             {
+                // The assignment lock this call took is released before the error is thrown.
+                if (!assignment.WasAlreadyLockedBySelf)
+                {
+                    AssignmentDAO.Instance().Unlock(session, assignment);
+                }
                 throw new HelpDeskException(string.IsNullOrEmpty(parentIncident.LockedBy) ? DataAccessErrorCode.EntityLockPermissionError : DataAccessErrorCode.EntityLockError, "Incident", parentIncident.Id, parentIncident.LockedBy);
             }
 
@@ -360,20 +365,25 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
         public override void ChangeWorkOrderStatus(DBSession session, int workOrderId, TechnicianInfo technicianInfo, WorkOrderStatus newStatus, WorkOrderNote note, DateTime? enteredCompletionDate)
         {
             // The work order is retrieved with a lock. It must be locked here before the status
-            // change, and it is unlocked only after the change succeeds.
+            // change, and it is unlocked after the change, also when the change throws.
             WorkOrder workOrder = WorkOrderDAO.Instance().Retrieve(session, workOrderId, true);
 
             if (!workOrder.WasLocked)
             {
                 throw new HelpDeskException(DataAccessErrorCode.EntityLockError, "WorkOrder", workOrder.Id, workOrder.LockedBy);
             }
-            ChangeWorkOrderStatus(session, workOrder, technicianInfo, newStatus, note, enteredCompletionDate);
-
-            // A failed unlock throws even though the status change has already been applied to the
-            // work order.
-            if (!WorkOrderDAO.Instance().Unlock(session, workOrder))
+            try
             {
-                throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "WorkOrder", workOrder.Id);
+                ChangeWorkOrderStatus(session, workOrder, technicianInfo, newStatus, note, enteredCompletionDate);
+            }
+            finally
+            {
+                // A failed unlock throws even though the status change has already been applied to the
+                // work order.
+                if (!WorkOrderDAO.Instance().Unlock(session, workOrder))
+                {
+                    throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "WorkOrder", workOrder.Id);
+                }
             }
         }
 
@@ -479,11 +489,16 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
             {
                 throw new HelpDeskException(DataAccessErrorCode.EntityLockError, "Incident", incident.Id, incident.LockedBy);
             }
-            CloseIncident(session, incident, status, enteredCompletionDate, technicianInfo, note);
-
-            if (!IncidentDAO.Instance().Unlock(session, incident))
+            try
             {
-                throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Incident", incident.Id);
+                CloseIncident(session, incident, status, enteredCompletionDate, technicianInfo, note);
+            }
+            finally
+            {
+                if (!IncidentDAO.Instance().Unlock(session, incident))
+                {
+                    throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Incident", incident.Id);
+                }
             }
         }
 
@@ -525,13 +540,19 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                         throw new WorkOrderStatusChangeException(HelpDeskErrorCode.AssignmentCouldNotBeLockedError);
                     }
 
-                    // The child assignments get the incident's status, completion date and note.
-                    // Passing false stops them from trying to close this incident again.
-                    CloseAssignment(session, assignment, status, enteredCompletionDate, technicianInfo, note, false);
-
-                    // The assignment lock is released only if this loop took it.
-                    if (!wasAlreadyLockedBySelf)
-                        AssignmentDAO.Instance().Unlock(session, assignment);
+                    try
+                    {
+                        // The child assignments get the incident's status, completion date and note.
+                        // Passing false stops them from trying to close this incident again.
+                        CloseAssignment(session, assignment, status, enteredCompletionDate, technicianInfo, note, false);
+                    }
+                    finally
+                    {
+                        // The assignment lock is released only if this loop took it, also when
+                        // closing the assignment throws.
+                        if (!wasAlreadyLockedBySelf)
+                            AssignmentDAO.Instance().Unlock(session, assignment);
+                    }
                 }
 
                 CancelRequestForChange(session, lockedIncident);
@@ -614,11 +635,16 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 throw new HelpDeskException(DataAccessErrorCode.EntityLockError, "Assignment", assignment.Id, assignment.LockedBy);
             }
 
-            CloseAssignment(session, assignment, status, enteredCompletionDate, technicianInfo, note, closeParent);
-
-            if (!AssignmentDAO.Instance().Unlock(session, assignment))
+            try
             {
-                throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Assignment", assignment.Id);
+                CloseAssignment(session, assignment, status, enteredCompletionDate, technicianInfo, note, closeParent);
+            }
+            finally
+            {
+                if (!AssignmentDAO.Instance().Unlock(session, assignment))
+                {
+                    throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Assignment", assignment.Id);
+                }
             }
         }
 
@@ -684,9 +710,9 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                     Incident incident = IncidentDAO.Instance().Retrieve(session, lockedAssignment.ParentIncidentId);
                     incident.Complete(status, technicianInfo);
                     CancelRequestForChange(session, incident);
-                    // The parent receives the entered completion date as passed in, which may be
-                    // null. It does not get the current time that the assignment gets.
-                    incident.EnteredCompletionDate = enteredCompletionDate;
+                    // The parent receives the assignment's completion date: the one entered, or
+                    // the current time when none was entered.
+                    incident.EnteredCompletionDate = lockedAssignment.EnteredCompletionDate;
                     if (!wasAlreadyLockedBySelf)
                         IncidentDAO.Instance().Unlock(session, incident);
                 }

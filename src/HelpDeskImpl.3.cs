@@ -34,11 +34,16 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 throw new HelpDeskException(DataAccessErrorCode.EntityLockError, "Incident", incident.Id, incident.LockedBy);
             }
 
-            this.ReopenIncident(session, incident, status, note, reopenAssignments);
-
-            if (!BrariVan.Core.DAO.HelpDesk.IncidentDAO.Instance().Unlock(session, incident))
+            try
             {
-                throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Incident", incident.Id);
+                this.ReopenIncident(session, incident, status, note, reopenAssignments);
+            }
+            finally
+            {
+                if (!BrariVan.Core.DAO.HelpDesk.IncidentDAO.Instance().Unlock(session, incident))
+                {
+                    throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Incident", incident.Id);
+                }
             }
         }
 
@@ -73,7 +78,8 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                         if (WorkOrderSystemStatus.ChangeToClosedStatus.Equals(assignment.Status.SystemStatus))
                         {
                             bool wasLocked = false;
-                            // The assignment locks are not released in this method.
+                            // wasLocked tells whether this session held the lock already; a lock
+                            // taken here is released once the subtask is reopened.
                             bool lockAssignmentResult = AssignmentDAO.Instance().Lock(session, assignment.Id, ref wasLocked);
                             if (!lockAssignmentResult)
                             {
@@ -81,6 +87,8 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                             }
 
                             assignment.Reopen(status);
+                            if (!wasLocked)
+                                AssignmentDAO.Instance().Unlock(session, assignment);
                         }
                     }
                 }
@@ -100,11 +108,16 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 throw new HelpDeskException(DataAccessErrorCode.EntityLockError, "Assignment", assignment.Id, assignment.LockedBy);
             }
 
-            this.ReopenAssignment(session, assignment, status, note);
-
-            if (!BrariVan.Core.DAO.HelpDesk.AssignmentDAO.Instance().Unlock(session, assignment))
+            try
             {
-                throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Assignment", assignment.Id);
+                this.ReopenAssignment(session, assignment, status, note);
+            }
+            finally
+            {
+                if (!BrariVan.Core.DAO.HelpDesk.AssignmentDAO.Instance().Unlock(session, assignment))
+                {
+                    throw new HelpDeskException(DataAccessErrorCode.EntityUnlockError, "Assignment", assignment.Id);
+                }
             }
         }
 
@@ -288,8 +301,14 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 
             // Get WP and verify that we can modify the work orders and their parents
             WorkOrderPermissionCollection permissions = GetWorkOrderPermissions(session, idsToBeVerified);
-            // Only returned permissions are checked; an id with no permission entry does not cause
-            // a failure here.
+            // An id with no permission entry does not exist or is not visible, and fails as not found.
+            foreach (int id in idsToBeVerified)
+            {
+                if (permissions.FindByWorkOrderId(id) == null)
+                {
+                    throw new HelpDeskException(HelpDeskErrorCode.WorkOrderNotFoundError, id);
+                }
+            }
             foreach (WorkOrderPermission permission in permissions)
             {
                 if (!permission.CanBeModified)

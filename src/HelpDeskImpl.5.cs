@@ -413,7 +413,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 		{
 			// Templates are skipped. Policies run in a child session that is always closed and
 			// detached from the parent in finally; if OpenChild throws, childSession is still null
-			// when finally runs.
+			// and finally has nothing to close.
 			ValueUtility.AssertNotNullObject(DBSessionParamName, dbSession);
 			ValueUtility.AssertNotNullObject("workOrder", workOrder);
 			if(!(workOrder is WorkOrderTemplate))
@@ -426,8 +426,11 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 				}
 				finally
 				{
-					childSession.Close();
-					dbSession.ChildSessions.Remove( childSession );
+					if (childSession != null)
+					{
+						childSession.Close();
+						dbSession.ChildSessions.Remove( childSession );
+					}
 				}
 			}
 		}
@@ -452,8 +455,11 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 				}
 				finally
 				{
-					childSession.Close();
-					dbSession.ChildSessions.Remove( childSession );
+					if (childSession != null)
+					{
+						childSession.Close();
+						dbSession.ChildSessions.Remove( childSession );
+					}
 				}
 			}
 		}
@@ -502,8 +508,11 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 				}
 				finally
 				{
-					childSession.Close();
-					dbSession.ChildSessions.Remove( childSession );
+					if (childSession != null)
+					{
+						childSession.Close();
+						dbSession.ChildSessions.Remove( childSession );
+					}
 				}
 			}
 		}

@@ -266,6 +266,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
         private IdCollection CopyWorkOrder(DBSession session, WorkOrder workOrder, int numberOfCopies, bool copyAssignments, bool copyAttachments, Incident lockedParentIncident, ChangeManagementPoliciesByWorkOrder changeManagementPoliciesByWorkOrder)
         {
             IdCollection copiedWorkOrderIds = new IdCollection();
+            IdCollection assignmentCopiesIds = new IdCollection();
             try
             {
                 DateTime now = DateTime.Now;
@@ -336,6 +337,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                                 //save assignment copy
                                 IdCollection assignmentCopyIds = CopyWorkOrder(session, assignment, 1, copyAssignments, copyAttachments, modifiedIncident, changeManagementPoliciesByWorkOrder);
                                 copiedWorkOrderIds.AddRange(assignmentCopyIds);
+                                assignmentCopiesIds.AddRange(assignmentCopyIds);
                             }
                         }
                     }
@@ -365,13 +367,14 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 }
 
                 // Files are copied only once, after all copies exist, so one copy call covers
-                // every new id, including those of recursively copied assignments.
+                // every copy of this work order. Recursively copied assignments have copied
+                // their own files, so their ids are left out.
                 if (copyAttachments)
                 {
                     //copy attachment from original work order once rather than in each loop
                     foreach (BaseAttachment attachment in workOrder.Attachments)
                     {
-                        CopyAttachment(workOrder, attachment.Name, copiedWorkOrderIds);
+                        CopyAttachment(workOrder, attachment.Name, new IdCollection(copiedWorkOrderIds.FindAll(id => !assignmentCopiesIds.Contains(id))));
                     }
                 }
             }

@@ -266,11 +266,17 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                     DBSession childSession = session.OpenChild();
                     session.Detach(workOrder);
                     childSession.Attach(workOrder);
-                    CalculateBilling(childSession, workOrder);
-                    childSession.SaveChanges();
-                    childSession.Detach(workOrder);
-                    childSession.Close();
-                    session.Attach(workOrder);
+                    try
+                    {
+                        CalculateBilling(childSession, workOrder);
+                        childSession.SaveChanges();
+                    }
+                    finally
+                    {
+                        childSession.Detach(workOrder);
+                        childSession.Close();
+                        session.Attach(workOrder);
+                    }
                 }
             }
 
@@ -306,9 +312,8 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                                                 HelpDeskSecurableOperations.ModifyWorkOrder,
                                                SecurableOperationPermission.Use);
 
-            // Either the add right or the modify right is enough, because this method handles both
-            // new and existing work orders.
-            if (!canAddWorkOrder && !canModifyWorkOrder)
+            // A new work order needs the add right, and an existing one the modify right.
+            if (lockedWorkOrder.IsWorkOrderNewAndUnsaved ? !canAddWorkOrder : !canModifyWorkOrder)
             {
                 throw new AuthorizationException();
             }
@@ -424,6 +429,8 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 		private void RecalculateBilling(DBSession session, Assignment assignment)
 		{
 			DBSession childSession = session.OpenChild();
+			Incident incident = null;
+			bool wasAlreadyLockedBySelf = false;
 
 			try
 			{
@@ -436,10 +443,11 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 {
                     return;
                 }
-				Incident incident = IncidentDAO.Instance().Retrieve(childSession, assignment.ParentIncidentId);
+				incident = IncidentDAO.Instance().Retrieve(childSession, assignment.ParentIncidentId);
 				// An empty LockedBy before the lock means this call is the one taking the lock, so
-				// it must release it afterwards. A lock that was already held is left in place.
-				bool wasAlreadyLockedBySelf = string.IsNullOrEmpty(incident.LockedBy);
+				// it must release it afterwards, also when the recalculation throws. A lock that
+				// was already held is left in place.
+				wasAlreadyLockedBySelf = string.IsNullOrEmpty(incident.LockedBy);
 
 				LockWorkOrder(session, incident);
 
@@ -460,14 +468,14 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
 				{
 					childSession.SaveChanges();
 				}
-				//don't unlock if it was already locked...
-				if (wasAlreadyLockedBySelf)
-				{
-					IncidentDAO.Instance().Unlock(childSession, incident);
-				}
 			}
 			finally
 			{
+				//don't unlock if it was already locked, or if the lock was not taken...
+				if (wasAlreadyLockedBySelf && incident.WasLocked)
+				{
+					IncidentDAO.Instance().Unlock(childSession, incident);
+				}
 				if (childSession != null)
 				{
 					childSession.Close();

@@ -40,7 +40,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
         /// <summary>
         /// Static, so the configured override is read once per process and shared by all wrappers.
         /// </summary>
-        static private bool _interceptorClassInitialized = false;
+        static private volatile bool _interceptorClassInitialized = false;
         static private object _interceptorCreationLock = new Object();
 
         /// <summary>
@@ -59,9 +59,9 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 {
                     if (!_interceptorClassInitialized)
                     {
-                        // Set before loading. If the load throws, that caller gets the error, but
-                        // later calls skip loading and fall back to the default interceptor.
-                        _interceptorClassInitialized = true;
+                        // Set after loading, so no other thread sees it before the type. If the
+                        // load throws, that caller gets the error, but later calls skip loading
+                        // and fall back to the default interceptor.
                         try
                         {
                             String interceptorClassName = null;
@@ -89,6 +89,10 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                         catch (Exception e)
                         {
                             throw new HelpDeskException(e, ErrorCode.ComponentInitializationError, "Service Interceptor");
+                        }
+                        finally
+                        {
+                            _interceptorClassInitialized = true;
                         }
                     }
                 }

@@ -83,10 +83,9 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
             Core.BOM.Notification.Message message = base.BuildMessage();
             bool hasFromAddress = message.FromAddress != null && Utility.Common.ValueUtility.IsNotEmptyOrNullString(message.FromAddress.Address);
             //Add reply to append block.
-            if (hasFromAddress)
+            if (hasFromAddress && _workOrder != null)
             {
-                // _workOrder is used here without a null check, while the CC/BCC block below
-                // checks it; a null work order with a from address throws here.
+                // The banner names the work order, so it is added only when there is one.
                 string appendReplyBody = BuildAppendReplyTextForBody(_workOrder.Id);
                 message.Body = appendReplyBody + Environment.NewLine + message.Body;
             }
@@ -120,17 +119,21 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 bodyBuilder.AppendLine();
                 bodyBuilder.AppendLine();
 
-                string appendHyperlinkText = localizer.GetLabelLocalized(AppendTextMetadataId, AppendHyperlinkDefaultText); 
-                bodyBuilder.Append(string.Format(AppendMailToText, mailTo,AppendKeyword, _workOrder.Id, appendHyperlinkText));
-                bodyBuilder.AppendLine();
-                bodyBuilder.AppendLine();
+                // The append and status links carry the work order id, so they need a work order.
+                if (_workOrder != null)
+                {
+                    string appendHyperlinkText = localizer.GetLabelLocalized(AppendTextMetadataId, AppendHyperlinkDefaultText); 
+                    bodyBuilder.Append(string.Format(AppendMailToText, mailTo,AppendKeyword, _workOrder.Id, appendHyperlinkText));
+                    bodyBuilder.AppendLine();
+                    bodyBuilder.AppendLine();
 
-                string statusHyperlinkText = localizer.GetLabelLocalized(StatusTextMetadataId, StatusHyperlinkDefaultText);
-                // The status link passes the work order id as the body rather than the subject,
-                // unlike the append link.
-                bodyBuilder.Append(string.Format(StatusMailToText, mailTo, StatusKeyword, _workOrder.Id, statusHyperlinkText));
-                bodyBuilder.AppendLine();
-                bodyBuilder.AppendLine();
+                    string statusHyperlinkText = localizer.GetLabelLocalized(StatusTextMetadataId, StatusHyperlinkDefaultText);
+                    // The status link passes the work order id as the body rather than the subject,
+                    // unlike the append link.
+                    bodyBuilder.Append(string.Format(StatusMailToText, mailTo, StatusKeyword, _workOrder.Id, statusHyperlinkText));
+                    bodyBuilder.AppendLine();
+                    bodyBuilder.AppendLine();
+                }
 
                 string allStatusHyperlinkText = localizer.GetLabelLocalized(AllStatusTextMetadataId, AllStatusHyperlinkDefaultText);
                 // The all-status link carries no work order id, since it asks about all of the

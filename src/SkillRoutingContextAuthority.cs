@@ -70,7 +70,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                 //Case A) Multi-save situation: work order has already been saved with routing policy.
                 // - IsNewWorkOrderUnsaved = false, doRoutingPolicyExecuted = true
                 // - Whether routing policy should be applied depends on auto-apply setting.
-                if (hasSkillRoutingExecuted)
+                if (hasSkillRoutingExecuted && !isWorkOrderNewAndUnsaved)
                 {
                     //Abide by auto-apply setting.
                     if (canSkillRoutingAutoApply)

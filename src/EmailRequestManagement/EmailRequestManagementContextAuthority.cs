@@ -419,10 +419,9 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.EmailRequestManagement
 
                         using (FileStorage fileStorage = FileStorageFactory.GetInstance(session.Credentials))
                         {
-                            // The stored file uses the name after dot replacement but before
-                            // GetUniqueFileName, so two attachments with the same name share one
-                            // storage path even though their display names differ.
-                            string uniqueFileName = Path.Combine(workOrder.Id.ToString(), attachmentFileName);
+                            // The stored file uses the unique attachment name, so two attachments
+                            // with the same file name are stored apart.
+                            string uniqueFileName = Path.Combine(workOrder.Id.ToString(), attachment.Name);
                             fileStorage.Create(new FileContent(emailMessageAttachment.FileData), "IncidentRepository", uniqueFileName);
                         }
                     }

@@ -74,6 +74,7 @@ namespace HelpDesk.Tests
                 message.CcAddresses.Add(new CcAddress("", null));
                 message.CcAddresses.Add(new CcAddress("it@example.com", null));
                 message.Attachments.Add(new Attachment { FileName = "jam.txt", FileData = Encoding.UTF8.GetBytes("paper jam") });
+                message.Attachments.Add(new Attachment { FileName = "jam.txt", FileData = Encoding.UTF8.GetBytes("second jam") });
 
                 EmailRequestPolicy found;
                 Assert.True(helpDesk.TryGetPolicy(session, message, out found));
@@ -87,8 +88,9 @@ namespace HelpDesk.Tests
                 Assert.Equal("Tom Tech", incident.AssignedTechnician.Name);
                 Assert.Equal("boss@example.com;it@example.com", incident.NotificationCcAddress);
                 Assert.Equal("audit@example.com", incident.NotificationBccAddress);
-                Assert.Equal("jam.txt", Assert.Single(incident.Attachments).Name);
+                Assert.Equal(new[] { "jam.txt", "jam (1).txt" }, incident.Attachments.Select(a => a.Name));
                 Assert.Equal("paper jam", Encoding.UTF8.GetString(helpDesk.GetWorkOrderAttachment(session, incident.Id, "jam.txt").RawBytes));
+                Assert.Equal("second jam", Encoding.UTF8.GetString(helpDesk.GetWorkOrderAttachment(session, incident.Id, "jam (1).txt").RawBytes));
                 string note = Assert.Single(incident.IssueDescriptionNotes).Text;
                 Assert.Contains("e-mail request policy \"Printers\"", note);
                 Assert.Contains("Attachment 1: jam.txt", note);

@@ -230,6 +230,7 @@ namespace HelpDesk.Tests
                 helpDesk.ReopenIncident(session, first.Id, open, null, false);
                 helpDesk.ReopenIncident(session, helpDesk.GetIncident(session, second.Id, true), open, null, true);
                 session.SaveChanges();
+                Assert.Equal(DBNull.Value, Scalar(session, "SELECT LOCKEDBY FROM TASKS WHERE PARENTWOID = @p0 AND WorkOrderTypeId = 1", second.Id));
                 Assert.Equal(0, helpDesk.GetOpenAssignmentsCount(session, first.Id));
                 Assert.Equal(1, helpDesk.GetOpenAssignmentsCount(session, second.Id));
                 Assert.Equal(0L, Scalar(session, "SELECT COUNT(*) FROM TASKS WHERE WorkOrderTypeId = 0 AND COMPFLAG = 'Y'"));
@@ -253,6 +254,12 @@ namespace HelpDesk.Tests
             {
                 Incident incident = NewIncident(helpDesk, session, "Split", 2);
                 AssignmentCollection assignments = helpDesk.FindAllAssignments(session, incident.Id);
+
+                // With the parent locked elsewhere the promotion fails and leaves the assignment unlocked.
+                session.Execute("UPDATE TASKS SET LOCKEDBY = 'someone@elsewhere' WHERE WOID = @p0", incident.Id);
+                Assert.Throws<HelpDeskException>(() => helpDesk.PromoteAssignment(session, assignments[0].Id));
+                Assert.Equal(DBNull.Value, Scalar(session, "SELECT LOCKEDBY FROM TASKS WHERE WOID = @p0", assignments[0].Id));
+                session.Execute("UPDATE TASKS SET LOCKEDBY = NULL WHERE WOID = @p0", incident.Id);
 
                 Incident promoted = helpDesk.PromoteAssignment(session, assignments[0].Id);
                 Assert.Equal(assignments[0].Id, promoted.Id);
@@ -278,6 +285,9 @@ namespace HelpDesk.Tests
                 Assignment converted = helpDesk.ConvertIncidentToAssignment(session, helpDesk.GetIncident(session, child.Id, true), parent);
                 session.SaveChanges();
                 Assert.Equal(parent.Id, converted.ParentIncidentId);
+
+                HelpDeskException missing = Assert.Throws<HelpDeskException>(() => helpDesk.AssignToIncident(session, new IdCollection(new[] { other.Id }), 4711, Admin));
+                Assert.Equal(HelpDeskErrorCode.WorkOrderNotFoundError, missing.ErrorCode);
 
                 AssignToIncidentResult result = helpDesk.AssignToIncident(session, new IdCollection(new[] { other.Id }), parent.Id, Admin);
                 session.SaveChanges();

@@ -52,10 +52,15 @@ namespace HelpDesk.Tests
                 helpDesk.PersistWorkOrder(session, incident);
                 Assert.True(incident.Id > 0);
 
-                // Changing a saved work order needs ModifyWorkOrder.
+                // Changing a saved work order needs ModifyWorkOrder, saving it again too.
+                Assert.Throws<AuthorizationException>(() => helpDesk.PersistWorkOrder(session, incident));
                 AuthorizationException refused = Assert.Throws<AuthorizationException>(() => helpDesk.ChangeWorkOrderStatus(session, incident,
                     Admin, helpDesk.GetClosedWorkOrderStatus(session), null, null));
                 Assert.Equal(new object[] { "clerk", "ModifyWorkOrder" }, refused.Arguments);
+                // Refused by id, the work order is not left locked.
+                Assert.Throws<AuthorizationException>(() => helpDesk.ChangeWorkOrderStatus(session, incident.Id,
+                    Admin, helpDesk.GetClosedWorkOrderStatus(session), null, null));
+                Assert.Equal(DBNull.Value, session.Scalar("SELECT LOCKEDBY FROM TASKS WHERE WOID = @p0", incident.Id));
             }
         }
 
