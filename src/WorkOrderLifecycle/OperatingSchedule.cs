@@ -63,6 +63,12 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
 			get
 			{
 				TimeSpan operatingMinutesPerDay = _operatingHours.End - _operatingHours.Start;
+				// Hours that end at or before their start run overnight into the next day, as in
+				// OperatingDay: 22:00 to 06:00 gives 480 minutes, equal start and end 1440.
+				if (_operatingHours.End <= _operatingHours.Start)
+				{
+					operatingMinutesPerDay += EndOfDay;
+				}
 				return (int)operatingMinutesPerDay.TotalMinutes;
 			}
 		}
@@ -139,6 +145,12 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
 	    public bool IsBeforeOperatingEnd(DateTime dateTime)
 		{
     		DateTime operatingEnd = MergeTimeToDate(_operatingHours.End, dateTime);
+			// Overnight hours end on the next day, as in OperatingDay, so a seed late in the
+			// evening is still before the end of the shift begun that day.
+			if (_operatingHours.End <= _operatingHours.Start)
+			{
+				operatingEnd = operatingEnd.AddDays(1);
+			}
 			// Strictly before: a time exactly at operating end does not count, so it moves to the
 			// next day.
 			bool isOperatingEnd = (dateTime < operatingEnd);

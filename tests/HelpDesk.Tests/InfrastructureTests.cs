@@ -54,6 +54,19 @@ namespace HelpDesk.Tests
         }
 
         [Fact]
+        public void OvernightHoursRunIntoTheNextDay()
+        {
+            using (DBSession session = Session())
+                session.Execute("UPDATE OperatingSchedule SET OPENINGTIME = '22:00', CLOSINGTIME = '06:00'");
+            HelpDeskCalendar calendar = Calendar();
+            DateTime thursday = Friday.AddDays(-1);
+
+            // An evening start counts in the shift begun that day; a day is its 480 minutes.
+            Assert.Equal(Friday, calendar.Add(thursday.AddHours(23), 0, 1, 0, true));
+            Assert.Equal(thursday.AddHours(23), calendar.Add(thursday.AddHours(-1), 1, 0, 0, true));
+        }
+
+        [Fact]
         public void ScheduleWithoutWeekdaysOperatesEveryDayButHolidays()
         {
             HelpDeskCalendar calendar = Calendar();
