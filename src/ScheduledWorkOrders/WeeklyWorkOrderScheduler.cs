@@ -52,10 +52,13 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.ScheduledWorkOrders
                 using (DataAccess dataAccess = DataAccessFactory.GetInstance())
                     lastWorkOrderCreatedDateTime = dataAccess.ToStoredDateTime(scheduledTime).ToLocalTime();
 
-                // The interval is counted in whole weeks between dates, e.g. 13 days gives 1, so
-                // an interval of 2 waits until at least 14 days.
+                // The interval is counted in whole weeks (Sunday to Saturday) from the last work
+                // order's week, and each selected day of that week runs once: with an interval of 2,
+                // Monday and Wednesday run and then the Monday two weeks later.
+                DateTime lastWorkOrderDate = (_workOrderSchedule.LastWorkOrder == null ? DateTime.MinValue : _workOrderSchedule.LastWorkOrder.CreatedDate.GetValueOrDefault().Date);
+                int weeks = ((lastWorkOrderCreatedDateTime.Date - lastWorkOrderDate).Days + (int)lastWorkOrderDate.DayOfWeek) / 7;
                 readyToRun = (dateTime >= scheduledTime
-                    && (_workOrderSchedule.LastWorkOrder == null || (((lastWorkOrderCreatedDateTime.Date - _workOrderSchedule.LastWorkOrder.CreatedDate.GetValueOrDefault().Date).Days / 7) >= _workOrderSchedule.Interval.Value)));
+                    && (_workOrderSchedule.LastWorkOrder == null || weeks >= _workOrderSchedule.Interval.Value || (weeks == 0 && lastWorkOrderDate < lastWorkOrderCreatedDateTime.Date)));
 
                 if (readyToRun)
                 {

@@ -182,6 +182,21 @@ namespace HelpDesk.Tests
         });
 
         [Fact]
+        public void WeeklyScheduleRunsOnEachSelectedDayOnce() => Run((helpDesk, session) =>
+        {
+            int technicianId, templateId = Template(helpDesk, session, out technicianId);
+            WorkOrderSchedule schedule = Schedule(helpDesk, session, WorkOrderScheduleFrequencyType.Weekly, 1, templateId);
+            schedule.WeekDays = (WorkOrderScheduleWeekDays)127;
+            helpDesk.PersistWorkOrderSchedule(session, schedule);
+            RunScheduler(schedule);
+            session.Execute("UPDATE TASKS SET OPENDATE = @p0 WHERE WOID = @p1", DateTime.Today.AddDays(-1), Reread(schedule).LastWorkOrder.Id);
+
+            RunScheduler(Reread(schedule));
+            RunScheduler(Reread(schedule));
+            Assert.Equal(2, Incidents(session));
+        });
+
+        [Fact]
         public void MissingTemplateDisablesTheScheduleAndMissingTechnicianIsLogged() => Run((helpDesk, session) =>
         {
             WorkOrderSchedule orphan = Schedule(helpDesk, session, WorkOrderScheduleFrequencyType.Daily, 1, 999);
