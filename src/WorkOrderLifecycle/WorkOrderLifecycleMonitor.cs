@@ -414,8 +414,8 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
         private void UpdateOverdueAlarmDates()
         {
             // The alarm dates are moved only when overdue notifications are set to recurring. With
-            // any other frequency, nothing is updated.
-            if (WorkOrderLifecycleConfiguration.GetNotificationFrequency(WorkOrderNotificationEventType.TaskOverdue) ==
+            // any other frequency, or no configuration, nothing is updated.
+            if (WorkOrderLifecycleConfiguration?.GetNotificationFrequency(WorkOrderNotificationEventType.TaskOverdue) ==
                 WorkOrderNotificationFrequency.Recurring)
             {
                 try

@@ -340,6 +340,27 @@ namespace HelpDesk.Tests
         }
 
         [Fact]
+        public void UnreadableLifecycleSettingsStillLetTheCycleSendQueuedNotes()
+        {
+            Incident incident = NewIncident("High", DateTime.Now);
+            incident.AddNote(new EmailMessageWorkOrderNote("admin") { ToAddress = "requestor@example.com", Text = "On it", MessageNoteState = MessageNoteState.Queued });
+            helpDesk.PersistWorkOrder(session, incident);
+            FieldInfo cached = typeof(WorkOrderLifecycleMonitor).GetField("_workOrderLifecycleConfiguration", BindingFlags.NonPublic | BindingFlags.Static);
+            SystemSettings.Set("HelpDesk.WorkOrderLifecycle/MonitoringThreshold", "soon");
+            cached.SetValue(null, null);
+            try
+            {
+                RunMonitorCycle();
+            }
+            finally
+            {
+                SystemSettings.Set("HelpDesk.WorkOrderLifecycle/MonitoringThreshold", null);
+                cached.SetValue(null, null);
+            }
+            Assert.Equal(MessageNoteState.Sent, helpDesk.GetIncident(Session(), incident.Id).MessageNotes.Single().MessageNoteState);
+        }
+
+        [Fact]
         public void WorkOrderLockedByAnotherOwnerIsNotEscalated()
         {
             Incident incident = NewOverdueIncident();
