@@ -573,7 +573,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
         private bool IsSystemFromAddressValid()
         {
             bool isValid = false;
-            string fromAddress = EmailNotificationsConfiguration.FromAddress;
+            string fromAddress = EmailNotificationsConfiguration?.FromAddress;
 
             // A null address skips validation and counts as invalid.
             if (fromAddress != null)
