@@ -222,15 +222,14 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
                     // One transaction for each Lifecycle state.
                     foreach (WorkOrderLifecycleState workOrderLifecycleState in workOrderLifecycleStates)
                     {
-                        // The session is opened before the IsRunning check, so a stop request
-                        // breaks out of the loop with one session opened but never connected or
-                        // closed.
-                        var dbSession = DBSession.OpenNew(base.Credentials);
-
+                        // The session is opened after the IsRunning check, so a stop request
+                        // breaks out of the loop before the next state's session is opened.
                         if (!base.IsRunning)
                         {
                             break;
                         }
+
+                        var dbSession = DBSession.OpenNew(base.Credentials);
 
                         // The connected session replaces the opened one, so the finally block and
                         // the using block both close the same connected session.
