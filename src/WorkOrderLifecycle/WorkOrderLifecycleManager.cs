@@ -94,11 +94,15 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
                     // WorkOrderLifecyclePolicy; any other type throws InvalidCastException.
                     WorkOrderLifecyclePolicy workOrderLifecyclePolicy = (WorkOrderLifecyclePolicy)matchingPolicy;
                     workOrderPolicyFields.WorkOrderLifecyclePolicyName = workOrderLifecyclePolicy.Name;
-                    // When the policy has no agreement or identifier name, SLAName keeps whatever
-                    // value it had before.
+                    // When the policy has no agreement or identifier name, SLAName is cleared, so
+                    // an agreement of the previous policy does not stay.
                     if ((workOrderLifecyclePolicy.ServiceLevelAgreement != null) && (workOrderLifecyclePolicy.ServiceLevelAgreement.IdentifierName != null))
                     {
                         workOrderPolicyFields.SLAName = workOrderLifecyclePolicy.ServiceLevelAgreement.IdentifierName;
+                    }
+                    else
+                    {
+                        workOrderPolicyFields.SLAName = null;
                     }
                     WorkOrderPolicyFieldsRuleArgs workOrderPolicyFieldsRuleArgs = new WorkOrderPolicyFieldsRuleArgs(dbSession, ExecutionReason.PolicyApplication, workOrderPolicyFields);
                     // PolicyId must be set before this call because the executor reads
