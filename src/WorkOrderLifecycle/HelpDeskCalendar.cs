@@ -151,9 +151,9 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl.WorkOrderLifecycle
                 dateTimePlusMinutes = dateTime;
             }
 
-            // Truncated to whole minutes; a start after closing gives a negative count, which adds
-            // to the minutes still left.
-            int minutesRemainingToEndOfDay = (int)operatingDay.EndOfOperation.Subtract(dateTimePlusMinutes).TotalMinutes;
+            // Truncated to whole minutes; a start after closing leaves none today, so all the
+            // minutes still left carry into the next day.
+            int minutesRemainingToEndOfDay = Math.Max(0, (int)operatingDay.EndOfOperation.Subtract(dateTimePlusMinutes).TotalMinutes);
             // Minutes that do not fit before closing carry into the next day; for example 16:30
             // plus 60 minutes uses 30 today and carries 30.
             if (minutesRemainingToAdd > minutesRemainingToEndOfDay)
