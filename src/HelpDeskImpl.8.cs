@@ -266,7 +266,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
         private IdCollection CopyWorkOrder(DBSession session, WorkOrder workOrder, int numberOfCopies, bool copyAssignments, bool copyAttachments, Incident lockedParentIncident, ChangeManagementPoliciesByWorkOrder changeManagementPoliciesByWorkOrder)
         {
             IdCollection copiedWorkOrderIds = new IdCollection();
-            IdCollection assignmentCopiesIds = new IdCollection();
+            IdCollection copiedAssignmentIds = new IdCollection();
             try
             {
                 DateTime now = DateTime.Now;
@@ -337,7 +337,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                                 //save assignment copy
                                 IdCollection assignmentCopyIds = CopyWorkOrder(session, assignment, 1, copyAssignments, copyAttachments, modifiedIncident, changeManagementPoliciesByWorkOrder);
                                 copiedWorkOrderIds.AddRange(assignmentCopyIds);
-                                assignmentCopiesIds.AddRange(assignmentCopyIds);
+                                copiedAssignmentIds.AddRange(assignmentCopyIds);
                             }
                         }
                     }
@@ -374,7 +374,7 @@ namespace BrariVan.Business.HelpDesk.HelpDeskImpl
                     //copy attachment from original work order once rather than in each loop
                     foreach (BaseAttachment attachment in workOrder.Attachments)
                     {
-                        CopyAttachment(workOrder, attachment.Name, new IdCollection(copiedWorkOrderIds.FindAll(id => !assignmentCopiesIds.Contains(id))));
+                        CopyAttachment(workOrder, attachment.Name, new IdCollection(copiedWorkOrderIds.FindAll(id => !copiedAssignmentIds.Contains(id))));
                     }
                 }
             }
